@@ -1,0 +1,149 @@
+using System;
+
+using System.Drawing.Drawing2D;
+using System.Drawing;
+using NextStep.Definitions;
+
+namespace NextStep
+{
+	//--------------------------------------------------
+	// Class NSBezierPath
+	//--------------------------------------------------
+	public class NSBezierPath : NSObject
+	{
+		private static NSRect _rect;
+		private Point _currentPoint;
+		private GraphicsPath _bezierPath;
+		private float _lineWidth = 1;
+
+		public NSBezierPath()
+		{
+			_bezierPath = new GraphicsPath();
+		}
+
+		public void appendBezierPathWithOvalInRect(NSRect rect)
+		{
+			_bezierPath.AddArc(rect, -90, -360);
+		}
+
+		public void fill()
+		{
+			closePath();
+			NSGraphicsContext.currentContext().FillPath(_bezierPath);
+		}
+
+		public static void clipRect(NSRect rect)
+		{
+			NSGraphicsContext.currentContext().clipRect(rect);
+		}
+
+		public GraphicsPath winBezier
+		{
+			get { return _bezierPath; }
+		}
+
+		public static NSBezierPath bezierPath()
+		{
+			return new NSBezierPath();
+		}
+
+		public static NSBezierPath bezierPathWithRect(NSRect rect)
+		{
+			NSBezierPath bezier = new NSBezierPath();
+			bezier.winBezier.AddRectangle(rect);
+			return bezier;
+		}
+
+		public static NSBezierPath bezierPathWithOvalInRect(NSRect rect)
+		{
+			NSBezierPath bezier = new NSBezierPath();
+			bezier.winBezier.AddEllipse(rect);
+			return bezier;
+		}
+
+		public static NSBezierPath new_()
+		{
+			return (NSBezierPath)new NSBezierPath().init();
+		}
+
+		public void relativeLineToPoint(NSPoint point)
+		{
+			Point p = _currentPoint;
+			point.x += p.X;
+			point.y += p.Y;
+			_bezierPath.AddLine(p, point);
+			_currentPoint = point;
+		}
+
+		public void stroke()
+		{
+			NSGraphicsContext.currentContext().DrawPath(_bezierPath, _lineWidth);
+		}
+
+		public void setClip()
+		{
+			closePath();
+			NSGraphicsContext.currentContext().setClip(_bezierPath);
+		}
+
+		public void moveToPoint(NSPoint aPoint)
+		{
+			_currentPoint = aPoint;
+			_bezierPath.StartFigure();
+		}
+
+		public void moveToPoint(float x, float y)
+		{
+			NSPoint p = new NSPoint(x, y);
+			moveToPoint(p);
+		}
+
+		public void lineToPoint(NSPoint aPoint)
+		{
+			_bezierPath.AddLine(_currentPoint, aPoint);
+			_currentPoint = aPoint;
+		}
+		public void lineToPoint(float x, float y)
+		{
+			NSPoint p = new NSPoint(x, y);
+			lineToPoint(p);
+		}
+
+		public void closePath()
+		{
+			_bezierPath.CloseFigure();
+		}
+
+		public void setLineWidth(float lineWidth)
+		{
+			_lineWidth = lineWidth;
+		}
+
+		public bool containsPoint(NSPoint point)
+		{
+			PointF[] pointFArray;
+			try
+			{
+				pointFArray = _bezierPath.PathPoints;
+			}
+			catch (System.Exception)
+			{
+				return false;
+			}
+			foreach (PointF p in pointFArray)
+				if (p.X == point.x && p.Y == point.y)
+					return true;
+			return false;
+		}
+
+		public void appendBezierPathWithRect(NSRect rect)
+		{
+			_bezierPath.AddRectangle(rect);
+		}
+
+		public NSRect bounds()
+		{
+			return _bezierPath.GetBounds();
+		}
+	}
+}

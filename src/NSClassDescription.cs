@@ -1,0 +1,9 @@
+namespace NextStep
+{
+	public class NSClassDescription : NSObject
+	{
+		public NSClassDescription() :
+			base ()
+		{}
+	}
+}

@@ -1,0 +1,6 @@
+namespace NextStep {
+    public class NSDragOperation {
+        public NSDragOperation() {
+        }
+    }
+}

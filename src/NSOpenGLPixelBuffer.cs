@@ -1,0 +1,9 @@
+namespace NextStep
+{
+	public class NSOpenGLPixelBuffer : NSObject
+	{
+		public NSOpenGLPixelBuffer()
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+/*
+ * Declares a script class description type that adds nothing to NSClassDescription.
+ */
+namespace NextStep
+{
+    public class NSScriptClassDescription : NSClassDescription
+	{
+	}
+}

@@ -1,0 +1,12 @@
+namespace NextStep
+{
+	/// <summary>
+	/// Summary description for NSTimeZone.
+	/// </summary>
+	public class NSTimeZone : NSObject
+	{
+		public NSTimeZone()
+		{
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace NextStep
+{
+	public class NSZone
+	{
+		public NSZone()
+		{
+
+		}
+	}
+}
