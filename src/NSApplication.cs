@@ -9,7 +9,6 @@ using System.Drawing;
 
 using NextStep.Definitions;
 
-using NSObjectsPlugIn;
 
 namespace NextStep
 {

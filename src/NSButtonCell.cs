@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using SeldeRex.GraphicsObjects;
 using Tao.OpenGl;
 
 using NextStep.Definitions;

@@ -15,6 +15,8 @@ namespace NextStep
 			Initialize();		
 		}
 
+		public NSControl(System.Windows.Forms.Control control) : this(control, null) { }
+
 		private void Initialize()
 		{
 			NextStep.NSCell aCell;

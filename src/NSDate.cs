@@ -1,4 +1,5 @@
 using System;
+using NextStep.Definitions;
 
 namespace NextStep
 {

@@ -1,6 +1,7 @@
 namespace NextStep {
 	using System;
 	using System.Windows.Forms;
+	using NextStep.Definitions;
 	
 	public class NSPopUpButton : NSButton {
 		public ComboBox comboBox { get { return (ComboBox) this.winControl; } }

@@ -3,9 +3,6 @@ using System.Drawing;
 using System.Windows.Forms; 
 using GLExtras; 
 using NextStep.Definitions; 
-using N = NextStep.Modelization; 
-using NN; 
-using Diagram; 
 using NextStep; 
 
 namespace NextStep

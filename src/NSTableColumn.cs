@@ -17,9 +17,9 @@ namespace NextStep
 		/// Each column gets its own empty text cells, so setting the title on one column never
 		/// touches another.
 		/// </summary>
-		protected NSCell _cell=new NSTextFieldCell(new NSString("")).init();
+		protected NSCell _cell=(NSCell)new NSTextFieldCell(new NSString("")).init();
 		private int _colNumber;
-		protected NSCell _headerCell=new NSTextFieldCell(new NSString("")).init();
+		protected NSCell _headerCell=(NSCell)new NSTextFieldCell(new NSString("")).init();
 		private NSObject _columnIdentifier;
 		private float _width;
 		private HorizontalAlignment _alignment;

@@ -22,7 +22,7 @@ using NextStep.Definitions;
 		public NSTextField(System.Windows.Forms.TextBox textbox, NSWindow parentWindow) : base (CreatePanel (textbox), parentWindow) {		
 			_TextView = new NSTextView(textbox, parentWindow);
 			_TextView.addSubview(this);
-			setCell (new NSTextFieldCell (new NSString("")).init());
+			setCell ((NSCell)new NSTextFieldCell (new NSString("")).init());
 			addEventHandlers();
 		}
 

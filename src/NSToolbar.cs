@@ -1,3 +1,5 @@
+using NextStep.Definitions;
+
 namespace NextStep
 {
 	/// <summary>

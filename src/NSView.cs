@@ -7,9 +7,7 @@ using System.Runtime.InteropServices;
 using Tao.OpenGl;
 using Tao.Platform.Windows;
 
-using NextStep.Enumerations;
 using NextStep.Definitions;
-using NextStep.Delegates;
 
 namespace NextStep
 {
@@ -264,6 +262,14 @@ namespace NextStep
         {
             _parentWindow = parentWindow;
             Initialize();
+        }
+        public NSView(Control control) : this(control, null) { }
+        // Takes the frame from the wrapped control, in bottom-left coordinates within its parent.
+        protected void Initialize()
+        {
+            _frame = winControl.Bounds;
+            if (winControl.Parent != null)
+                _frame = NSGraphicsContext.FlipY_Rect(winControl.Bounds, winControl.Parent.ClientSize);
         }
 
         // FRAME: This is the frame of the NSView, quite different than it's "bounds"

@@ -92,7 +92,7 @@ namespace NextStep {
 			return retval;
 		}
 		public virtual void setFrame (NSRect rect, bool displayFlag) {
-			setFrameBounds(rect.origin.x, rect.origin.y, rect.size.width, rect.size.height);
+			setFrameBounds(rect.origin.x, NSGraphicsContext.FlipY(rect.origin.y + rect.size.height, NSScreen.mainScreen().visibleFrame().size), rect.size.width, rect.size.height);
 			if (displayFlag) displayIfNeeded();
 		}
 
@@ -218,7 +218,11 @@ namespace NextStep {
 		}
 
 		public virtual void setDocumentEdited (bool flag) { _isDocumentEdited = flag; }
-		public virtual void setFrameTopLeftPoint (NSPoint point) { setFrameBounds(point.x,point.y, frame().size.width, frame().size.height); }
+		public virtual void setFrameTopLeftPoint (NSPoint point) { setFrameBounds(point.x, NSGraphicsContext.FlipY(point.y, NSScreen.mainScreen().visibleFrame().size), frame().size.width, frame().size.height); }
+		// Places the window by its top-left corner in screen coordinates, as the form itself does.
+		public virtual void setFrameBounds (float left, float top, float width, float height) {
+			_window.SetBounds((int)left, (int)top, (int)width, (int)height);
+		}
 		public virtual void saveFrameUsingName (NSString autoSaveName) {
 			NSDictionary _nsDict = new NSDictionary();
 			_nsDict.initWithObjectsAndKeys((NSString)_window.Top.ToString(), "top", (NSString)_window.Left.ToString(), "left", (NSString)_window.Width.ToString(),"width",(NSString)_window.Height.ToString(),"height");

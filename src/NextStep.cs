@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Windows.Forms;
 using Microsoft.VisualBasic;
-using DesignerIntegration;
-using NSObjectsPlugIn;
 using NextStep.Definitions;
 
 namespace NextStep {
@@ -1374,6 +1372,7 @@ namespace NextStep {
             _userInfo = userInfo;
             _object = obj;
         }
+        public NSNotification(string name, NSObject obj) : this(name, obj, null) {}
 
         
         // obtaining a notificationObject

@@ -10,7 +10,7 @@ namespace NextStep
 	/// </summary>
 	public class NSButton : NSControl
 	{
-		private ToolbarImageInfo _toolbarImageInfo = null;
+		private ToolbarImageInfo _toolbarImageInfo;
         public System.Windows.Forms.Button winButton
 		{ get { return (System.Windows.Forms.Button)base._winControl; } }
         protected bool _evadeEvents = false;

@@ -417,6 +417,13 @@ namespace NextStep
 			public bool needs_display;
 		}
 
+		public enum NSStringSearchOptions
+		{
+			NSCaseInsensitiveSearch = 1,
+			NSLiteralSearch = 2,
+			NSBackwardsSearch = 4
+		}
+
 		public enum NSComparisonResult
 		{
 			NSOrderedAscending = -1,
@@ -533,6 +540,26 @@ namespace NextStep
 		public interface INibFactory
 		{
 			INibCode CreateNibFormObject( string nibName, NSWindowController parent );
+		}
+
+		// Implemented by the host program's Forms that INibFactory hands out.
+		public interface INibCode
+		{
+			void DisplayModal();
+			// The nib's NSObjects that get awakeFromNib, or null.
+			System.Collections.ArrayList GetAllFreezeDriedObjects();
+		}
+
+		public interface INibCodeSheet : INibCode
+		{
+			void initialize( NSWindowController controller );
+			FormInfo formInfo { get; }
+		}
+
+		public class FormInfo
+		{
+			// An always-alive window hides on close instead of closing.
+			public bool IsAlwaysAlive;
 		}
 
 		#region [NSOUTLINEVIEWDATASOURCE]
