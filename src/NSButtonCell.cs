@@ -25,6 +25,8 @@ namespace NextStep
 		protected override void AddEventHandlers ()
 		{
 			base.AddEventHandlers();
+			if (winControl == null)
+				return;
 			if (winControl is MWToolBarButton)
 				((MWToolBarButton) winControl).toolButtonClick += new MWToolBarButton.ToolBarButtonClickEventHandler(buttonCell_Click);
 			else {

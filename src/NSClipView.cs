@@ -18,7 +18,6 @@ namespace NextStep
 	{
 		private NSView _documentView;
 		private Panel _panel;
-		protected NSViewFlags _rFlags;
 		private NSCursor _documentCursor;
 
 		public override bool AllowsDrop
@@ -36,11 +35,13 @@ namespace NextStep
 		public void setDocumentView(NSView aView)
 		{
 			// make the document view occupy the entire frame of the clipview
-			aView.setFrameSize(frame().size);
-
 			// The frame is reset before the same-view check, so setting the current view again
 			// still resizes it to the clip area.
-			aView.setFrameOrigin(Constants_NS.NSZeroPoint);
+			if (aView != null)
+			{
+				aView.setFrameSize(frame().size);
+				aView.setFrameOrigin(Constants_NS.NSZeroPoint);
+			}
 
 			if (_documentView == aView)
 				return;

@@ -21,6 +21,7 @@ public class NSMatrix : NSControl
 	///Each control is given its matrix index as row and column, and this matrix as its parent matrix.
     public NSMatrix(NSView parentView, NSCell[,] controls)
     {
+        _parentView = parentView;
         _controls = controls;
         for (int iRow = 0; iRow <= controls.GetUpperBound(0); iRow++)
         {

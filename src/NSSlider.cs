@@ -69,7 +69,7 @@ namespace NextStep
 			int temp1;
 			int temp2;
 			returnValue = (double)windowsMin/Coca_Windows_ValueMultiplier;
-			while (1 <= windowsMax) {
+			while (temp <= windowsMax) {
 				if (userSelectedValue < temp) {
 					temp1 = temp;
 					temp2 = temp - windowsTickMarkFreq;

@@ -82,7 +82,7 @@ namespace NextStep
                 r.size.height = r.size.height - 26.0f;
             }
 
-            NextStep.NSGraphicsContext.FlipY_Rect(r, tab.Bounds.Size);
+            r = NextStep.NSGraphicsContext.FlipY_Rect(r, tab.Bounds.Size);
 
             return r;
         }
@@ -141,7 +141,7 @@ namespace NextStep
         public void selectTabViewItemAtIndex(int index)
         {
             this.tabControl.SelectedIndex = index;
-            this.iCurrentIndexOfWindowsTab = index;
+            this.SetCurrrentIndexOfWindowsTab();
             NSTabViewItem tabItem = GetNSTabViewItem(this.tabControl.TabPages[index]);
             if (tabItem.getView() != null)
                 NSApplication.NSApp.currentDocumentView = tabItem.getView();
@@ -253,17 +253,8 @@ namespace NextStep
 
                     #endregion
 
-                    #region /* Did select TabViewItem */
-                    SEL tabDidSelect = new SEL("tabView:didSelectTabViewItem:");
-                    if (_delegate != null && tabDidSelect.respondsToSelector(_delegate))
-                    {
-                        tabDidSelect.performSelectorWithParams (_delegate, this, tabItem);
-                        if (shouldSelect) {
-                            SetCurrrentIndexOfWindowsTab();
-
-                        }
-                    }
-                    #endregion
+                    if (!shouldSelect)
+                        return;
 
                     #region /* Will select TabViewItem */
                     
@@ -275,6 +266,18 @@ namespace NextStep
                         if (shouldSelect)
                         {
                             SetCurrrentIndexOfWindowsTab();
+                        }
+                    }
+                    #endregion
+
+                    #region /* Did select TabViewItem */
+                    SEL tabDidSelect = new SEL("tabView:didSelectTabViewItem:");
+                    if (_delegate != null && tabDidSelect.respondsToSelector(_delegate))
+                    {
+                        tabDidSelect.performSelectorWithParams (_delegate, this, tabItem);
+                        if (shouldSelect) {
+                            SetCurrrentIndexOfWindowsTab();
+
                         }
                     }
                     #endregion

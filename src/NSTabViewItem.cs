@@ -20,7 +20,7 @@ namespace NextStep
         }
 
 		public void setIdentifier(NSObject identifier) {
-			_tabPage.Tag = identifier;
+			_tabPage.Tag = identifier.ToString();
 		}
 
 		public NSTabViewItem(System.Windows.Forms.TabPage tabPage) : this(tabPage, null)

@@ -73,7 +73,7 @@ namespace NextStep
 		public override NSView initWithFrame(NSRect frameRect)
 		{
 			this.winControl.SetBounds ((int)frameRect.origin.x, (int)frameRect.origin.y, (int)frameRect.size.width, (int)frameRect.size.height);
-			this.setBounds (frameRect);
+			this.setFrame (frameRect);
 			return this;
 		}
 

@@ -53,7 +53,7 @@ namespace NextStep
         private System.Windows.Forms.Timer _drawRectTimer = null;
         private Graphics _graphicsContextForDrawRectTimer = null;
         // bounds^ -> percentage of how much of the _frame is shown. Only changed by setBounds()
-        protected NSRect _boundsRatio = Methods_NS.NSMakeRect(1d, 1d, 1d, 1d);
+        protected NSRect _boundsRatio = Methods_NS.NSMakeRect(0d, 0d, 1d, 1d);
 
         public NSViewFlags _rFlags;
 
@@ -118,6 +118,7 @@ namespace NextStep
                 if (!(this.winControl is TabControl))
                 {
                     _winControl.Controls.Add(childView._winControl);
+                    SetChildWinControlProperPosition(childView);
                 }
             }
             childView.setNextResponder(this);
@@ -287,8 +288,8 @@ namespace NextStep
             SizeF parentSize = new SizeF();
             if (winControl.Parent != null)
             {
-                parentSize.Width = winControl.Parent.Size.Width;
-                parentSize.Height = winControl.Parent.Size.Height;
+                parentSize.Width = winControl.Parent.ClientSize.Width;
+                parentSize.Height = winControl.Parent.ClientSize.Height;
             }
             RectangleF rectWithseUnscaledCoords = new RectangleF();
             rectWithseUnscaledCoords.X = point.x;
@@ -298,7 +299,7 @@ namespace NextStep
             rectWithseUnscaledCoords = NSGraphicsContext.FlipY_Rect(rectWithseUnscaledCoords, parentSize);
             if (_super_view != null)
             {
-                rectWithseUnscaledCoords.X += (float)_super_view.bounds().origin.x;
+                rectWithseUnscaledCoords.X -= (float)_super_view.bounds().origin.x;
                 rectWithseUnscaledCoords.Y += (float)_super_view.bounds().origin.y;
             }
             winControl.Location = new Point((int)rectWithseUnscaledCoords.X, (int)rectWithseUnscaledCoords.Y);
@@ -418,7 +419,7 @@ namespace NextStep
             _boundsRatio.size.width = (float)rect.size.width / frame().size.width;
             _boundsRatio.size.height = (float)rect.size.height / frame().size.height;
             if (_postsBoundsChangedNotifications)
-                NSNotificationCenter.defaultCenter().postNotificationName(Constants_NS.NSViewFrameDidChangeNotification, this);
+                NSNotificationCenter.defaultCenter().postNotificationName(Constants_NS.NSViewBoundsDidChangeNotification, this);
         }
         public void setBoundsOrigin(NSPoint point) { setBoundsOrigin(point, true); }
 
@@ -445,7 +446,7 @@ namespace NextStep
             _boundsRatio.origin.y = point.y;
             SetAllChldWinControlsProperPositions();
             if (withNotification && _postsBoundsChangedNotifications)
-                NSNotificationCenter.defaultCenter().postNotificationName(Constants_NS.NSViewFrameDidChangeNotification, this);
+                NSNotificationCenter.defaultCenter().postNotificationName(Constants_NS.NSViewBoundsDidChangeNotification, this);
         }
         public NSRect frame() { return _frame; }
         public NSView superView() { return _super_view; }
