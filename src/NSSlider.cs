@@ -69,7 +69,7 @@ namespace NextStep
 			int temp1;
 			int temp2;
 			returnValue = (double)windowsMin/Coca_Windows_ValueMultiplier;
-			while (temp <= windowsMax) {
+			while (temp <= windowsMax + windowsTickMarkFreq) {
 				if (userSelectedValue < temp) {
 					temp1 = temp;
 					temp2 = temp - windowsTickMarkFreq;
