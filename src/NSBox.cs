@@ -27,7 +27,7 @@ namespace NextStep
 		public NSBox(GroupBox groupBox, NSWindow parentWindow)
 			:base(groupBox, parentWindow)
 		{
-			_titleCell = new NSCell();
+			_titleCell = new NSCell(groupBox);
 		}
 
 		public void setTitleCell(NSCell cell)

@@ -36,7 +36,7 @@ namespace NextStep
 		}
 
 		public void setLabel(NSString label) {
-			
+			_winControl.Text = label;
 		}
 
 		public void setToolTip(NSString toolTip) {
