@@ -41,7 +41,7 @@ namespace NextStep
 		/// <remarks>Original Signature: -(void)setIntValue()Parameter type not specified!: value </remarks>
 		public virtual void setIntValue(int value)
 		{
-			winControl.Text = value.ToString();
+			_cell.setIntValue(value);
 		}
 
 		/// <remarks>Original Signature: -(NSString *)stringValue </remarks>
@@ -53,7 +53,7 @@ namespace NextStep
 		/// <remarks>Original Signature: -(void)setDoubleValue()Parameter type not specified!: value </remarks>
 		public virtual void setDoubleValue(double value)
 		{
-			winControl.Text = value.ToString();
+			_cell.setDoubleValue(value);
 		}
 
 		/// <remarks>Original Signature: -(double)doubleValue </remarks>
@@ -80,7 +80,7 @@ namespace NextStep
 		/// <remarks>Original Signature: -(void)setStringValue()Parameter type not specified!: value </remarks>
 		public virtual void setStringValue(string value)
 		{
-			winControl.Text = value;
+			_cell.setStringValue(value);
 		}
 
 		/// <remarks>Original Signature: -(int)intValue </remarks>

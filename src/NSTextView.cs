@@ -42,7 +42,7 @@ namespace NextStep
 		{
 			base._setWindow (window);
 
-			if (_holdingATemporaryTextBox)
+			if (_holdingATemporaryTextBox && window != null)
 			{
 				this.winControl = window.fieldEditor (true, null).winControl;
 				this.winControl.AcceptsReturn = true;

@@ -104,6 +104,8 @@ namespace NextStep
             {
                 viewWillMoveToWindow(window);
                 _parentWindow = window;
+                foreach (NSView view in _sub_views.winArray)
+                    view._setWindow(window);
                 viewDidMoveToWindow(window);
             }
         }

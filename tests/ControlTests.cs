@@ -72,6 +72,9 @@ namespace NextStep.Tests
 			check.setState(eButtonStates.NSOffState);
 			Assert.Equal(eButtonStates.NSOffState, check.state());
 			Assert.Equal(4, target.senders.Count);
+			push.setStringValue("Go");
+			Assert.Equal("Go", button.Text);
+			Assert.Equal("Go", (string)push.cell().stringValue());
 
 			// Without a target the action goes to the next responder.
 			Catcher catcher = new Catcher();

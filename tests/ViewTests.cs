@@ -72,6 +72,16 @@ namespace NextStep.Tests
 			Assert.True(b.isDescendantOf(root));
 			Assert.False(root.isDescendantOf(b));
 
+			// A tree built apart gets the window when its root joins one, and leaves it when removed.
+			NSView apart = new NSView();
+			NSTextView editor = new NSTextView();
+			apart.addSubview(editor);
+			root.addSubview(apart);
+			Assert.Same(window, editor.window());
+			Assert.Same(window.fieldEditor(true, null).winControl, editor.textBox);
+			apart.removeSubview(editor);
+			Assert.Null(editor.window());
+
 			NSView c = new NSView();
 			root.replaceSubview(a, c);
 			Assert.Null(a.superView());
