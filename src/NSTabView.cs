@@ -255,6 +255,7 @@ namespace NextStep
 
                     if (!shouldSelect)
                         return;
+                    SetCurrrentIndexOfWindowsTab();
 
                     #region /* Will select TabViewItem */
                     

@@ -45,14 +45,14 @@ namespace NextStep.Tests
 			Assert.Equal(1, tabView.indexOfTabViewItemWithIdentifier((NSString)"two"));
 			Assert.Equal("two", (string)(NSString)tabView.tabViewItemAtIndex(1).identifier());
 
-			tabs.SelectedIndex = 1;
-			Assert.Equal(new object[] { "should two", "will two", "did two" }, tabDelegate.log.ToArray());
-			tabDelegate.log.Clear();
 			tabView.selectTabViewItemAtIndex(2);
 			Assert.Equal(new object[] { "should three" }, tabDelegate.log.ToArray());
-			Assert.Equal(1, tabs.SelectedIndex);
+			Assert.Equal(0, tabs.SelectedIndex);
 			tabs.SelectedIndex = 2;
-			Assert.Equal(1, tabs.SelectedIndex);
+			Assert.Equal(0, tabs.SelectedIndex);
+			tabDelegate.log.Clear();
+			tabs.SelectedIndex = 1;
+			Assert.Equal(new object[] { "should two", "will two", "did two" }, tabDelegate.log.ToArray());
 			tabView.selectTabViewItemAtIndex(0);
 			Assert.Same(tabView.tabViewItemAtIndex(0), tabView.selectedTabViewItem());
 
