@@ -49,6 +49,7 @@ namespace NextStep.Tests
 		class RedBox : NSView
 		{
 			public int draws;
+			public RedBox() { implementsDrawRect = true; }
 			public override void drawRect(NSRect rect)
 			{
 				draws++;
@@ -189,18 +190,19 @@ namespace NextStep.Tests
 			Application.DoEvents();
 			int before = box.draws;
 			NSApplication.NSApp.ProcessWindowsEvent(box, new SEL("setNeedsDisplay:"), true);
-			Assert.True(Views.PumpUntil(() => box.draws > before));
 
 			// The fill at (10, 10, 30, 20) of an 80 high view is 50 to 70 down from its top.
-			Point inside = box.winControl.PointToScreen(new Point(25, 60));
-			Point outside = box.winControl.PointToScreen(new Point(60, 60));
-			using (Bitmap screen = new Bitmap(1, 2))
-			using (Graphics g = Graphics.FromImage(screen))
+			Assert.True(Views.PumpUntil(() => box.draws > before && ScreenArgb(box, 25, 60) == Color.Red.ToArgb()));
+			Assert.NotEqual(Color.Red.ToArgb(), ScreenArgb(box, 60, 60));
+		}
+
+		static int ScreenArgb(NSView view, int x, int y)
+		{
+			using (Bitmap pixel = new Bitmap(1, 1))
+			using (Graphics g = Graphics.FromImage(pixel))
 			{
-				g.CopyFromScreen(inside, new Point(0, 0), new Size(1, 1));
-				g.CopyFromScreen(outside, new Point(0, 1), new Size(1, 1));
-				Assert.Equal(Color.Red.ToArgb(), screen.GetPixel(0, 0).ToArgb());
-				Assert.NotEqual(Color.Red.ToArgb(), screen.GetPixel(0, 1).ToArgb());
+				g.CopyFromScreen(view.winControl.PointToScreen(new Point(x, y)), Point.Empty, new Size(1, 1));
+				return pixel.GetPixel(0, 0).ToArgb();
 			}
 		}
 	}
