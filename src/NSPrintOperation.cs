@@ -56,6 +56,14 @@ namespace NextStep
 		/// </summary>
 		private void _printDocument_PrintPage(object sender, PrintPageEventArgs e)
 		{
+			// Mono draws images and text boxes wrongly on a printer in units of 1/100 inch; points
+			// scaled by 0.72 give the same units.
+			if (!_printDocument.PrintController.IsPreview)
+			{
+				e.Graphics.PageUnit = System.Drawing.GraphicsUnit.Point;
+				e.Graphics.ResetTransform();
+				e.Graphics.ScaleTransform(0.72f, 0.72f);
+			}
 			NextStep.Definitions.NSSize paperSize = _printInfo.paperSize();
 			NextStep.Definitions.NSRect printRect = Methods_NS.NSMakeRect(0, 0, paperSize.width - (_printInfo.leftMargin() + _printInfo.rightMargin()), paperSize.height - (_printInfo.bottomMargin() + _printInfo.topMargin()));
 			
