@@ -165,8 +165,11 @@ namespace NextStep
 		public void setPaperSize(NextStep.Definitions.NSSize paperSize)
 		{
 			// Converts points back to hundredths of an inch and truncates; for example, 612 by 792
-			// points become 850 by 1100.
-			_pageSettings.PaperSize = new PaperSize("untitled", (int)(paperSize.width / 72.0 * 100.0), (int)(paperSize.height / 72.0 * 100.0));
+			// points become 850 by 1100. The size is given as paperSize() reports it, so in
+			// landscape it is swapped back to the portrait sheet.
+			float w = _pageSettings.Landscape ? paperSize.height : paperSize.width;
+			float h = _pageSettings.Landscape ? paperSize.width : paperSize.height;
+			_pageSettings.PaperSize = new PaperSize("untitled", (int)(w / 72.0 * 100.0), (int)(h / 72.0 * 100.0));
 			InvalidateCachedPrintInfo();
 		}
 		/// <summary>
@@ -267,18 +270,12 @@ namespace NextStep
 			this._jobDisposition = (val = aDictionary.objectForKey((NSObject)"NSJobDisposition")) != null ? (NSString)val : NSString.ns("");
 			this._paperName = (val = aDictionary.objectForKey((NSObject)"NSPaperName")) != null ? (NSString)val : NSString.ns("");
 			val = aDictionary.objectForKey((NSObject)"NSPaperSize");
-			// Only an NSValue entry sets the paper size. setPaperSize converts it from points to
-			// hundredths.
-			if (val != null && val is NSValue)
-			{
-				this.setPaperSize(((NSValue)val).sizeValue());
-			}
-			// A margin read from the dictionary is in points and is stored in hundredths with
-			// rounding; for example, 36 points become 50.
-			_pageSettings.Margins.Bottom = (int)Math.Round((double)((float)(this.numberFromDictionaryKey(aDictionary, (NSObject)"NSBottomMargin", out  num) ? (double)num : _pageSettings.Margins.Bottom) / 72f * 100f));
-			_pageSettings.Margins.Left = (int)Math.Round((double)((float)(this.numberFromDictionaryKey(aDictionary, (NSObject)"NSLeftMargin", out  num) ? (double)num : _pageSettings.Margins.Left) / 72f * 100f));
-			_pageSettings.Margins.Right = (int)Math.Round((double)((float)(this.numberFromDictionaryKey(aDictionary, (NSObject)"NSRightMargin", out  num) ? (double)num : _pageSettings.Margins.Right) / 72f * 100f));
-			_pageSettings.Margins.Top = (int)Math.Round((double)((float)(this.numberFromDictionaryKey(aDictionary, (NSObject)"NSTopMargin", out  num) ? (double)num : _pageSettings.Margins.Top) / 72f * 100f));
+			// A margin read from the dictionary, or the current one when the key is missing, is in
+			// points and is stored in hundredths with rounding; for example, 36 points become 50.
+			_pageSettings.Margins.Bottom = (int)Math.Round((double)((float)(this.numberFromDictionaryKey(aDictionary, (NSObject)"NSBottomMargin", out  num) ? (double)num : this.bottomMargin()) / 72f * 100f));
+			_pageSettings.Margins.Left = (int)Math.Round((double)((float)(this.numberFromDictionaryKey(aDictionary, (NSObject)"NSLeftMargin", out  num) ? (double)num : this.leftMargin()) / 72f * 100f));
+			_pageSettings.Margins.Right = (int)Math.Round((double)((float)(this.numberFromDictionaryKey(aDictionary, (NSObject)"NSRightMargin", out  num) ? (double)num : this.rightMargin()) / 72f * 100f));
+			_pageSettings.Margins.Top = (int)Math.Round((double)((float)(this.numberFromDictionaryKey(aDictionary, (NSObject)"NSTopMargin", out  num) ? (double)num : this.topMargin()) / 72f * 100f));
 			this._verticalPagination = (NextStep.Definitions.NSPrintingPaginationMode)(this.numberFromDictionaryKey(aDictionary, (NSObject)"NSVerticalPagination", out  num) ? (int)num : 1);
 			this._verticallyCentered = !this.numberFromDictionaryKey(aDictionary, (NSObject)"NSVerticallyCentered", out  num) || (double)num > 0.0;
 			try 
@@ -287,7 +284,7 @@ namespace NextStep
 				// that is wider than it is tall is treated as landscape.
 				if (this.numberFromDictionaryKey(aDictionary, (NSObject)"NSOrientation", out  num))
 					_pageSettings.Landscape = num == 1f;
-				else if (_pageSettings.PaperSize.Width > _pageSettings.PaperSize.Height) 
+				else if (val is NSValue ? ((NSValue)val).sizeValue().width > ((NSValue)val).sizeValue().height : _pageSettings.PaperSize.Width > _pageSettings.PaperSize.Height) 
 					_pageSettings.Landscape = true;
 				else
 					_pageSettings.Landscape = false;
@@ -295,6 +292,12 @@ namespace NextStep
 			}
 			catch (Exception)
 			{
+			}
+			// Only an NSValue entry sets the paper size. setPaperSize converts it from points to
+			// hundredths, read in the orientation just set.
+			if (val != null && val is NSValue)
+			{
+				this.setPaperSize(((NSValue)val).sizeValue());
 			}
 			// Clears both caches so the next size or margin query re-reads the new settings.
 			InvalidateCachedPrintInfo();
@@ -325,6 +328,7 @@ namespace NextStep
 		public void setOrientation(NextStep.Definitions.NSPrintingOrientation orientation)
 		{
 			_pageSettings.Landscape = (int)orientation != (int)NextStep.Definitions.NSPrintingOrientation.NSPortraitOrientation;
+			InvalidateCachedPrintInfo();
 		}
 		public NextStep.Definitions.NSPrintingOrientation orientation()
 		{
@@ -414,7 +418,7 @@ namespace NextStep
 			result.setObject((NSObject)new NSNumber(this.topMargin()), (NSObject)"NSTopMargin");
 			result.setObject((NSObject)new NSNumber((int)this._verticalPagination), (NSObject)"NSVerticalPagination");
 			result.setObject((NSObject)new NSNumber(this._verticallyCentered), (NSObject)"NSVerticallyCentered");
-			printer.setObject((NSObject)printer, (NSObject)"NSPrinter");
+			result.setObject((NSObject)printer, (NSObject)"NSPrinter");
 			printer.setObject((NSObject)deviceDescription, (NSObject)"Device Description");
 			deviceDescription.setObject((NSObject)NSString.ns("YES"), (NSObject)"NSDeviceIsPrinter ");
 			printer.setObject((NSObject)new NSNumber(3), (NSObject)"Language Level");
