@@ -467,18 +467,9 @@ namespace NextStep
 			pdialog.PageSettings = this._pageSettings;
 			pdialog.PrinterSettings = this._pageSettings.PrinterSettings;
 
-			// In metric regions each margin is multiplied by 2.54 before the dialog opens; for
-			// example, 100 becomes 254. These writes go into the same PageSettings object assigned
-			// just above.
-			RegionInfo Region = RegionInfo.CurrentRegion;
-			if (Region.IsMetric)
-			{
-				//in hundredth of an inch
-				pdialog.PageSettings.Margins.Top = (int)((float)pdialog.PageSettings.Margins.Top * 2.54);
-				pdialog.PageSettings.Margins.Bottom = (int)((float)pdialog.PageSettings.Margins.Bottom * 2.54);
-				pdialog.PageSettings.Margins.Left = (int)((float)pdialog.PageSettings.Margins.Left * 2.54);
-				pdialog.PageSettings.Margins.Right = (int)((float)pdialog.PageSettings.Margins.Right * 2.54);
-			}
+			// In metric regions the dialog shows millimetres; it converts the margins, which are in
+			// hundredths of an inch, to them and back (Mono's dialog always does).
+			pdialog.EnableMetric = true;
 
 			if (pdialog.ShowDialog() == DialogResult.OK)
 			{
