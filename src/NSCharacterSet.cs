@@ -64,7 +64,7 @@ namespace NextStep
 #endregion
 		public static NSCharacterSet letterCharacterSet()
 		{
-			return new NSCharacterSet("ABCDEFGHIJKLMNOPQRSTUVWXYZ^`abcdefghijklmnopqrstuvwxyz");
+			return new NSCharacterSet("ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz");
 		}
 		#region Summary
         ///<summary>

@@ -127,7 +127,7 @@ namespace NextStep
         public virtual NSString displayName()
         {
             if (_fileName != null)
-                this._displayName = this._fileName.stringByDeletingPathExtension();
+                this._displayName = this._fileName.lastPathComponent().stringByDeletingPathExtension();
             else
             {
                 this._displayName = new NSString("Untitled" + NSDocument.displayNameUntitledNumber);

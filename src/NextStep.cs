@@ -371,18 +371,8 @@ namespace NextStep {
         public void exchangeObjectAtIndex(int idx1, int idx2) {
             if (idx1 == idx2) return;
             object value1 = _array[idx1];
-            object value2 = _array[idx2];
-            ArrayList newArray = new ArrayList();
-            foreach (object o in _array) {
-                // if we find the first one, switch it for the second one
-                if (o == value1) newArray.Add(value2);
-                // or vice versa
-                else if (o == value2) newArray.Add(value1);
-                // otherwise, just add the object to the new array -- no change
-                else newArray.Add(o);
-            }
-            // finally, replace the old array with the new one
-            _array = newArray as ArrayList;
+            _array[idx1] = _array[idx2];
+            _array[idx2] = value1;
         }
 		
 		public void addObjectsFromArray(NSArray otherArray) {
@@ -721,11 +711,14 @@ namespace NextStep {
         }
         public NSString stringByStandardizingPath ()
         {
-            return new NSString (_string);
+            string path = stringByExpandingTildeInPath ().winString;
+            return new NSString (System.IO.Path.IsPathRooted (path) ? System.IO.Path.GetFullPath (path) : path);
         }
 
         public NSString stringByExpandingTildeInPath ()
         {
+            if (_string.StartsWith ("~"))
+                return new NSString (Environment.GetFolderPath (Environment.SpecialFolder.UserProfile) + _string.Substring (1));
             return new NSString (_string);
         }
 
@@ -741,7 +734,7 @@ namespace NextStep {
 				int newFirst = -1, newLast = -1;
 				// iterate over characters in the range specified
 				int j = range.location;
-				if (backwards) j = _string.Length - 1;
+				if (backwards) j = range.location + range.length - 1;
 				string charSetStr = charSet.winString.ToLower();
 				bool finished = false;
 				while (!finished) {
@@ -752,6 +745,7 @@ namespace NextStep {
 					if (contain) {
 						if (newFirst == -1) newFirst = j;
 						newLast = j;
+						finished = true;
 					}
 					if (backwards) { 
 						j--;
@@ -782,7 +776,7 @@ namespace NextStep {
 
         public NSString stringByDeletingPathExtension ()
         {
-            return new NSString (System.IO.Path.GetFileNameWithoutExtension (_string));
+            return new NSString (System.IO.Path.ChangeExtension (_string, null));
         }
         
         public NSString stringByDeletingLastPathComponent ()
@@ -824,7 +818,7 @@ namespace NextStep {
             // trim off the braces at front and end
             string temp = str.Trim();
             if (!(temp.StartsWith("{") && temp.EndsWith("}"))) return returnDictionary; // wrong format of text
-            str = str.Substring(1, str.Length-2);
+            str = temp.Substring(1, temp.Length-2);
             // process the adjusted the string; continue calling it until return -1
             while (!finished) {
                 // get the current string down to just left and right sides (nuke whitespace)
@@ -893,6 +887,7 @@ namespace NextStep {
 			string tokenType;
             NSMutableArray arrayToRet = new NSMutableArray();
 			// trim off the brackets
+            str = str.Trim();
             str = str.Substring(1, str.Length-2);
 			// iterate over each value in the array
 			while (!finished) {
@@ -916,7 +911,7 @@ namespace NextStep {
                             arrayToRet.addObject(NSString.convertStringToDictionary(content));
 							break;						
 						case "square":
-							NSData data = new NSData(content, true);
+							NSData data = new NSData(content.Substring(1, content.Length-2), true);
 							data.dataIsBinaryData = true;
 							arrayToRet.addObject(data);
 							break;
@@ -966,7 +961,7 @@ namespace NextStep {
 						break;
 					case ",":
 						// picks up the separator between values
-						stopPos = GetPositionOfEndOfLiteral(startPos, str);
+						stopPos = startPos;
 						tokenType = "comma";
 						break;
 					default:
@@ -980,6 +975,9 @@ namespace NextStep {
 				// handle quote removal inside a quote (otherwise processing infinite loops)
 				if (returnStr.StartsWith("\"") && returnStr.EndsWith("\"")) 
 					returnStr = returnStr.Substring(1, returnStr.Length-2);
+				// the writer escapes quotes inside strings
+				if (tokenType == "string" || tokenType == "literal")
+					returnStr = returnStr.Replace("\\\"", "\"");
 				currentPos = stopPos + 1;
 				return returnStr;
 			}
@@ -1028,8 +1026,7 @@ namespace NextStep {
 			for (int i = startPos; i < str.Length; i++) {
 				string temp = str.Substring(i,1);
 				// the comma test handles weird cases; e.g., Identifier = 2, where it does an
-				// erroneous thing and includes the comma with the literal "2". The final part
-				// handles cases when the first character is a comma
+				// erroneous thing and includes the comma with the literal "2"
 				if (temp == " " || temp == "\t" || temp == "\r" || temp == "\n" || 
 					temp == ";" || (temp == "," && i > startPos)) return i-1;
 			}
@@ -1060,7 +1057,7 @@ namespace NextStep {
 
         // matches Win32 paths as well
         public NSArray componentsSeparatedByString(NSString separator) {
-            string[] split = this._string.Split(((string)separator).ToCharArray());
+            string[] split = this._string.Split(new string[] {separator}, StringSplitOptions.None);
             return new NSArray(split);
         }
 
@@ -1161,12 +1158,11 @@ namespace NextStep {
         }
 
         public NSRange rangeOfString (string subString, int options) {
-            if ((options & (int)NSStringSearchOptions.NSBackwardsSearch) != 0)
-                throw new Exception ("backwards search not implemented yet");
+            bool backwards = (options & (int)NSStringSearchOptions.NSBackwardsSearch) != 0;
             int firstPos = -1;
             if ((options & (int)NSStringSearchOptions.NSCaseInsensitiveSearch) != 0) 
-                firstPos = winString.ToLower().IndexOf (subString.ToLower(), 0);
-            else firstPos = winString.IndexOf (subString, 0);
+                firstPos = backwards ? winString.ToLower().LastIndexOf (subString.ToLower()) : winString.ToLower().IndexOf (subString.ToLower(), 0);
+            else firstPos = backwards ? winString.LastIndexOf (subString) : winString.IndexOf (subString, 0);
 
             if (firstPos != -1) return new NSRange (firstPos, subString.Length);
             return new NSRange(int.MaxValue, 0);
@@ -1243,7 +1239,7 @@ namespace NextStep {
         public NSString substringWithRange(NSRange aRange) {
             int idx1 = aRange.location;
             int size1 = aRange.length;
-            if (idx1 != int.MaxValue && (size1-idx1) <= _string.Length-idx1) { // operation defined
+            if (idx1 != int.MaxValue && size1 <= _string.Length-idx1) { // operation defined
                 return (NSString)_string.Substring(idx1, size1);
             } else return ns("");
         }
