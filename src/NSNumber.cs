@@ -8,8 +8,9 @@ namespace NextStep
     /// </summary>
 	public class NSNumber : NSValue
 	{
-		private object _number;
-		Type thisType;
+		// the value and its type live in NSValue's fields, which Equals, getValue and objCType read
+		private object _number { get { return _wrappedObject; } set { _wrappedObject = value; } }
+		Type thisType { get { return _valueType; } set { _valueType = value; } }
 		public override NSString description()
 		{
 			return (NSString)_number.ToString();
@@ -105,7 +106,7 @@ namespace NextStep
         /// <returns>bool type</returns>
         public bool boolValue()
 		{
-			if ((sbyte)_number == 0)
+			if (Convert.ToDouble(_number) == 0)
 				return false;
 			else
 				return true;
@@ -126,7 +127,7 @@ namespace NextStep
         /// <returns>uint type</returns>
 		public uint unsignedIntValue()
 		{
-			return (uint)_number;
+			return Convert.ToUInt32(_number);
 		}
 
 		public static implicit operator float(NSNumber x)
