@@ -39,7 +39,7 @@ namespace NextStep {
 				File.Copy(source, destination, true);
 				return true;
 			} catch(System.Exception e) {
-				NSDictionary errorDict = new NSDictionary().initWithObjectsAndKeys(new NSObject[]{(NSString)"message", (NSString)e.Message, null});
+				NSDictionary errorDict = new NSDictionary().initWithObjectsAndKeys(new NSObject[]{(NSString)e.Message, (NSString)"message", null});
 				return (bool)handler.call(new SEL("fileManager:shouldProceedAfterError:"), new object[] {this, errorDict});
 			}
 		}
@@ -49,9 +49,9 @@ namespace NextStep {
 
 
 			bool isDirectory = Directory.Exists(path);
-			bool isReadOnly = (System.IO.File.GetAttributes(path) & System.IO.FileAttributes.ReadOnly) != 0;
 			
 			try {
+				bool isReadOnly = (System.IO.File.GetAttributes(path) & System.IO.FileAttributes.ReadOnly) != 0;
 				// Set persmissions
 				if(continueProcess) {
 					if(isReadOnly)
@@ -78,7 +78,7 @@ namespace NextStep {
 				}
 			}
 			catch(System.Exception e) {
-				NSDictionary errorDict = new NSDictionary().initWithObjectsAndKeys(new NSObject[]{(NSString)"message", (NSString)e.Message, null});
+				NSDictionary errorDict = new NSDictionary().initWithObjectsAndKeys(new NSObject[]{(NSString)e.Message, (NSString)"message", null});
 				return (bool)handler.call(new SEL("fileManager:shouldProceedAfterError:"), new object[] {this, errorDict});
 			}
 
@@ -96,7 +96,7 @@ namespace NextStep {
 					files.addObject(NSObject.ns(Path.GetFileName(s)));
 				foreach(String s in Directory.GetDirectories(path))
 					if(s.Length > 0) {
-						String[] splits = s.Split(@"\".ToCharArray());
+						String[] splits = s.Split(@"\/".ToCharArray());
 						files.addObject((NSString)splits[splits.Length - 1]);
 					}
 			} catch(DirectoryNotFoundException) {}
@@ -131,7 +131,7 @@ namespace NextStep {
 		}
 		
 		public bool fileExistsAtPath(NSString path) {
-			return File.Exists(path);
+			return File.Exists(path) || Directory.Exists(path);
 		}
 	}
 }

@@ -160,15 +160,16 @@ namespace NextStep
 
         public NSString stringForKey(NSString defaultName)
         {
-            return (NSString)objectForKey(defaultName);
+            NSObject obj = objectForKey(defaultName);
+            return (obj is NSNumber) ? obj.description() : (NSString)obj;
         }
 
         public bool boolForKey(NSString defaultName)
         {
-            NSString val = (NSString)objectForKey(defaultName);
+            NSObject val = objectForKey(defaultName);
             if (val == null)
                 return false;
-            else if ((string)val == "1")
+            else if (val._stringValue == "1")
                 return true;
 
             return false;
@@ -184,9 +185,9 @@ namespace NextStep
         {
             try
             {
-                object obj = objectForKey(defaultName);
+                NSObject obj = objectForKey(defaultName);
                 if (obj != null)
-                    return (float)Convert.ToDouble(obj.ToString());
+                    return (float)Convert.ToDouble(obj._stringValue);
 
                 return 0.0f;
             }

@@ -248,6 +248,8 @@ namespace NextStep
 			catch(Exception err)
 			{
 				Console.WriteLine(err.Message);
+				// an NSException raised by the method goes on as itself, for the run loop's handler
+				if (err.InnerException is NSException) throw err.InnerException;
 				throw new Exception("error in CallMethod()", err);
 			}
 		}
