@@ -181,7 +181,7 @@ namespace NextStep.Tests
 		[Fact]
 		public void DrawRectIsPaintedOnScreenAfterSetNeedsDisplay()
 		{
-			TestHost.mainController.showWindow(null);
+			TestHost.mainController.window().makeKeyAndOrderFront(null);
 			NSWindow window = TestHost.mainController.window();
 			NSView root = Views.Root(window);
 			RedBox box = new RedBox();
