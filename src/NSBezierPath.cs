@@ -23,7 +23,7 @@ namespace NextStep
 
 		public void appendBezierPathWithOvalInRect(NSRect rect)
 		{
-			_bezierPath.AddArc(rect, -90, -360);
+			_bezierPath.AddArc((RectangleF)rect, -90, -360);
 		}
 
 		public void fill()
@@ -50,14 +50,14 @@ namespace NextStep
 		public static NSBezierPath bezierPathWithRect(NSRect rect)
 		{
 			NSBezierPath bezier = new NSBezierPath();
-			bezier.winBezier.AddRectangle(rect);
+			bezier.winBezier.AddRectangle((RectangleF)rect);
 			return bezier;
 		}
 
 		public static NSBezierPath bezierPathWithOvalInRect(NSRect rect)
 		{
 			NSBezierPath bezier = new NSBezierPath();
-			bezier.winBezier.AddEllipse(rect);
+			bezier.winBezier.AddEllipse((RectangleF)rect);
 			return bezier;
 		}
 
@@ -138,7 +138,7 @@ namespace NextStep
 
 		public void appendBezierPathWithRect(NSRect rect)
 		{
-			_bezierPath.AddRectangle(rect);
+			_bezierPath.AddRectangle((RectangleF)rect);
 		}
 
 		public NSRect bounds()

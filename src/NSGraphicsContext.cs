@@ -91,7 +91,7 @@ public class NSGraphicsContext : NSObject
 	{
 		NSRect toRect = NSGraphicsContext.FlipY_Rect(new Rectangle((int)aPoint.x, (int)aPoint.y, (int)fromRect.size.width, (int)fromRect.size.height), drawAreaSize);
 
-		currentWinContext.DrawImage(image.winBitmap, (Rectangle)toRect, fromRect.origin.x, FlipY_RectOrigin(fromRect.origin.y, image.size().height, (SizeF)image.size()), fromRect.size.width, fromRect.size.height, GraphicsUnit.Pixel);
+		currentWinContext.DrawImage(image.winBitmap, (Rectangle)toRect, fromRect.origin.x, FlipY_RectOrigin(fromRect.origin.y, fromRect.size.height, (SizeF)image.size()), fromRect.size.width, fromRect.size.height, GraphicsUnit.Pixel);
 	}
 
     public SizeF drawAreaSize
@@ -109,7 +109,7 @@ public class NSGraphicsContext : NSObject
     {
     	Rectangle toRectFlipped = (Rectangle)FlipY_Rect((RectangleF)toRect, drawAreaSize);
     	
-        currentWinContext.DrawImage(image.winBitmap, toRectFlipped, fromRect.origin.x, FlipY_RectOrigin(fromRect.origin.y, image.size().height, (SizeF)image.size()), fromRect.size.width, fromRect.size.height, GraphicsUnit.Pixel);
+        currentWinContext.DrawImage(image.winBitmap, toRectFlipped, fromRect.origin.x, FlipY_RectOrigin(fromRect.origin.y, fromRect.size.height, (SizeF)image.size()), fromRect.size.width, fromRect.size.height, GraphicsUnit.Pixel);
     }
     /// <summary>
     /// Clears the surface of the current drawing, filling it with the specified colour.
@@ -133,8 +133,6 @@ public class NSGraphicsContext : NSObject
         Rectangle toRect = (Rectangle)NSGraphicsContext.FlipY_Rect(new Rectangle((int)aPoint.x, (int)aPoint.y, (int)image.size().width, (int)image.size().height), drawAreaSize);
         
         currentWinContext.DrawImage(image.winBitmap, toRect, 0, FlipY_RectOrigin(0, image.size().height, (SizeF)image.size()), image.size().width, image.size().height, GraphicsUnit.Pixel);
-
-        currentContext().view.winBitmap = image.winBitmap;
     }
     
     /// <summary>
@@ -255,7 +253,7 @@ public void Initialize()
 
     public void RectFill(float x, float y, float width, float height)
     {
-        Color transparentColour = Color.FromArgb(0, 0, 0, 0);
+        Color transparentColour = Color.Transparent;
         RectangleF rectRelativeToSelf = new RectangleF(x, y, width, height);
         RectangleF winDrawRect = (RectangleF)FlipY_Rect(rectRelativeToSelf, drawAreaSize);
         
