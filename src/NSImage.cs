@@ -196,9 +196,10 @@ public NSImage initWithSize(NSSize size)
     {
         if (winBitmap != null)
         {
-            winBitmap.Save("c:\\tempImage.tiff", System.Drawing.Imaging.ImageFormat.Tiff);
+            string tempFile = Path.Combine(Path.GetTempPath(), "tempImage.tiff");
+            winBitmap.Save(tempFile, System.Drawing.Imaging.ImageFormat.Tiff);
 
-            FileStream fsr = new FileStream("c:\\tempImage.tiff", FileMode.Open);
+            FileStream fsr = new FileStream(tempFile, FileMode.Open);
             fsr.Position = 0; 
             BinaryReader br = new BinaryReader(fsr);
             Byte[] bytes = br.ReadBytes((Int32)fsr.Length); 
@@ -302,7 +303,7 @@ public NSImage initWithSize(NSSize size)
     private static NSImage LoadImage(string imagePath)
     {
         string imageFileName = Path.GetFileNameWithoutExtension(imagePath);
-        string appFolder = Path.GetDirectoryName(imagePath) + "\\";
+        string appFolder = Path.GetDirectoryName(imagePath) + Path.DirectorySeparatorChar;
 
         NSImage returnedImage = (NSImage)_cachedImages[imageFileName];
 
@@ -339,7 +340,7 @@ public NSImage initWithSize(NSSize size)
     /// </summary>
     public static NSImage imageNamed(NSString name)
     {
-        return LoadImage(ExtraMethods.GetAppFolder() + "\\Contents\\Resources\\" + (string)name);
+        return LoadImage(Path.Combine(ExtraMethods.GetAppFolder(), "Contents", "Resources", (string)name));
     }
 
 	/// <summary>
