@@ -31,7 +31,7 @@ namespace NextStep
         ///</summary>
 #endregion
 		public static int WinColourValue(float cocoaColourValue) {
-			int native = (int) (cocoaColourValue * 255);
+			int native = (int) Math.Round(cocoaColourValue * 255);
 			if (native < 0) native = 0;
 			if (native > 255) native = 255;
 			return native;
@@ -67,7 +67,7 @@ namespace NextStep
 			if ((bool)(val = dict.objectForKey(new NSString("Alpha")))) {
 				alpha = (double) val.call(new SEL("doubleValue"));
 			}
-			this._colour = (Color) colorWithCalibratedHue((float)hue, (float)sat, (float)bri, (float) alpha); 
+			this._colour = (Color) colorWithCalibratedHue_((float)hue, (float)sat, (float)bri, (float) alpha); 
 		}
 		
 		public override NSString description() {
@@ -349,7 +349,7 @@ namespace NextStep
 		
 		public static NSColor colorWithCalibratedRed(float red, float green, float blue, float alpha) 
 		{
-			NSColor theColour = new NSColor(System.Drawing.Color.FromArgb((int) alpha, (int) red, (int) green, (int) blue));
+			NSColor theColour = new NSColor(System.Drawing.Color.FromArgb(WinColourValue(alpha), WinColourValue(red), WinColourValue(green), WinColourValue(blue)));
 			return theColour;
 		}
 		

@@ -141,7 +141,7 @@ namespace NextStep {
 			_changeCount += 1;
 			_currentTypes = newTypes;
 			_owner = owner;
-			Clipboard.SetDataObject(new NSPasteboardIdentifier());
+			Clipboard.SetDataObject(new DataObject(typeof(NSPasteboardIdentifier).FullName, ""));
 
 			return _changeCount;
 		}
