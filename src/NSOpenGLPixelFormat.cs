@@ -54,6 +54,13 @@ namespace NextStep
 
 		public NSObject initWithAttributes(NextStep.Definitions.NSOpenGLPixelFormatAttribute[] attribs)
 		{
+			for (int i = 0; i < attribs.Length; i++)
+			{
+				if (IsIntegerConstant(attribs[i]))
+					_attributes[attribs[i]] = (int)attribs[++i];
+				else
+					_attributes[attribs[i]] = true;
+			}
 			return this;
 		}
 
