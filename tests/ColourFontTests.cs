@@ -43,6 +43,7 @@ namespace NextStep.Tests
 		[Fact]
 		public void FontsGiveTheirNameSizeAndTextMeasures()
 		{
+			NSGraphicsContext.setCurrentContext(new NSGraphicsContext()); // measures outside any view
 			NSFont font = NSFont.fontWithName("DejaVu Sans", 16);
 			NSFont big = NSFont.fontWithName("DejaVu Sans", 32);
 			Assert.Equal("DejaVu Sans", (string)font.fontName());
