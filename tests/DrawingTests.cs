@@ -27,11 +27,13 @@ namespace NextStep.Tests
 		}
 
 		/// <summary>
-		/// Draws the view through the library's paint entry and returns its back buffer.
+		/// Draws the view through the library's paint entry, closes its window and returns its back buffer.
 		/// </summary>
 		public static Bitmap Draw(int width, int height, Action<NSRect> draw)
 		{
-			Show(width, height, draw).CallDrawRect_private(null, null);
+			DrawView view = Show(width, height, draw);
+			view.CallDrawRect_private(null, null);
+			view.window().close();
 			return NSGraphicsContext.currentContext().currentWinBitmap;
 		}
 
@@ -102,6 +104,7 @@ namespace NextStep.Tests
 				g.CopyFromScreen(view.winControl.PointToScreen(Point.Empty), Point.Empty, screen.Size);
 			Assert.Equal(Red, At(screen, 12, 6));
 			Assert.Equal(Lime, At(screen, 75, 10));
+			view.window().close();
 		}
 
 		[Fact]

@@ -139,6 +139,7 @@ namespace NextStep.Tests
 			Assert.Equal(new byte[] { 0, 0, 255 }, new byte[] { Marshal.ReadByte(bits, 0), Marshal.ReadByte(bits, 1), Marshal.ReadByte(bits, 2) });
 			Assert.Equal(new byte[] { 255, 0, 0 }, new byte[] { Marshal.ReadByte(bits, 5 * stride), Marshal.ReadByte(bits, 5 * stride + 1), Marshal.ReadByte(bits, 5 * stride + 2) });
 			captured.unlockBitmapData();
+			view.window().close();
 		}
 
 		[Fact]

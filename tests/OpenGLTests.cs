@@ -43,6 +43,7 @@ namespace NextStep.Tests
 			using (Graphics g = Graphics.FromImage(screen))
 				g.CopyFromScreen(view.winControl.PointToScreen(Point.Empty), Point.Empty, screen.Size);
 			Assert.Equal(Color.Red.ToArgb(), screen.GetPixel(30, 20).ToArgb());
+			view.window().close();
 
 			long value = 0;
 			format.getValues(ref value, NSOpenGLPixelFormatAttribute.NSOpenGLPFADepthSize, 0);
