@@ -101,6 +101,7 @@ namespace NextStep
                     case Win32.WM_RBUTTONUP:
                         rightMouseIsDown = false;
                         break;
+                    case Win32.WM_SYSKEYDOWN:
                     case Win32.WM_KEYDOWN:
                         switch (keyCode)
                         {
@@ -138,6 +139,7 @@ namespace NextStep
                                 break;
                         }
                         break;
+                    case Win32.WM_SYSKEYUP:
                     case Win32.WM_KEYUP:
                     switch (keyCode)
                     {

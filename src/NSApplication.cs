@@ -635,7 +635,7 @@ namespace NextStep
         /// <returns>UndoManager for document.</returns>
         internal NSUndoManager GetDocumentUndoManager()
         {
-            NSWindowController wCtrl = _currentWindow.windowController();
+            NSWindowController wCtrl = _currentWindow != null ? _currentWindow.windowController() : null;
             if (wCtrl != null)
             {
                 NSDocument doc = wCtrl.document();

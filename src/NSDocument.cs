@@ -128,7 +128,7 @@ namespace NextStep
         {
             if (_fileName != null)
                 this._displayName = this._fileName.stringByDeletingPathExtension();
-            else
+            else if (this._displayName == null)
             {
                 this._displayName = new NSString("Untitled" + NSDocument.displayNameUntitledNumber);
                 NSDocument.displayNameUntitledNumber++;

@@ -33,7 +33,7 @@ namespace NextStep {
 		#region Basic Menu Foo
 
 		public override bool validateMenuItem(NSMenuItem item) {
-			if(item.action() == new SEL("Save All:")) return true;
+			if(item.action() == new SEL("saveAllDocuments:")) return true;
 
             return base.validateMenuItem(item);
 		}
@@ -93,6 +93,7 @@ namespace NextStep {
 
 					for(int i = 0; i < docCount; i++) {
 						doc = (NSDocument)_documents.objectAtIndex(i);
+						if(!doc.isDocumentEdited()) continue;
                         doc._window_BringToFrontAndMaximize();
 						messageText = "Do you want to save the changes to \"" + doc.fileName() + "\" ?";
 						result = MessageBox.Show(messageText, "Document Studio", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
@@ -202,6 +203,7 @@ namespace NextStep {
 				recentMenuItem.MenuItems.Clear();
 				recentMenuItem.Enabled = false;
 			}
+			_windows_Save_Recent();
 
 			return null;
 		}

@@ -199,7 +199,7 @@ namespace NextStep
         private void _winControl_KeyUp(object sender, KeyEventArgs e)
         {
 
-            NSEvent evt = new NSEvent(NSEventType.NSKeyDown, e, this);
+            NSEvent evt = new NSEvent(NSEventType.NSKeyUp, e, this);
             SEL mySel = new SEL("keyUp:");
             NSApplication.NSApp.ProcessWindowsEvent(evt, (NSResponder)this, new SEL("HandleKeyUp::"), new object[] { mySel, evt });
 
@@ -326,7 +326,7 @@ namespace NextStep
             else if (NSApplication.NSApp.currentKeyState.rightMouseIsDown)
             {
                 NSEvent evt = new NSEvent(NSEventType.NSRightMouseDragged, e, this);
-                SEL sel = new SEL("mouseDragged:");
+                SEL sel = new SEL("rightMouseDragged:");
                 NSApplication.NSApp.ProcessWindowsEvent(evt, (NSResponder)this, sel, new object[] { evt });
             }
             else

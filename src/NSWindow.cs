@@ -217,7 +217,12 @@ namespace NextStep {
 			return this;
 		}
 
-		public virtual void setDocumentEdited (bool flag) { _isDocumentEdited = flag; }
+		// The title shows the edited state with a trailing " *".
+		public virtual void setDocumentEdited (bool flag) {
+			string text = _isDocumentEdited && _window.Text.EndsWith(" *") ? _window.Text.Remove(_window.Text.Length - 2) : _window.Text;
+			_isDocumentEdited = flag;
+			_window.Text = flag ? text + " *" : text;
+		}
 		public virtual void setFrameTopLeftPoint (NSPoint point) { setFrameBounds(point.x, NSGraphicsContext.FlipY(point.y, NSScreen.mainScreen().visibleFrame().size), frame().size.width, frame().size.height); }
 		// Places the window by its top-left corner in screen coordinates, as the form itself does.
 		public virtual void setFrameBounds (float left, float top, float width, float height) {
@@ -269,7 +274,7 @@ namespace NextStep {
 
 		public virtual void setFrameOrigin (NSPoint point) {
 			_window.Left = (int)point.x;
-			_window.Top = (int)NSGraphicsContext.FlipY_RectOrigin(point.y, NSScreen.mainScreen().visibleFrame().size.height, NSScreen.mainScreen().visibleFrame().size);
+			_window.Top = (int)NSGraphicsContext.FlipY_RectOrigin(point.y, _window.Height, NSScreen.mainScreen().visibleFrame().size);
 		}
 		public virtual void close () {
 			_isVisible = false;
@@ -294,7 +299,6 @@ namespace NextStep {
 			_window.Resize += new EventHandler(_window_Resize);
 			_window.Closed += new EventHandler(_window_Closed);
 			_window.Deactivate += new EventHandler(_window_Leave);
-			_window.Activated += new EventHandler(_window_GotFocus);
 		}
 		public NSWindow (INibCodeSheet window, NSWindowController controller) {
 			_controller = controller;
@@ -331,6 +335,7 @@ namespace NextStep {
 			if (_title == null) _title = "";
 			if (_frameUsingName == null) _window.Text = _title;
 			else _window.Text = _title + " - " + _frameUsingName;
+			if (_isDocumentEdited) _window.Text += " *";
 		}
 		public virtual string frameUsingName {
 			set {

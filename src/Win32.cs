@@ -8,6 +8,8 @@ namespace NextStep
     {
         public const int WM_KEYDOWN = 0x100;
         public const int WM_KEYUP = 0x101;
+        public const int WM_SYSKEYDOWN = 0x104;
+        public const int WM_SYSKEYUP = 0x105;
         public const int WM_LBUTTONDOWN = 0x201;
         public const int WM_LBUTTONUP = 0x202;
         public const int WM_RBUTTONDOWN = 0x204;
