@@ -105,6 +105,7 @@ namespace NextStep
         private MainMessageFilter _mainMessageFilter;
 
         private int _lastDialogResult;
+        private bool _terminating;
 
         private NSDocument _currentlyActiveDocument;
 
@@ -679,6 +680,7 @@ namespace NextStep
         /// </summary>
         public void stop()
         {
+            _terminating = true;
             NSNotificationCenter.defaultCenter().postNotificationName(Constants_NS.NSApplicationWillTerminateNotification, this);
             Application.Exit();
         }
@@ -735,6 +737,8 @@ namespace NextStep
         /// <returns>False if termination was cancelled.</returns>
         public bool win_terminate(NSObject sender)
         {
+            // Application.Exit closes the main form again: the answer is already given.
+            if (_terminating) return true;
             NSApplicationTerminateReply reply = NSApplicationTerminateReply.NSTerminateNow;
             if (_delegate != null)
                 reply = _delegate.applicationShouldTerminate(this);
