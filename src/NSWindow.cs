@@ -442,7 +442,7 @@ namespace NextStep {
 			_windowIsClosed = true;
 			// Added these to fix a problem whereby the items are still in the aplication windows list
 			// even after the form closes.
-			_controller._window_Closed(this);
+			if (_controller != null) _controller._window_Closed(this);
 			NSApplication.NSApp.windows().winArray.Remove(this);
 		}
 		public bool isWindowClosed {

@@ -1,0 +1,97 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.Windows.Forms;
+using NextStep;
+using NextStep.Definitions;
+
+namespace NextStep.Tests
+{
+	/// <summary>A host's nib form whose activation the tests raise, as a window manager would.</summary>
+	public class AppForm : TestForm, INibCode
+	{
+		public ArrayList nibObjects;
+		ArrayList INibCode.GetAllFreezeDriedObjects() { return nibObjects; }
+		public void RaiseActivated() { OnActivated(EventArgs.Empty); }
+		public void RaiseDeactivate() { OnDeactivate(EventArgs.Empty); }
+	}
+
+	/// <summary>
+	/// The host's part for the application tests: a nib factory that makes an AppForm for nibs named
+	/// "App..." and hands the rest to TestHost's; a shared document controller; helpers that pump
+	/// the message loop, answer modal panels, and send input through the X server.
+	/// </summary>
+	public class AppHost : INibFactory
+	{
+		static INibFactory _testHost;
+		/// <summary>Exceptions thrown by event handlers, which the message loop hands on.</summary>
+		public static ArrayList errors = new ArrayList();
+
+		static AppHost()
+		{
+			NSWindowController main = TestHost.mainController;
+			_testHost = NSApplication.NSApp.nibFactory();
+			NSApplication.NSApp.initialize(new AppHost(), TestHost.mainForm);
+			NSDocumentController.setSharedDocumentController(new NSDocumentController());
+			Application.ThreadException += delegate(object sender, System.Threading.ThreadExceptionEventArgs e) { errors.Add(e.Exception); };
+		}
+
+		public INibCode CreateNibFormObject(string nibName, NSWindowController parent)
+		{
+			if (nibName.StartsWith("App")) return new AppForm();
+			return _testHost.CreateNibFormObject(nibName, parent);
+		}
+
+		public static NSWindowController Load(NSWindowController controller)
+		{
+			errors.Clear();
+			return controller.initWithWindowNibName("App");
+		}
+
+		/// <summary>A shown window from the factory, made the key window.</summary>
+		public static NSWindow Window(NSWindowController controller)
+		{
+			Load(controller).showWindow(null);
+			((AppForm)controller.window().winForm).RaiseActivated();
+			return controller.window();
+		}
+
+		public static bool Pump(Func<bool> done, int ms = 5000)
+		{
+			DateTime end = DateTime.Now.AddMilliseconds(ms);
+			while (!done() && DateTime.Now < end) { Application.DoEvents(); System.Threading.Thread.Sleep(5); }
+			return done();
+		}
+
+		/// <summary>When a modal form shows, fills in its file name (if given) and clicks the button.</summary>
+		public static void Answer(string button, string fileName = null)
+		{
+			Timer timer = new Timer();
+			timer.Interval = 50;
+			timer.Tick += delegate {
+				foreach (Form form in new ArrayList(Application.OpenForms))
+					foreach (Control c in form.Modal ? form.Controls : new Control.ControlCollection(form))
+					{
+						if (c is ComboBox && fileName != null) c.Text = fileName;
+						if (c is Button && c.Text == button) { timer.Dispose(); ((Button)c).PerformClick(); return; }
+					}
+			};
+			timer.Start();
+		}
+
+		public static Process Run(string file, string args)
+		{
+			ProcessStartInfo info = new ProcessStartInfo(file, args);
+			info.UseShellExecute = false;
+			info.RedirectStandardOutput = true;
+			return Process.Start(info);
+		}
+
+		/// <summary>Input through the X server (xdotool), waited for.</summary>
+		public static void Xdo(string args)
+		{
+			Process p = Run("xdotool", args);
+			while (!p.WaitForExit(10)) Application.DoEvents();
+		}
+	}
+}
