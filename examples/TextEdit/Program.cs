@@ -1,7 +1,7 @@
 /*
  * The example program: a plain text editor built on the library. It does the host program's
  * part and no more: a nib factory, a Form for the windows, a document class, a document
- * controller and an application delegate, then NSApp's start.
+ * controller that is also the application delegate, then NSApp's start.
  */
 using System;
 using System.Collections;
@@ -36,16 +36,15 @@ namespace TextEdit
 			_controller = controller;
 			Menu = new MainMenu();
 			NSMenu menu = new NSMenu(Menu);
-			NSObject documents = NSDocumentController.sharedDocumentController();
 			MenuItem file = Submenu(menu, "&File"), edit = Submenu(menu, "&Edit");
-			Item(menu, file, "&New", Shortcut.CtrlN, documents, "newDocument:");
-			Item(menu, file, "&Open...", Shortcut.CtrlO, documents, "openDocument:");
-			Item(menu, file, "&Save", Shortcut.CtrlS, null, "saveDocument:");
-			Item(menu, file, "Save &As...", Shortcut.CtrlShiftS, null, "saveDocumentAs:");
-			Item(menu, file, "&Close", Shortcut.CtrlW, null, "performClose:");
-			Item(menu, file, "&Quit", Shortcut.CtrlQ, null, "terminate:");
-			Item(menu, edit, "&Undo", Shortcut.CtrlZ, null, "undo:");
-			Item(menu, edit, "&Redo", Shortcut.CtrlY, null, "redo:");
+			Item(menu, file, "&New", Shortcut.CtrlN, "newDocument:");
+			Item(menu, file, "&Open...", Shortcut.CtrlO, "openDocument:");
+			Item(menu, file, "&Save", Shortcut.CtrlS, "saveDocument:");
+			Item(menu, file, "Save &As...", Shortcut.CtrlShiftS, "saveDocumentAs:");
+			Item(menu, file, "&Close", Shortcut.CtrlW, "performClose:");
+			Item(menu, file, "&Quit", Shortcut.CtrlQ, "terminate:");
+			Item(menu, edit, "&Undo", Shortcut.CtrlZ, "undo:");
+			Item(menu, edit, "&Redo", Shortcut.CtrlY, "redo:");
 			controller.setMenu(menu);
 			controller.getWindow().addSubView(new NSView(text, controller.getWindow()));
 			text.TextChanged += new EventHandler(text_TextChanged);
@@ -58,12 +57,12 @@ namespace TextEdit
 			return item;
 		}
 
-		private static void Item(NSMenu menu, MenuItem parent, string title, Shortcut key, NSObject target, string action)
+		// Each action goes along the responder chain: window, document, application, delegate.
+		private static void Item(NSMenu menu, MenuItem parent, string title, Shortcut key, string action)
 		{
 			MenuItem item = parent.MenuItems.Add(title);
 			item.Shortcut = key;
-			if (target != null) menu.RegisterWindowsMenuItem(item, target, action);
-			else menu.RegisterWindowsMenuItem(item, action);
+			menu.RegisterWindowsMenuItem(item, action);
 		}
 
 		// An edit goes through the run loop, so that the document's undo manager groups it.
@@ -107,7 +106,11 @@ namespace TextEdit
 		}
 	}
 
-	/// <summary>New and open make the document and show its window.</summary>
+	/// <summary>
+	/// New and open make the document and show its window. It is also the application delegate,
+	/// which puts it in the responder chain: it opens the file given on the command line or an
+	/// untitled document, and asks to save edited documents before quitting.
+	/// </summary>
 	public class TextDocumentController : NSDocumentController
 	{
 		public override NSObject newDocument(NSObject sender)
@@ -135,24 +138,20 @@ namespace TextEdit
 			controller.window().setTitle(doc.displayName());
 			controller.showWindow(this);
 		}
-	}
 
-	/// <summary>Opens the file given on the command line, or an untitled document.</summary>
-	public class AppDelegate : NSObject
-	{
 		public override bool applicationOpenUntitledFile(NSApplication sender)
 		{
-			return NSDocumentController.sharedDocumentController().newDocument(sender) != null;
+			return newDocument(sender) != null;
 		}
 
 		public override bool application_openFile(NSApplication sender, NSString filename)
 		{
-			return NSDocumentController.sharedDocumentController()._window_openDocument(filename);
+			return _window_openDocument(filename);
 		}
 
 		public override NSApplicationTerminateReply applicationShouldTerminate(NSApplication sender)
 		{
-			if (NSDocumentController.sharedDocumentController().win_autoSaveAllDocuments(sender))
+			if (win_autoSaveAllDocuments(sender))
 				return NSApplicationTerminateReply.NSTerminateNow;
 			return NSApplicationTerminateReply.NSTerminateCancel;
 		}
@@ -177,10 +176,11 @@ namespace TextEdit
 		[STAThread]
 		public static void Main()
 		{
-			NSDocumentController.setSharedDocumentController(new TextDocumentController());
+			TextDocumentController documents = new TextDocumentController();
+			NSDocumentController.setSharedDocumentController(documents);
 			NibFactory factory = new NibFactory();
 			NSApplication.NSApp.initialize(factory, factory.mainForm);
-			NSApplication.NSApp.setDelegate(new AppDelegate());
+			NSApplication.NSApp.setDelegate(documents);
 			NSApplication.NSApp.GO();
 			Application.Run(factory.mainForm);
 		}
