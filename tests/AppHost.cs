@@ -64,19 +64,22 @@ namespace NextStep.Tests
 		}
 
 		/// <summary>When a modal form shows, fills in its file name (if given) and clicks the button.</summary>
-		public static void Answer(string button, string fileName = null)
+		public static Timer Answer(string button, string fileName = null)
 		{
 			Timer timer = new Timer();
 			timer.Interval = 50;
 			timer.Tick += delegate {
 				foreach (Form form in new ArrayList(Application.OpenForms))
-					foreach (Control c in form.Modal ? form.Controls : new Control.ControlCollection(form))
-					{
-						if (c is ComboBox && fileName != null) c.Text = fileName;
+				{
+					if (!form.Modal) continue;
+					foreach (Control c in form.Controls)
+						if (c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown && fileName != null) c.Text = fileName;
+					foreach (Control c in form.Controls)
 						if (c is Button && c.Text == button) { timer.Dispose(); ((Button)c).PerformClick(); return; }
-					}
+				}
 			};
 			timer.Start();
+			return timer;
 		}
 
 		public static Process Run(string file, string args)
