@@ -74,7 +74,8 @@ namespace NextStep.Tests
 			try
 			{
 				Assert.True(AppHost.Pump(() => Windows("launched") != "", 20000));
-				AppHost.Xdo("mousemove 300 250 click 1 sleep 0.3 key ctrl+q");
+				string window = Windows("launched");
+				AppHost.Xdo("mousemove --window " + window + " 200 150 click 1 windowfocus " + window + " sleep 0.3 key ctrl+q");
 				Assert.True(example.WaitForExit(20000));
 				Assert.Equal(0, example.ExitCode);
 			}
