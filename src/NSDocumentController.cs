@@ -203,7 +203,6 @@ namespace NextStep {
 				recentMenuItem.MenuItems.Clear();
 				recentMenuItem.Enabled = false;
 			}
-			_windows_Save_Recent();
 
 			return null;
 		}
