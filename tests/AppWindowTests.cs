@@ -101,6 +101,31 @@ namespace NextStep.Tests
 			Assert.Empty(AppHost.errors);
 		}
 
+		class Canvas : NSView
+		{
+			public int draws;
+			public override void drawRect(NSRect rect) { draws++; }
+		}
+
+		/// <summary>A view asking for display repaints when its window is in the windows' z-order.</summary>
+		[Fact]
+		public void ViewsOfWindowsInTheStackingOrderRepaint()
+		{
+			Canvas[] canvases = { new Canvas(), new Canvas() };
+			foreach (Canvas canvas in canvases)
+			{
+				NSWindow window = AppHost.Window(new NSWindowController());
+				window.setContentView(canvas);
+				window.addSubView(canvas);
+			}
+			AppHost.Pump(() => false, 200);
+			canvases[0].draws = canvases[1].draws = 0;
+			foreach (Canvas canvas in canvases) canvas.setNeedsDisplay(true);
+			NSApplication.NSApp.ProcessWindowsEvent(canvases[0], new SEL("needsDisplay"));
+			Assert.True(AppHost.Pump(() => canvases[0].draws > 0 && canvases[1].draws > 0));
+			Assert.Empty(AppHost.errors);
+		}
+
 		[Fact]
 		public void BorderlessWindowFromContentRect()
 		{
