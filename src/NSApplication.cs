@@ -801,7 +801,9 @@ namespace NextStep
 		public void endSheet (NSWindow sheet, int returnCode)
         {
             _lastDialogResult = returnCode;
-            sheet.close();
+            // Ends the sheet's modal loop as a dialog's own button does; Mono leaves the other
+            // windows disabled when a modal form is only hidden.
+            sheet._window.DialogResult = DialogResult.OK;
         }
 
         /// <summary>

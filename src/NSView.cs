@@ -31,6 +31,8 @@ namespace NextStep
             NSPasteboard.pasteboardWithName(Constants_NS.NSDragPboard).declareTypes(new NSArray((NSObject)Constants_NS.NSFilenamesPboardType), this);
             NSPasteboard.pasteboardWithName(Constants_NS.NSDragPboard).setData(new NSData((string)filename), Constants_NS.NSFilenamesPboardType);
             winControl.DoDragDrop((string)filename, DragDropEffects.Copy);
+            // The drag loop takes the button's release, so the message filter never sees it.
+            NSApplication.NSApp.currentKeyState.leftMouseIsDown = false;
 
             return true;
         }

@@ -48,6 +48,7 @@ namespace NextStep.Tests
 			Assert.Equal("context", del.context);
 			Assert.Same(docWindow.windowController(), ((AppForm)sheet.winForm).controller);
 			Assert.False(sheet.isVisible());
+			Assert.True(docWindow.winForm.Enabled);
 			Assert.Empty(AppHost.errors);
 		}
 

@@ -66,6 +66,7 @@ namespace NextStep.Tests
 			user.Join();
 
 			Assert.NotNull(target.concluded);
+			Assert.False(NSApplication.NSApp.currentKeyState.leftMouseIsDown);
 			NSArray files = (NSArray)target.concluded.draggingPasteboard().propertyListForType(Constants_NS.NSFilenamesPboardType);
 			Assert.Equal("/tmp/dragged.txt", (string)(NSString)files.objectAtIndex(0));
 			NSPoint at = target.concluded.draggingLocation();
