@@ -133,8 +133,6 @@ public class NSGraphicsContext : NSObject
         Rectangle toRect = (Rectangle)NSGraphicsContext.FlipY_Rect(new Rectangle((int)aPoint.x, (int)aPoint.y, (int)image.size().width, (int)image.size().height), drawAreaSize);
         
         currentWinContext.DrawImage(image.winBitmap, toRect, 0, FlipY_RectOrigin(0, image.size().height, (SizeF)image.size()), image.size().width, image.size().height, GraphicsUnit.Pixel);
-
-        currentContext().view.winBitmap = image.winBitmap;
     }
     
     /// <summary>

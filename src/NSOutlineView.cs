@@ -52,7 +52,10 @@ namespace NextStep {
 		public virtual void collapseItem(NSObject item, bool collapseChildren) {
 			ensureLoaded();
 			OutlineViewItem tableItem = GetItemWrapperByItem(item);
-			if (tableItem!=null) this.SetExpandedRecursive(tableItem, false, collapseChildren);
+			if (tableItem!=null) {
+				this.SetExpandedRecursive(tableItem, false, collapseChildren);
+				this.UpdateView();
+			}
 		}
 		public void reloadItem(NSObject item) {
 			this.reloadItem(item, false);

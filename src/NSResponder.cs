@@ -364,7 +364,7 @@ namespace NextStep
             {
                 NSView v = (NSView)this;
                 w = v.window();
-                NSPoint p = new NSPoint(e.X, e.Y);
+                NSPoint p = new NSPoint(e.X, NSGraphicsContext.FlipY(e.Y, v.winControl.ClientSize));
                 NSPoint cp = v.convertPoint_toView(p, null);
 
                 if (w != null)

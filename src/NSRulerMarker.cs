@@ -133,8 +133,9 @@ namespace NextStep
         }
         /// <summary>
         /// Draws nothing while trackMouse is dragging the marker, because trackMouse composites the
-        /// image itself. In a flipped ruler the composite point is moved down by the image height.
-        /// Nothing is drawn when the marker's rect does not overlap aRect.
+        /// image itself. The image is composited at the origin of its rect, as the graphics context
+        /// draws every view, flipped or not, in bottom-left coordinates. Nothing is drawn when the
+        /// marker's rect does not overlap aRect.
         /// </summary>
         public virtual void drawRect(NextStep.Definitions.NSRect aRect)
         {
@@ -143,10 +144,6 @@ namespace NextStep
                 return;
             }
             NextStep.Definitions.NSPoint origin = this.imageRectInRuler().origin;
-            if (this._rulerView.isFlipped())
-            {
-                origin.y += this.imageRectInRuler().size.height;
-            }
             NextStep.Definitions.NSRect intersection = Methods_NS.NSIntersectionRect(aRect, this.imageRectInRuler());
             if (Methods_NS.NSIsEmptyRect(intersection))
             {
@@ -254,16 +251,12 @@ namespace NextStep
             {
                 imageRect = this.imageRectInRuler();
                 imagePoint = imageRect.origin;
-                if (flipped)
-                {
-                    imagePoint.y += imageRect.size.height;
-                }
                 this._rulerView.drawRect(imageRect);
             }
             // Saves the window pixels under the image before drawing it, so each drag step can
             // restore them and then draw at the new position.
             window.cacheImageInRect(this._rulerView.convertRect_toView(imageRect, null));
-            this._image.compositeToPoint(imagePoint, NextStep.Definitions.NSCompositingOperation.NSCompositeSourceOver);
+            this._image.compositeToPoint(imageRect.origin, NextStep.Definitions.NSCompositingOperation.NSCompositeSourceOver);
             window.flushWindow();
             while (this._isDragging)
             {
@@ -284,10 +277,13 @@ namespace NextStep
                         mousePoint.x += offset.x;
                         mousePoint.y += offset.y;
                         mousePoint = this._rulerView.convertPoint_fromView(mousePoint, null);
-                        mouseInRect = Methods_NS.NSMouseInRect(mouseInRuler, markersRect, flipped);
-                        // The permission is decided once, when the markers rect is first entered.
-                        // Adding is always allowed there. An existing marker is allowed only if it
-                        // is removable and the client view does not refuse through
+                        // mouseInRect is set while the mouse is off the markers rect: a marker
+                        // dragged there is being taken off the ruler, and a new one is not yet on
+                        // it.
+                        mouseInRect = !Methods_NS.NSMouseInRect(mousePoint, markersRect, flipped);
+                        // The permission is decided once, when the mouse first leaves the markers
+                        // rect. Adding is always allowed. An existing marker may be removed only if
+                        // it is removable and the client view does not refuse through
                         // rulerView:shouldRemoveMarker:.
                         if (mouseInRect && !enteredRect)
                         {
@@ -307,7 +303,7 @@ namespace NextStep
                         }
                         // The new location is the mouse position in client view coordinates: x for
                         // a horizontal ruler, y for a vertical one.
-                        NextStep.Definitions.NSPoint mouseInClient = clientView.convertPoint_fromView(mousePoint, null);
+                        NextStep.Definitions.NSPoint mouseInClient = clientView.convertPoint_fromView(mousePoint, this._rulerView);
                         float location;
                         if (this._rulerView.orientation() != NSRulerOrientation.NSHorizontalRuler)
                         {
@@ -318,8 +314,8 @@ namespace NextStep
                             location = mouseInClient.x;
                         }
                         // The client view may adjust the location, through
-                        // rulerView:willAddMarker:atLocation: when adding outside the markers
-                        // rect, or through rulerView:willMoveMarker:toLocation: when moving.
+                        // rulerView:willAddMarker:atLocation: when adding inside the markers rect,
+                        // or through rulerView:willMoveMarker:toLocation: when moving.
                         if (adding && !mouseInRect)
                         {
                             if (clientView.respondsToSelector(new SEL("rulerView:willAddMarker:atLocation:")))
@@ -347,23 +343,19 @@ namespace NextStep
                         this._location = location;
                         imageRect = this.imageRectInRuler();
                         imagePoint = imageRect.origin;
-                        if (flipped)
-                        {
-                            imagePoint.y += imageRect.size.height;
-                        }
-                        // Inside the markers rect, when allowed, the image also moves across the
+                        // Off the markers rect, when allowed, the image also moves across the
                         // ruler's thickness by the mouse's distance from the baseline.
                         if (mouseInRect && allowed)
                         {
                             if (this._rulerView.orientation() != NSRulerOrientation.NSHorizontalRuler)
                             {
-                                float delta = mouseInRuler.x - this._rulerView.baselineLocation();
+                                float delta = mousePoint.x - this._rulerView.baselineLocation();
                                 imagePoint.x += delta;
                                 imageRect.origin.x += delta;
                             }
                             else
                             {
-                                float delta = mouseInRuler.y - this._rulerView.baselineLocation();
+                                float delta = mousePoint.y - this._rulerView.baselineLocation();
                                 imagePoint.y += delta;
                                 imageRect.origin.y += delta;
                             }
@@ -372,14 +364,14 @@ namespace NextStep
                         // the image there.
                         window.restoreCachedImage();
                         window.cacheImageInRect(this._rulerView.convertRect_toView(imageRect, null));
-                        this._image.compositeToPoint(imagePoint, NextStep.Definitions.NSCompositingOperation.NSCompositeSourceOver);
+                        this._image.compositeToPoint(imageRect.origin, NextStep.Definitions.NSCompositingOperation.NSCompositeSourceOver);
                         window.flushWindow();
                         break;
                     }
                     case NSEventType.NSLeftMouseUp:
                     {
-                        // On release, an added marker is kept only outside the markers rect. An
-                        // existing marker is removed when it is in the rect, removable and
+                        // On release, an added marker is kept only inside the markers rect. An
+                        // existing marker is removed when it is off the rect, removable and
                         // allowed. Otherwise a movable marker keeps its new location, and any
                         // other marker is restored to its old place. Each kept change notifies the
                         // client view through the matching did selector.
@@ -449,10 +441,12 @@ namespace NextStep
                     }
                 }
             }
-            // Undoes the lockFocus and the cursor hide that were done before the loop.
+            // Undoes the lockFocus and the cursor hide that were done before the loop. The ruler is
+            // then redrawn, as what was drawn while it had the focus stays in its back buffer.
             this._rulerView.unlockFocus();
             NSCursor.unhide();
             window.flushWindow();
+            this._rulerView.setNeedsDisplay(true);
             return result;
         }
     }

@@ -35,11 +35,30 @@ namespace NextStep
 			tile();
 		}
 
-		// Lays the clip view over the whole frame.
+		// Lays the clip view over the frame, less the ruler views among the subviews: a horizontal
+		// ruler takes its thickness at the top, a vertical one at the left.
 		public virtual void tile()
 		{
 			NSRect clipFrame = bounds();
 			clipFrame.origin = Constants_NS.NSZeroPoint;
+			foreach (NSView view in _sub_views.winArray)
+			{
+				NSRulerView ruler = view as NSRulerView;
+				if (ruler == null)
+					continue;
+				float thickness = ruler.requiredThickness();
+				if (ruler.orientation() == NSRulerOrientation.NSHorizontalRuler)
+				{
+					clipFrame.size.height -= thickness;
+					ruler.setFrame(Methods_NS.NSMakeRect(0, clipFrame.size.height, clipFrame.size.width, thickness));
+				}
+				else
+				{
+					ruler.setFrame(Methods_NS.NSMakeRect(0, 0, thickness, clipFrame.size.height));
+					clipFrame.origin.x += thickness;
+					clipFrame.size.width -= thickness;
+				}
+			}
 			_contentView.setFrame(clipFrame);
 		}
 

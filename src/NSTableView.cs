@@ -358,18 +358,28 @@ namespace NextStep
         }
         public void removeTableColumn(NSTableColumn column)
         {
+            //An unnamed column is in the grid under the artificial name SetUpColumns gave it
+            string id = column.identifier().ToString();
+            int unnamedColumnCount = 0;
+            foreach (NSTableColumn col in _columnsInArray)
+            {
+                if (col.identifier().ToString() == "") unnamedColumnCount++;
+                if (col == column) break;
+            }
+            if (id == "") id = "__" + unnamedColumnCount.ToString();
+
             this._columns.Remove(column.identifier().GetHashCode());
             this._columnsInArray.removeObject(column);
             
 
 
             if (this._dataTable.Columns.Count > 0)
-                this._dataTable.Columns.Remove(column.identifier().ToString());
+                this._dataTable.Columns.Remove(id);
 
             if (this.winControl.TableStyles.Count > 0 && 
                 this.winControl.TableStyles[0].GridColumnStyles.Count > 0)
             {
-                DataGridColumnStyle toRemove = this.winControl.TableStyles[0].GridColumnStyles[column.identifier().ToString()];
+                DataGridColumnStyle toRemove = this.winControl.TableStyles[0].GridColumnStyles[id];
                 this.winControl.TableStyles[0].GridColumnStyles.RemoveAt(this.winControl.TableStyles[0].GridColumnStyles.IndexOf(toRemove));
             }
         }
@@ -404,12 +414,12 @@ namespace NextStep
                 {
                 }
                 this._dataTable.Columns.Clear();
-                winControl.TableStyles.Clear();
 
                 winControl.RowHeadersVisible = false;
                 winControl.AllowSorting = false;
 
-                winControl.TableStyles.Add(new DataGridTableStyle());
+                if (winControl.TableStyles.Count == 0)
+                    winControl.TableStyles.Add(new DataGridTableStyle());
                 winControl.TableStyles[0].GridColumnStyles.Clear();
                 winControl.TableStyles[0].AllowSorting = false;
                 winControl.TableStyles[0].ReadOnly = true;
