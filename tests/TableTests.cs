@@ -1,0 +1,279 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.Drawing;
+using System.Windows.Forms;
+using Xunit;
+using NextStep;
+using NextStep.Definitions;
+
+namespace NextStep.Tests
+{
+	/// <summary>
+	/// The host's part for the table, outline and ruler tests: a window at a known place, events
+	/// run through the run loop, input sent through the X server while the messages are pumped.
+	/// </summary>
+	static class TableUi
+	{
+		public static NSWindow Window()
+		{
+			NSWindow window = TestHost.NewWindow();
+			window.winForm.SetBounds(40, 40, 420, 320);
+			return window;
+		}
+
+		/// <summary>Pumps messages until the condition holds, for at most five seconds.</summary>
+		public static bool Until(Func<bool> done)
+		{
+			DateTime end = DateTime.Now.AddSeconds(5);
+			while (!done() && DateTime.Now < end) { Application.DoEvents(); System.Threading.Thread.Sleep(5); }
+			return done();
+		}
+
+		/// <summary>Calls a method the way the program's event handlers are called.</summary>
+		public static void Event(object target, string selector, params object[] args)
+		{
+			NSApplication.NSApp.ProcessWindowsEvent(target, new SEL(selector), args);
+		}
+
+		/// <summary>Runs xdotool, pumping messages while it runs, so paced input comes event by event.</summary>
+		public static void Xdo(string args)
+		{
+			ProcessStartInfo info = new ProcessStartInfo("xdotool", args);
+			info.UseShellExecute = false;
+			Process xdo = Process.Start(info);
+			Until(() => xdo.HasExited);
+		}
+
+		/// <summary>"X Y" on the screen of a point in a control.</summary>
+		public static string At(Control control, int x, int y)
+		{
+			Point p = control.PointToScreen(new Point(x, y));
+			return p.X + " " + p.Y;
+		}
+
+		public static string Cell(DataGrid grid, int row, int column)
+		{
+			Rectangle cell = grid.GetCellBounds(row, column);
+			return At(grid, cell.X + 20, cell.Y + cell.Height / 2);
+		}
+
+		/// <summary>The text a cell was last painted with, or null.</summary>
+		public static string Painted(NSTableView table, int row, int column)
+		{
+			if (row >= table.visibleRows.Count) return null;
+			ArrayList cells = ((TableViewItem)table.visibleRows[row]).cells;
+			return cells == null || column >= cells.Count ? null : ((TableViewCell)cells[column]).text;
+		}
+
+		public static string Selected(NSTableView table)
+		{
+			string rows = "";
+			NSEnumerator e = table.selectedRowEnumerator();
+			NSNumber row;
+			while ((row = (NSNumber)e.nextObject()) != null) rows += row.intValue() + " ";
+			return rows.Trim();
+		}
+
+		/// <summary>The edit box a double-click opens over a cell, if it shows.</summary>
+		public static TextBox Editor(NSTableView table)
+		{
+			foreach (Control c in table.winControl.Parent.Controls)
+				if (c is TextBox && c.Visible) return (TextBox)c;
+			return null;
+		}
+	}
+
+	public class TableTests
+	{
+		/// <summary>Rows of words; the column "name" shows the first, "colour" the second.</summary>
+		class Fruit : NSObject, INSTableDataSource
+		{
+			public ArrayList rows = new ArrayList();
+			public Fruit(params string[] lines) { foreach (string l in lines) rows.Add(l.Split(' ')); }
+			public int numberOfRowsInTableView(NSTableView t) { return rows.Count; }
+			public NSObject tableView_objectValueforTableColumn_row(NSTableView t, NSTableColumn c, int row)
+			{
+				string id = (string)(NSString)c.identifier();
+				return NSObject.ns(id == "" ? "#" + row : ((string[])rows[row])[id == "name" ? 0 : 1]);
+			}
+		}
+
+		class FruitDelegate : NSObject
+		{
+			public ArrayList log = new ArrayList();
+			public Fruit data;
+			public void tableViewSelectionDidChange(NSNotification n) { log.Add("changed " + ((NSTableView)n.object_()).selectedRow()); }
+			public void tableView_didClickTableColumn(NSTableView t, NSTableColumn c) { log.Add("clicked " + (string)(NSString)c.identifier()); }
+			public bool tableView_shouldEditTableColumn_row(NSTableView t, NSTableColumn c, int row) { return true; }
+			public void tableView_setObjectValue_forTableColumn_row(NSTableView t, NSObject value, NSTableColumn c, int row)
+			{
+				string id = (string)(NSString)c.identifier();
+				log.Add("set " + (string)(NSString)value + " " + id + " " + row);
+				((string[])data.rows[row])[id == "name" ? 0 : 1] = (string)(NSString)value;
+				t.reloadData();
+			}
+			public void removeAndReload(NSTableView t, NSTableColumn c) { t.removeTableColumn(c); t.reloadData(); }
+		}
+
+		static NSTableView Table(NSWindow window, Fruit data, FruitDelegate del)
+		{
+			NSTableView table = new NSTableView(new DataGrid(), window);
+			table.winControl.SetBounds(10, 10, 330, 200);
+			window.winForm.Controls.Add(table.winControl);
+			table.addTableColumn(new NSTableColumn("Name", "name", 100));
+			table.addTableColumn(new NSTableColumn("Colour", "colour", 100));
+			table.setDataSource(data);
+			if (del != null) { del.data = data; table.setDelegate(del); }
+			TableUi.Event(table, "reloadData");
+			Assert.True(TableUi.Until(() => TableUi.Painted(table, data.rows.Count - 1, 1) != null));
+			return table;
+		}
+
+		[Fact]
+		public void TableShowsItsDataSourceAndItsColumns()
+		{
+			NSWindow window = TableUi.Window();
+			try
+			{
+				Fruit data = new Fruit("apple red", "pear green", "plum purple");
+				NSTableView table = Table(window, data, null);
+				Assert.Equal("apple", TableUi.Painted(table, 0, 0));
+				Assert.Equal("purple", TableUi.Painted(table, 2, 1));
+
+				data.rows.Add(new string[] { "kiwi", "brown" });
+				((string[])data.rows[0])[1] = "green";
+				TableUi.Event(table, "reloadData");
+				Assert.True(TableUi.Until(() => TableUi.Painted(table, 3, 0) == "kiwi"));
+				Assert.True(TableUi.Until(() => TableUi.Painted(table, 0, 1) == "green"));
+
+				NSTableColumn colour = table.tableColumnWithIdentifier(NSObject.ns("colour"));
+				Assert.Same(table.tableColumns().objectAtIndex(1), colour);
+				Assert.Equal(1, table.columnWithIdentifier(NSObject.ns("colour")));
+				Assert.Equal(-1, table.columnWithIdentifier(NSObject.ns("size")));
+				Assert.Equal(0, table.columnAtPoint(new NSPoint(99, 5)));
+				Assert.Equal(1, table.columnAtPoint(new NSPoint(150, 5)));
+				Assert.Equal(-1, table.columnAtPoint(new NSPoint(250, 5)));
+
+				// An unnamed column is shown, and removed again from the grid as well.
+				NSTableColumn unnamed = new NSTableColumn();
+				table.addTableColumn(unnamed);
+				TableUi.Event(table, "reloadData");
+				Assert.True(TableUi.Until(() => TableUi.Painted(table, 3, 2) == "#3"));
+				TableUi.Event(new FruitDelegate(), "removeAndReload::", table, unnamed);
+				Assert.Equal(2, table.tableColumns().count());
+				Assert.Equal(2, table.winControl.TableStyles[0].GridColumnStyles.Count);
+				Assert.True(TableUi.Until(() => TableUi.Painted(table, 3, 1) == "brown"));
+				TableUi.Event(new FruitDelegate(), "removeAndReload::", table, colour);
+				Assert.Null(table.tableColumnWithIdentifier(NSObject.ns("colour")));
+				Assert.Equal("name", table.winControl.TableStyles[0].GridColumnStyles[0].MappingName);
+				Assert.Single(table.winControl.TableStyles[0].GridColumnStyles);
+			}
+			finally { window.performClose(null); }
+		}
+
+		[Fact]
+		public void ClicksSelectRowsAndTellTheDelegate()
+		{
+			NSWindow window = TableUi.Window();
+			try
+			{
+				FruitDelegate del = new FruitDelegate();
+				NSTableView table = Table(window, new Fruit("a 1", "b 2", "c 3", "d 4", "e 5"), del);
+				int posted = 0;
+				NSNotificationCenter.defaultCenter().addObserver(del, delegate(NSNotification n) { posted++; }, Constants_NS.NSTableViewSelectionDidChangeNotification, table);
+				DataGrid grid = table.winControl;
+
+				TableUi.Xdo("mousemove " + TableUi.Cell(grid, 1, 0) + " click 1");
+				Assert.True(TableUi.Until(() => del.log.Count == 2));
+				Assert.Equal("changed 1,clicked name", string.Join(",", del.log.ToArray()));
+				Assert.Equal(1, posted);
+				Assert.Equal(1, table.selectedRow());
+				Assert.Equal("1", TableUi.Selected(table));
+
+				TableUi.Xdo("keydown ctrl mousemove " + TableUi.Cell(grid, 3, 0) + " click 1");
+				Assert.True(TableUi.Until(() => TableUi.Selected(table) == "1 3"));
+				TableUi.Xdo("keyup ctrl keydown shift mousemove " + TableUi.Cell(grid, 4, 1) + " click 1");
+				Assert.True(TableUi.Until(() => TableUi.Selected(table) == "1 3 4"));
+				TableUi.Xdo("keyup shift keydown ctrl mousemove " + TableUi.Cell(grid, 3, 0) + " click 1");
+				Assert.True(TableUi.Until(() => TableUi.Selected(table) == "1 4"));
+				TableUi.Xdo("keyup ctrl");
+				Assert.Equal(2, table.numberOfSelectedRows());
+				Assert.Equal(4, posted);
+
+				table.selectRow(2, false);
+				table.selectRow(0, true);
+				Assert.Equal("2 0", TableUi.Selected(table));
+				Assert.Equal(2, table.selectedRow());
+				table.deselectRow(2);
+				Assert.Equal("0", TableUi.Selected(table));
+				table.deselectAll(null);
+				Assert.Equal(0, table.numberOfSelectedRows());
+			}
+			finally { window.performClose(null); }
+		}
+
+		[Fact]
+		public void DoubleClickEditsACellAndTheDelegateGetsTheText()
+		{
+			NSWindow window = TableUi.Window();
+			try
+			{
+				FruitDelegate del = new FruitDelegate();
+				NSTableView table = Table(window, new Fruit("apple red", "pear green", "plum purple"), del);
+				DataGrid grid = table.winControl;
+
+				TableUi.Xdo("mousemove " + TableUi.Cell(grid, 2, 1) + " click --repeat 2 --delay 80 1");
+				Assert.True(TableUi.Until(() => TableUi.Editor(table) != null));
+				TextBox editor = TableUi.Editor(table);
+				Rectangle cell = grid.GetCellBounds(2, 1);
+				Assert.Equal(new Point(grid.Left + cell.X, grid.Top + cell.Y), editor.Location);
+				Assert.Equal("purple", editor.Text);
+				TableUi.Xdo("mousemove " + TableUi.At(editor, 5, 5) + " click 1 key ctrl+a type violet");
+				TableUi.Xdo("key Return");
+				Assert.True(TableUi.Until(() => del.log.Contains("set violet colour 2")));
+				Assert.True(TableUi.Until(() => TableUi.Painted(table, 2, 1) == "violet"));
+
+				// Leaving the box ends the edit too.
+				TableUi.Xdo("mousemove " + TableUi.Cell(grid, 0, 0) + " click --repeat 2 --delay 80 1");
+				Assert.True(TableUi.Until(() => TableUi.Editor(table) != null && TableUi.Editor(table).Text == "apple"));
+				TableUi.Xdo("mousemove " + TableUi.At(TableUi.Editor(table), 5, 5) + " click 1 key ctrl+a type fig");
+				TableUi.Xdo("mousemove " + TableUi.Cell(grid, 1, 1) + " click 1");
+				Assert.True(TableUi.Until(() => del.log.Contains("set fig name 0")));
+				Assert.True(TableUi.Until(() => TableUi.Painted(table, 0, 0) == "fig"));
+			}
+			finally { window.performClose(null); }
+		}
+
+		[Fact]
+		public void ColumnsFitTheTable()
+		{
+			NSWindow window = TableUi.Window();
+			try
+			{
+				NSTableView table = Table(window, new Fruit("apple red"), null);
+				NSTableColumn note = new NSTableColumn("Note", "note", 50);
+				table.addTableColumn(note);
+				NSTableColumn name = (NSTableColumn)table.tableColumns().objectAtIndex(0);
+				NSTableColumn colour = (NSTableColumn)table.tableColumns().objectAtIndex(1);
+				TableUi.Event(table, "sizeLastColumnToFit");
+				float client = table.winControl.ClientRectangle.Width;
+				Assert.Equal(client - 5 - 200, note.width());
+				Assert.Equal((int)note.width(), table.winControl.TableStyles[0].GridColumnStyles[2].Width);
+
+				// Resizing the table shares the room left by fixed columns among live-resizable
+				// ones, in proportion to their widths.
+				name.LiveResizable = true;
+				colour.LiveResizable = true;
+				colour.setWidth(300);
+				table.winControl.SetBounds(10, 10, 380, 200);
+				float live = table.winControl.ClientRectangle.Width - 5 - note.width();
+				Assert.Equal(live / 4, name.width());
+				Assert.Equal(live * 3 / 4, colour.width());
+				Assert.Equal(client - 5 - 200, note.width());
+				Assert.Equal((int)(live * 3 / 4), table.winControl.TableStyles[0].GridColumnStyles[1].Width);
+			}
+			finally { window.performClose(null); }
+		}
+	}
+}
