@@ -110,7 +110,7 @@ namespace NextStep.Tests
 				TableUi.Xdo("key Return");
 				Assert.True(TableUi.Until(() => del.log.Contains("set 9 kids apple")));
 			}
-			finally { window.performClose(null); }
+			finally { TableUi.Close(window); }
 		}
 	}
 }

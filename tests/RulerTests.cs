@@ -140,7 +140,7 @@ namespace NextStep.Tests
 				Assert.True(TableUi.Until(() => Spaced(Marks(Shot(ruler), 11), origin + 70, 100, 3)));
 				Assert.Throws<NSException>(() => ruler.setMeasurementUnits(NSObject.ns("Furlongs")));
 			}
-			finally { window.performClose(null); }
+			finally { TableUi.Close(window); }
 		}
 
 		[Fact]
@@ -187,7 +187,7 @@ namespace NextStep.Tests
 				TableUi.Event(ruler, "removeMarker:", red);
 				Assert.True(TableUi.Until(() => Drawn(Shot(ruler), Color.Red) < 0 && Math.Abs(Drawn(Shot(ruler), Color.Lime) - (origin + 301)) <= 1));
 			}
-			finally { window.performClose(null); }
+			finally { TableUi.Close(window); }
 		}
 	}
 }

@@ -17,9 +17,23 @@ namespace NextStep.Tests
 	{
 		public static NSWindow Window()
 		{
+			Park();
 			NSWindow window = TestHost.NewWindow();
 			window.winForm.SetBounds(40, 40, 420, 320);
 			return window;
+		}
+
+		public static void Close(NSWindow window)
+		{
+			window.performClose(null);
+			Park();
+		}
+
+		/// <summary>Leaves the mouse in a corner, away from views a window might open under it.</summary>
+		static void Park()
+		{
+			Rectangle screen = Screen.PrimaryScreen.Bounds;
+			Xdo("mousemove " + (screen.Right - 1) + " " + (screen.Bottom - 1));
 		}
 
 		/// <summary>Pumps messages until the condition holds, for at most five seconds.</summary>
@@ -169,7 +183,7 @@ namespace NextStep.Tests
 				Assert.Equal("name", table.winControl.TableStyles[0].GridColumnStyles[0].MappingName);
 				Assert.Single(table.winControl.TableStyles[0].GridColumnStyles);
 			}
-			finally { window.performClose(null); }
+			finally { TableUi.Close(window); }
 		}
 
 		[Fact]
@@ -210,7 +224,7 @@ namespace NextStep.Tests
 				table.deselectAll(null);
 				Assert.Equal(0, table.numberOfSelectedRows());
 			}
-			finally { window.performClose(null); }
+			finally { TableUi.Close(window); }
 		}
 
 		[Fact]
@@ -242,7 +256,7 @@ namespace NextStep.Tests
 				Assert.True(TableUi.Until(() => del.log.Contains("set fig name 0")));
 				Assert.True(TableUi.Until(() => TableUi.Painted(table, 0, 0) == "fig"));
 			}
-			finally { window.performClose(null); }
+			finally { TableUi.Close(window); }
 		}
 
 		[Fact]
@@ -273,7 +287,7 @@ namespace NextStep.Tests
 				Assert.Equal(client - 5 - 200, note.width());
 				Assert.Equal((int)(live * 3 / 4), table.winControl.TableStyles[0].GridColumnStyles[1].Width);
 			}
-			finally { window.performClose(null); }
+			finally { TableUi.Close(window); }
 		}
 	}
 }
