@@ -418,6 +418,7 @@ namespace NextStep
                 winControl.RowHeadersVisible = false;
                 winControl.AllowSorting = false;
 
+                //The one table style is kept: Mono's grid stays bound to a removed style of the same name
                 if (winControl.TableStyles.Count == 0)
                     winControl.TableStyles.Add(new DataGridTableStyle());
                 winControl.TableStyles[0].GridColumnStyles.Clear();
