@@ -53,27 +53,27 @@ namespace NextStep.Tests
 			pad.winControl.SetBounds(0, 0, 200, 100);
 			window.setContentView(pad);
 			window.addSubView(pad);
-			AppHost.Pump(() => pad.winControl.Visible && pad.winControl.IsHandleCreated, 1000);
+			TestHost.Pump(() => pad.winControl.Visible && pad.winControl.IsHandleCreated, 1000);
 			Point p = pad.winControl.PointToScreen(new Point(50, 40));
 			string at = p.X + " " + p.Y, by = (p.X + 20) + " " + (p.Y + 10);
 
-			AppHost.Xdo("mousemove " + at + " mousedown 1 mousemove " + by + " mouseup 1");
-			AppHost.Pump(() => pad.log.Count == 3);
+			TestHost.Xdo("mousemove " + at + " mousedown 1 mousemove " + by + " mouseup 1");
+			TestHost.Pump(() => pad.log.Count == 3);
 			Assert.Equal("mouseDown NSLeftMouseDown\nmouseDragged NSLeftMouseDragged\nmouseUp NSLeftMouseUp", Lines(pad.log));
 			Assert.Equal(new NSPoint(70, window.winForm.ClientSize.Height - 50), pad.last.locationInWindow());
 			Assert.Same(pad, window.firstResponder());
 
-			AppHost.Xdo("mousemove " + at + " mousedown 3 mousemove " + by + " mouseup 3");
-			AppHost.Pump(() => pad.log.Count == 2);
+			TestHost.Xdo("mousemove " + at + " mousedown 3 mousemove " + by + " mouseup 3");
+			TestHost.Pump(() => pad.log.Count == 2);
 			Assert.Equal("rightMouseDown NSLeftMouseDown\nrightMouseDragged NSRightMouseDragged", Lines(pad.log));
 
 			pad.track = true; // paced as a hand moves, so each event comes on its own
-			AppHost.Xdo("mousemove " + at + " mousedown 1 sleep 0.2 mousemove " + by + " sleep 0.2 mouseup 1");
-			AppHost.Pump(() => pad.log.Count == 3);
+			TestHost.Xdo("mousemove " + at + " mousedown 1 sleep 0.2 mousemove " + by + " sleep 0.2 mouseup 1");
+			TestHost.Pump(() => pad.log.Count == 3);
 			Assert.Equal("mouseDown NSLeftMouseDown\ntracked NSLeftMouseDragged\ntracked NSLeftMouseUp", Lines(pad.log));
 
-			AppHost.Xdo("windowfocus " + window.winForm.Handle + " keydown shift key a keyup shift keydown alt key b keyup alt");
-			AppHost.Pump(() => pad.log.Count == 2);
+			TestHost.Xdo("windowfocus " + window.winForm.Handle + " keydown shift key a keyup shift keydown alt key b keyup alt");
+			TestHost.Pump(() => pad.log.Count == 2);
 			Assert.Equal("keyDown A " + Constants_NS.NSShiftKeyMask + " NSKeyDown\nkeyDown B " + Constants_NS.NSAlternateKeyMask + " NSKeyDown", Lines(pad.log));
 			Assert.Contains("NSKeyUp 65", controller.log.ToArray());
 			Assert.Empty(AppHost.errors);

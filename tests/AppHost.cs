@@ -56,13 +56,6 @@ namespace NextStep.Tests
 			return controller.window();
 		}
 
-		public static bool Pump(Func<bool> done, int ms = 5000)
-		{
-			DateTime end = DateTime.Now.AddMilliseconds(ms);
-			while (!done() && DateTime.Now < end) { Application.DoEvents(); System.Threading.Thread.Sleep(5); }
-			return done();
-		}
-
 		/// <summary>When a modal form shows, fills in its file name (if given) and clicks the button.</summary>
 		public static Timer Answer(string button, string fileName = null)
 		{
@@ -88,13 +81,6 @@ namespace NextStep.Tests
 			info.UseShellExecute = false;
 			info.RedirectStandardOutput = true;
 			return Process.Start(info);
-		}
-
-		/// <summary>Input through the X server (xdotool), waited for.</summary>
-		public static void Xdo(string args)
-		{
-			Process p = Run("xdotool", args);
-			while (!p.WaitForExit(10)) Application.DoEvents();
 		}
 	}
 }

@@ -73,9 +73,9 @@ namespace NextStep.Tests
 			Process example = AppHost.Run("mono", "\"" + exe + "\" \"" + file + "\"");
 			try
 			{
-				Assert.True(AppHost.Pump(() => Windows("launched") != "", 20000));
+				Assert.True(TestHost.Pump(() => Windows("launched") != "", 20000));
 				string window = Windows("launched");
-				AppHost.Xdo("mousemove --window " + window + " 200 150 click 1 windowfocus " + window + " sleep 0.3 key ctrl+q");
+				TestHost.Xdo("mousemove --window " + window + " 200 150 click 1 windowfocus " + window + " sleep 0.3 key ctrl+q");
 				Assert.True(example.WaitForExit(20000));
 				Assert.Equal(0, example.ExitCode);
 			}

@@ -58,10 +58,10 @@ namespace NextStep.Tests
 			Ticker ticker = new Ticker(), once = new Ticker();
 			NSTimer timer = NSTimer.scheduledTimerWithTimeInterval(0.02, ticker, new SEL("tick:"), null, true);
 			NSTimer.scheduledTimerWithTimeInterval(0.02, once, new SEL("tick:"), null, false);
-			Assert.True(AppHost.Pump(() => ticker.ticks >= 3));
+			Assert.True(TestHost.Pump(() => ticker.ticks >= 3));
 			timer.invalidate();
 			int ticks = ticker.ticks;
-			AppHost.Pump(() => false, 200);
+			TestHost.Pump(() => false, 200);
 			Assert.Equal(ticks, ticker.ticks);
 			Assert.Equal(1, once.ticks);
 

@@ -118,11 +118,11 @@ namespace NextStep.Tests
 				window.setContentView(canvas);
 				window.addSubView(canvas);
 			}
-			AppHost.Pump(() => false, 200);
+			TestHost.Pump(() => false, 200);
 			canvases[0].draws = canvases[1].draws = 0;
 			foreach (Canvas canvas in canvases) canvas.setNeedsDisplay(true);
 			NSApplication.NSApp.ProcessWindowsEvent(canvases[0], new SEL("needsDisplay"));
-			Assert.True(AppHost.Pump(() => canvases[0].draws > 0 && canvases[1].draws > 0));
+			Assert.True(TestHost.Pump(() => canvases[0].draws > 0 && canvases[1].draws > 0));
 			Assert.Empty(AppHost.errors);
 		}
 

@@ -73,7 +73,7 @@ namespace NextStep.Tests
 				DataGrid grid = outline.winControl;
 
 				Assert.Equal("Fruit Veg Nuts", Rows(outline));
-				Assert.True(TableUi.Until(() => TableUi.Painted(outline, 2, 1) == "0"));
+				Assert.True(TestHost.Pump(() => TableUi.Painted(outline, 2, 1) == "0"));
 				Assert.False(outline.isItemExpanded(fruit));
 				Assert.Equal(1, outline.rowForItem(veg));
 
@@ -81,7 +81,7 @@ namespace NextStep.Tests
 				Assert.Equal("Fruit -apple -pear Veg Nuts", Rows(outline));
 				Assert.True(outline.isItemExpanded(fruit));
 				Assert.Same(pear, outline.itemAtRow(2));
-				Assert.True(TableUi.Until(() => TableUi.Painted(outline, 1, 0) == "apple"));
+				Assert.True(TestHost.Pump(() => TableUi.Painted(outline, 1, 0) == "apple"));
 				TableViewCell apple = (TableViewCell)((TableViewItem)outline.visibleRows[1]).cells[0];
 				Assert.Equal(grid.GetCellBounds(1, 0).X + 15, apple.rect.X);
 
@@ -92,23 +92,23 @@ namespace NextStep.Tests
 
 				// A click on Veg's triangle selects it and expands it; a double-click collapses it.
 				Rectangle vegCell = grid.GetCellBounds(5, 0);
-				TableUi.Xdo("mousemove " + TableUi.At(grid, vegCell.X + 5, vegCell.Y + 5) + " click 1");
-				Assert.True(TableUi.Until(() => outline.isItemExpanded(veg)));
+				TestHost.Xdo("mousemove " + TableUi.At(grid, vegCell.X + 5, vegCell.Y + 5) + " click 1");
+				Assert.True(TestHost.Pump(() => outline.isItemExpanded(veg)));
 				Assert.Equal("Fruit -apple -pear --conference --williams Veg -leek Nuts", Rows(outline));
 				Assert.Equal("changed Veg", string.Join(",", del.log.ToArray()));
 				Assert.Equal(1, posted);
-				TableUi.Xdo("mousemove " + TableUi.Cell(grid, 5, 0) + " click --repeat 2 --delay 80 1");
-				Assert.True(TableUi.Until(() => !outline.isItemExpanded(veg)));
+				TestHost.Xdo("mousemove " + TableUi.Cell(grid, 5, 0) + " click --repeat 2 --delay 80 1");
+				Assert.True(TestHost.Pump(() => !outline.isItemExpanded(veg)));
 				Assert.Equal(7, outline.numberOfRows());
 
 				Rectangle appleCell = grid.GetCellBounds(1, 0);
 				Assert.Equal(1, outline.rowAtPoint(new NSPoint(appleCell.X + 5, grid.Height - appleCell.Y - 5)));
 
-				TableUi.Xdo("mousemove " + TableUi.Cell(grid, 1, 1) + " click --repeat 2 --delay 80 1");
-				Assert.True(TableUi.Until(() => TableUi.Editor(outline) != null));
-				TableUi.Xdo("mousemove " + TableUi.At(TableUi.Editor(outline), 5, 5) + " click 1 key ctrl+a type 9");
-				TableUi.Xdo("key Return");
-				Assert.True(TableUi.Until(() => del.log.Contains("set 9 kids apple")));
+				TestHost.Xdo("mousemove " + TableUi.Cell(grid, 1, 1) + " click --repeat 2 --delay 80 1");
+				Assert.True(TestHost.Pump(() => TableUi.Editor(outline) != null));
+				TestHost.Xdo("mousemove " + TableUi.At(TableUi.Editor(outline), 5, 5) + " click 1 key ctrl+a type 9");
+				TestHost.Xdo("key Return");
+				Assert.True(TestHost.Pump(() => del.log.Contains("set 9 kids apple")));
 			}
 			finally { TableUi.Close(window); }
 		}

@@ -124,7 +124,7 @@ namespace NextStep.Tests
 					TableUi.Event(ruler, "setMeasurementUnits:", NSObject.ns(units[i]));
 					Assert.Equal(units[i], (string)ruler.measurementUnits());
 					float label = labels[i], mark = marks[i];
-					Assert.True(TableUi.Until(() => Spaced(Marks(Shot(ruler), 11), origin, label, 4) && Spaced(Marks(Shot(ruler), 2), origin, mark, 20)), units[i]);
+					Assert.True(TestHost.Pump(() => Spaced(Marks(Shot(ruler), 11), origin, label, 4) && Spaced(Marks(Shot(ruler), 2), origin, mark, 20)), units[i]);
 				}
 
 				// A label's text stands right of its mark, above the line.
@@ -137,7 +137,7 @@ namespace NextStep.Tests
 
 				TableUi.Event(ruler, "setMeasurementUnits:", NSObject.ns("Points"));
 				TableUi.Event(((NSScrollView)ruler.scrollView()).contentView(), "scrollToPoint:", new NSPoint(30, 0));
-				Assert.True(TableUi.Until(() => Spaced(Marks(Shot(ruler), 11), origin + 70, 100, 3)));
+				Assert.True(TestHost.Pump(() => Spaced(Marks(Shot(ruler), 11), origin + 70, 100, 3)));
 				Assert.Throws<NSException>(() => ruler.setMeasurementUnits(NSObject.ns("Furlongs")));
 			}
 			finally { TableUi.Close(window); }
@@ -156,36 +156,36 @@ namespace NextStep.Tests
 				blue.setRemovable(true);
 				ruler.setMarkers(NSArray.arrayWithObjects(red));
 				TableUi.Event(ruler, "addMarker:", blue);
-				Assert.True(TableUi.Until(() => Math.Abs(Drawn(Shot(ruler), Color.Red) - (origin + 72)) <= 1 && Math.Abs(Drawn(Shot(ruler), Color.Blue) - (origin + 200)) <= 1));
+				Assert.True(TestHost.Pump(() => Math.Abs(Drawn(Shot(ruler), Color.Red) - (origin + 72)) <= 1 && Math.Abs(Drawn(Shot(ruler), Color.Blue) - (origin + 200)) <= 1));
 				int band = Baseline(Shot(ruler)) + 4;
 
 				// A removable marker dragged along the ruler moves; dragged off it, it goes.
 				PictureBox box = ruler.winControl;
-				TableUi.Xdo("mousemove " + TableUi.At(box, origin + 200, band) + " mousedown 1 sleep 0.2 mousemove " + TableUi.At(box, origin + 240, band)
+				TestHost.Xdo("mousemove " + TableUi.At(box, origin + 200, band) + " mousedown 1 sleep 0.2 mousemove " + TableUi.At(box, origin + 240, band)
 					+ " sleep 0.2 mousemove " + TableUi.At(box, origin + 241, band) + " sleep 0.2 mouseup 1");
-				Assert.True(TableUi.Until(() => page.log.Contains("didMove")));
+				Assert.True(TestHost.Pump(() => page.log.Contains("didMove")));
 				Assert.Equal("shouldMove willMove willMove didMove", string.Join(" ", page.log.ToArray()));
 				Assert.InRange(blue.markerLocation(), 240, 242);
-				Assert.True(TableUi.Until(() => Math.Abs(Drawn(Shot(ruler), Color.Blue) - (origin + 241)) <= 1));
+				Assert.True(TestHost.Pump(() => Math.Abs(Drawn(Shot(ruler), Color.Blue) - (origin + 241)) <= 1));
 				page.log.Clear();
-				TableUi.Xdo("mousemove " + TableUi.At(box, origin + 241, band) + " mousedown 1 sleep 0.2 mousemove " + TableUi.At(box, origin + 241, -20)
+				TestHost.Xdo("mousemove " + TableUi.At(box, origin + 241, band) + " mousedown 1 sleep 0.2 mousemove " + TableUi.At(box, origin + 241, -20)
 					+ " sleep 0.2 mousemove " + TableUi.At(box, origin + 242, -20) + " sleep 0.2 mouseup 1");
-				Assert.True(TableUi.Until(() => page.log.Contains("didRemove")));
+				Assert.True(TestHost.Pump(() => page.log.Contains("didRemove")));
 				Assert.Equal("shouldMove shouldRemove didRemove", string.Join(" ", page.log.ToArray()));
 				Assert.Equal(1, ruler.markers().count());
-				Assert.True(TableUi.Until(() => Drawn(Shot(ruler), Color.Blue) < 0));
+				Assert.True(TestHost.Pump(() => Drawn(Shot(ruler), Color.Blue) < 0));
 
 				// A click in the rule starts a new marker, put on the ruler by dragging it to the markers.
 				page.log.Clear();
-				TableUi.Xdo("mousemove " + TableUi.At(box, origin + 300, band - 10) + " mousedown 1 sleep 0.2 mousemove " + TableUi.At(box, origin + 300, band)
+				TestHost.Xdo("mousemove " + TableUi.At(box, origin + 300, band - 10) + " mousedown 1 sleep 0.2 mousemove " + TableUi.At(box, origin + 300, band)
 					+ " sleep 0.2 mousemove " + TableUi.At(box, origin + 301, band) + " sleep 0.2 mouseup 1");
-				Assert.True(TableUi.Until(() => page.log.Contains("didAdd")));
+				Assert.True(TestHost.Pump(() => page.log.Contains("didAdd")));
 				Assert.Equal("shouldAdd willAdd willAdd didAdd", string.Join(" ", page.log.ToArray()));
 				Assert.Equal(2, ruler.markers().count());
 				Assert.InRange(((NSRulerMarker)ruler.markers().objectAtIndex(1)).markerLocation(), 300, 302);
 
 				TableUi.Event(ruler, "removeMarker:", red);
-				Assert.True(TableUi.Until(() => Drawn(Shot(ruler), Color.Red) < 0 && Math.Abs(Drawn(Shot(ruler), Color.Lime) - (origin + 301)) <= 1));
+				Assert.True(TestHost.Pump(() => Drawn(Shot(ruler), Color.Red) < 0 && Math.Abs(Drawn(Shot(ruler), Color.Lime) - (origin + 301)) <= 1));
 			}
 			finally { TableUi.Close(window); }
 		}

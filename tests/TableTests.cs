@@ -33,30 +33,13 @@ namespace NextStep.Tests
 		static void Park()
 		{
 			Rectangle screen = Screen.PrimaryScreen.Bounds;
-			Xdo("mousemove " + (screen.Right - 1) + " " + (screen.Bottom - 1));
-		}
-
-		/// <summary>Pumps messages until the condition holds, for at most five seconds.</summary>
-		public static bool Until(Func<bool> done)
-		{
-			DateTime end = DateTime.Now.AddSeconds(5);
-			while (!done() && DateTime.Now < end) { Application.DoEvents(); System.Threading.Thread.Sleep(5); }
-			return done();
+			TestHost.Xdo("mousemove " + (screen.Right - 1) + " " + (screen.Bottom - 1));
 		}
 
 		/// <summary>Calls a method the way the program's event handlers are called.</summary>
 		public static void Event(object target, string selector, params object[] args)
 		{
 			NSApplication.NSApp.ProcessWindowsEvent(target, new SEL(selector), args);
-		}
-
-		/// <summary>Runs xdotool, pumping messages while it runs, so paced input comes event by event.</summary>
-		public static void Xdo(string args)
-		{
-			ProcessStartInfo info = new ProcessStartInfo("xdotool", args);
-			info.UseShellExecute = false;
-			Process xdo = Process.Start(info);
-			Until(() => xdo.HasExited);
 		}
 
 		/// <summary>"X Y" on the screen of a point in a control.</summary>
@@ -140,7 +123,7 @@ namespace NextStep.Tests
 			table.setDataSource(data);
 			if (del != null) { del.data = data; table.setDelegate(del); }
 			TableUi.Event(table, "reloadData");
-			Assert.True(TableUi.Until(() => TableUi.Painted(table, data.rows.Count - 1, 1) != null));
+			Assert.True(TestHost.Pump(() => TableUi.Painted(table, data.rows.Count - 1, 1) != null));
 			return table;
 		}
 
@@ -158,8 +141,8 @@ namespace NextStep.Tests
 				data.rows.Add(new string[] { "kiwi", "brown" });
 				((string[])data.rows[0])[1] = "green";
 				TableUi.Event(table, "reloadData");
-				Assert.True(TableUi.Until(() => TableUi.Painted(table, 3, 0) == "kiwi"));
-				Assert.True(TableUi.Until(() => TableUi.Painted(table, 0, 1) == "green"));
+				Assert.True(TestHost.Pump(() => TableUi.Painted(table, 3, 0) == "kiwi"));
+				Assert.True(TestHost.Pump(() => TableUi.Painted(table, 0, 1) == "green"));
 
 				NSTableColumn colour = table.tableColumnWithIdentifier(NSObject.ns("colour"));
 				Assert.Same(table.tableColumns().objectAtIndex(1), colour);
@@ -173,11 +156,11 @@ namespace NextStep.Tests
 				NSTableColumn unnamed = new NSTableColumn();
 				table.addTableColumn(unnamed);
 				TableUi.Event(table, "reloadData");
-				Assert.True(TableUi.Until(() => TableUi.Painted(table, 3, 2) == "#3"));
+				Assert.True(TestHost.Pump(() => TableUi.Painted(table, 3, 2) == "#3"));
 				TableUi.Event(new FruitDelegate(), "removeAndReload::", table, unnamed);
 				Assert.Equal(2, table.tableColumns().count());
 				Assert.Equal(2, table.winControl.TableStyles[0].GridColumnStyles.Count);
-				Assert.True(TableUi.Until(() => TableUi.Painted(table, 3, 1) == "brown"));
+				Assert.True(TestHost.Pump(() => TableUi.Painted(table, 3, 1) == "brown"));
 				TableUi.Event(new FruitDelegate(), "removeAndReload::", table, colour);
 				Assert.Null(table.tableColumnWithIdentifier(NSObject.ns("colour")));
 				Assert.Equal("name", table.winControl.TableStyles[0].GridColumnStyles[0].MappingName);
@@ -198,20 +181,20 @@ namespace NextStep.Tests
 				NSNotificationCenter.defaultCenter().addObserver(del, delegate(NSNotification n) { posted++; }, Constants_NS.NSTableViewSelectionDidChangeNotification, table);
 				DataGrid grid = table.winControl;
 
-				TableUi.Xdo("mousemove " + TableUi.Cell(grid, 1, 0) + " click 1");
-				Assert.True(TableUi.Until(() => del.log.Count == 2));
+				TestHost.Xdo("mousemove " + TableUi.Cell(grid, 1, 0) + " click 1");
+				Assert.True(TestHost.Pump(() => del.log.Count == 2));
 				Assert.Equal("changed 1,clicked name", string.Join(",", del.log.ToArray()));
 				Assert.Equal(1, posted);
 				Assert.Equal(1, table.selectedRow());
 				Assert.Equal("1", TableUi.Selected(table));
 
-				TableUi.Xdo("keydown ctrl mousemove " + TableUi.Cell(grid, 3, 0) + " click 1");
-				Assert.True(TableUi.Until(() => TableUi.Selected(table) == "1 3"));
-				TableUi.Xdo("keyup ctrl keydown shift mousemove " + TableUi.Cell(grid, 4, 1) + " click 1");
-				Assert.True(TableUi.Until(() => TableUi.Selected(table) == "1 3 4"));
-				TableUi.Xdo("keyup shift keydown ctrl mousemove " + TableUi.Cell(grid, 3, 0) + " click 1");
-				Assert.True(TableUi.Until(() => TableUi.Selected(table) == "1 4"));
-				TableUi.Xdo("keyup ctrl");
+				TestHost.Xdo("keydown ctrl mousemove " + TableUi.Cell(grid, 3, 0) + " click 1");
+				Assert.True(TestHost.Pump(() => TableUi.Selected(table) == "1 3"));
+				TestHost.Xdo("keyup ctrl keydown shift mousemove " + TableUi.Cell(grid, 4, 1) + " click 1");
+				Assert.True(TestHost.Pump(() => TableUi.Selected(table) == "1 3 4"));
+				TestHost.Xdo("keyup shift keydown ctrl mousemove " + TableUi.Cell(grid, 3, 0) + " click 1");
+				Assert.True(TestHost.Pump(() => TableUi.Selected(table) == "1 4"));
+				TestHost.Xdo("keyup ctrl");
 				Assert.Equal(2, table.numberOfSelectedRows());
 				Assert.Equal(4, posted);
 
@@ -237,24 +220,24 @@ namespace NextStep.Tests
 				NSTableView table = Table(window, new Fruit("apple red", "pear green", "plum purple"), del);
 				DataGrid grid = table.winControl;
 
-				TableUi.Xdo("mousemove " + TableUi.Cell(grid, 2, 1) + " click --repeat 2 --delay 80 1");
-				Assert.True(TableUi.Until(() => TableUi.Editor(table) != null));
+				TestHost.Xdo("mousemove " + TableUi.Cell(grid, 2, 1) + " click --repeat 2 --delay 80 1");
+				Assert.True(TestHost.Pump(() => TableUi.Editor(table) != null));
 				TextBox editor = TableUi.Editor(table);
 				Rectangle cell = grid.GetCellBounds(2, 1);
 				Assert.Equal(new Point(grid.Left + cell.X, grid.Top + cell.Y), editor.Location);
 				Assert.Equal("purple", editor.Text);
-				TableUi.Xdo("mousemove " + TableUi.At(editor, 5, 5) + " click 1 key ctrl+a type violet");
-				TableUi.Xdo("key Return");
-				Assert.True(TableUi.Until(() => del.log.Contains("set violet colour 2")));
-				Assert.True(TableUi.Until(() => TableUi.Painted(table, 2, 1) == "violet"));
+				TestHost.Xdo("mousemove " + TableUi.At(editor, 5, 5) + " click 1 key ctrl+a type violet");
+				TestHost.Xdo("key Return");
+				Assert.True(TestHost.Pump(() => del.log.Contains("set violet colour 2")));
+				Assert.True(TestHost.Pump(() => TableUi.Painted(table, 2, 1) == "violet"));
 
 				// Leaving the box ends the edit too.
-				TableUi.Xdo("mousemove " + TableUi.Cell(grid, 0, 0) + " click --repeat 2 --delay 80 1");
-				Assert.True(TableUi.Until(() => TableUi.Editor(table) != null && TableUi.Editor(table).Text == "apple"));
-				TableUi.Xdo("mousemove " + TableUi.At(TableUi.Editor(table), 5, 5) + " click 1 key ctrl+a type fig");
-				TableUi.Xdo("mousemove " + TableUi.Cell(grid, 1, 1) + " click 1");
-				Assert.True(TableUi.Until(() => del.log.Contains("set fig name 0")));
-				Assert.True(TableUi.Until(() => TableUi.Painted(table, 0, 0) == "fig"));
+				TestHost.Xdo("mousemove " + TableUi.Cell(grid, 0, 0) + " click --repeat 2 --delay 80 1");
+				Assert.True(TestHost.Pump(() => TableUi.Editor(table) != null && TableUi.Editor(table).Text == "apple"));
+				TestHost.Xdo("mousemove " + TableUi.At(TableUi.Editor(table), 5, 5) + " click 1 key ctrl+a type fig");
+				TestHost.Xdo("mousemove " + TableUi.Cell(grid, 1, 1) + " click 1");
+				Assert.True(TestHost.Pump(() => del.log.Contains("set fig name 0")));
+				Assert.True(TestHost.Pump(() => TableUi.Painted(table, 0, 0) == "fig"));
 			}
 			finally { TableUi.Close(window); }
 		}

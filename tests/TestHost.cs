@@ -1,4 +1,6 @@
+using System;
 using System.Collections;
+using System.Diagnostics;
 using System.Windows.Forms;
 using Xunit;
 using NextStep;
@@ -42,6 +44,23 @@ namespace NextStep.Tests
 			if (nibName == "Main")
 				return mainForm;
 			return new TestForm();
+		}
+
+		/// <summary>Pumps messages until the condition holds, for at most ms milliseconds.</summary>
+		public static bool Pump(Func<bool> done, int ms = 5000)
+		{
+			DateTime end = DateTime.Now.AddMilliseconds(ms);
+			while (!done() && DateTime.Now < end) { Application.DoEvents(); System.Threading.Thread.Sleep(5); }
+			return done();
+		}
+
+		/// <summary>Input through the X server (xdotool), pumping messages while it runs, so paced input comes event by event.</summary>
+		public static void Xdo(string args)
+		{
+			ProcessStartInfo info = new ProcessStartInfo("xdotool", args);
+			info.UseShellExecute = false;
+			Process xdo = Process.Start(info);
+			Pump(() => xdo.HasExited, 60000);
 		}
 
 		/// <summary>

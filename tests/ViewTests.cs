@@ -26,15 +26,6 @@ namespace NextStep.Tests
 			parent.addSubview(view);
 			return view;
 		}
-
-		/// <summary>Pumps messages until the condition holds, for at most five seconds.</summary>
-		public static bool PumpUntil(Func<bool> condition)
-		{
-			DateTime end = DateTime.Now.AddSeconds(5);
-			while (!condition() && DateTime.Now < end)
-				Application.DoEvents();
-			return condition();
-		}
 	}
 
 	public class ViewTests
@@ -192,7 +183,7 @@ namespace NextStep.Tests
 			NSApplication.NSApp.ProcessWindowsEvent(box, new SEL("setNeedsDisplay:"), true);
 
 			// The fill at (10, 10, 30, 20) of an 80 high view is 50 to 70 down from its top.
-			Assert.True(Views.PumpUntil(() => box.draws > before && ScreenArgb(box, 25, 60) == Color.Red.ToArgb()));
+			Assert.True(TestHost.Pump(() => box.draws > before && ScreenArgb(box, 25, 60) == Color.Red.ToArgb()));
 			Assert.NotEqual(Color.Red.ToArgb(), ScreenArgb(box, 60, 60));
 		}
 
