@@ -72,7 +72,8 @@ namespace NextStep.Tests
 			TestHost.Pump(() => pad.log.Count == 3);
 			Assert.Equal("mouseDown NSLeftMouseDown\ntracked NSLeftMouseDragged\ntracked NSLeftMouseUp", Lines(pad.log));
 
-			TestHost.Xdo("windowfocus " + window.winForm.Handle + " keydown shift key a keyup shift keydown alt key b keyup alt");
+			// Shift is read from the X server when the key is handled, so it stays held until then.
+			TestHost.Xdo("windowfocus " + window.winForm.Handle + " keydown shift sleep 0.2 key a sleep 0.2 keyup shift keydown alt key b keyup alt");
 			TestHost.Pump(() => pad.log.Count == 2);
 			Assert.Equal("keyDown A " + Constants_NS.NSShiftKeyMask + " NSKeyDown\nkeyDown B " + Constants_NS.NSAlternateKeyMask + " NSKeyDown", Lines(pad.log));
 			Assert.Contains("NSKeyUp 65", controller.log.ToArray());
