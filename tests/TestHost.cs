@@ -35,6 +35,10 @@ namespace NextStep.Tests
 
 		static TestHost()
 		{
+			// Mono's file dialogs open in the folder they last showed, kept in ~/.mono/mwf_config. When
+			// that folder is gone they open on the desktop and refuse the full paths the tests type.
+			string dialogs = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono/mwf_config");
+			if (System.IO.File.Exists(dialogs)) System.IO.File.Delete(dialogs);
 			NSApplication.NSApp.initialize(new TestHost(), mainForm);
 			mainController = new NSWindowController().initWithWindowNibName("Main");
 		}
