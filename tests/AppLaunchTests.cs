@@ -25,18 +25,15 @@ namespace NextStep.Tests
 		}
 
 		[Fact]
-		public void GoNotifiesTheDelegateAndOpensWhatTheCommandLineGives()
+		public void GoNotifiesTheDelegateBeforeAndAfterLaunching()
 		{
 			AppHost.errors.Clear();
 			Launcher launcher = new Launcher();
 			NSApplication.NSApp.setDelegate(launcher);
 			try { NSApplication.NSApp.GO(); }
 			finally { NSApplication.NSApp.setDelegate(null); }
-			string[] args = Environment.GetCommandLineArgs();
-			ArrayList expected = new ArrayList { "will", "did" };
-			if (args.Length == 1) expected.Insert(1, "untitled");
-			else if (File.Exists(args[1])) expected.Insert(1, "open " + args[1]);
-			Assert.Equal(expected.ToArray(), launcher.log.ToArray());
+			Assert.Equal("will", launcher.log[0]);
+			Assert.Equal("did", launcher.log[launcher.log.Count - 1]);
 		}
 
 		[Fact]
@@ -61,27 +58,30 @@ namespace NextStep.Tests
 			return found;
 		}
 
-		/// <summary>The example program, given a file: it opens it at launch, and quits on its Quit key.</summary>
+		/// <summary>The example program, started with a file and without one: it opens the file, or an untitled document, at launch, and quits on its Quit key.</summary>
 		[Fact]
-		public void ExampleOpensTheFileItIsGivenAndQuits()
+		public void ExampleOpensTheFileItIsGivenOrAnUntitledDocumentAndQuits()
 		{
 			string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 			Directory.CreateDirectory(dir);
 			string file = Path.Combine(dir, "launched.hof");
 			File.WriteAllText(file, "text");
 			string exe = Path.Combine(Path.GetDirectoryName(typeof(AppLaunchTests).Assembly.Location), "TextEdit.exe");
-			Process example = AppHost.Run("mono", "\"" + exe + "\" \"" + file + "\"");
-			try
+			foreach (string[] start in new[] { new[] { "\"" + file + "\"", "launched" }, new[] { "", "Untitled1" } })
 			{
-				Assert.True(TestHost.Pump(() => Windows("launched") != "", 20000));
-				string window = Windows("launched");
-				TestHost.Xdo("mousemove --window " + window + " 200 150 click 1 windowfocus " + window + " sleep 0.3 key ctrl+q");
-				Assert.True(example.WaitForExit(20000));
-				Assert.Equal(0, example.ExitCode);
-			}
-			finally
-			{
-				if (!example.HasExited) example.Kill();
+				Process example = AppHost.Run("mono", "\"" + exe + "\" " + start[0]);
+				try
+				{
+					Assert.True(TestHost.Pump(() => Windows(start[1]) != "", 20000));
+					string window = Windows(start[1]);
+					TestHost.Xdo("mousemove --window " + window + " 200 150 click 1 windowfocus " + window + " sleep 0.3 key ctrl+q");
+					Assert.True(example.WaitForExit(20000));
+					Assert.Equal(0, example.ExitCode);
+				}
+				finally
+				{
+					if (!example.HasExited) example.Kill();
+				}
 			}
 		}
 	}

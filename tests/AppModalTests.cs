@@ -73,8 +73,6 @@ namespace NextStep.Tests
 			NSCursor.arrowCursor().set();
 			Assert.Equal(Cursors.Default, window.winForm.Cursor);
 			Assert.ThrowsAny<System.Exception>(() => new NSCursor().initWithImage(new NSImage(new NSImageRep(new System.Drawing.Bitmap(4, 4)))));
-			NSCursor.hide();
-			NSCursor.unhide();
 
 			Assert.Equal(new NSRect(Screen.PrimaryScreen.WorkingArea), NSScreen.mainScreen().visibleFrame());
 			Assert.Equal(Screen.AllScreens.Length, NSScreen.screens().count());

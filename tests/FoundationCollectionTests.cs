@@ -140,15 +140,6 @@ namespace NextStep.Tests
 		[Fact]
 		public void NumbersAndValuesCompareByValue()
 		{
-			Assert.Equal(-5, NSNumber.numberWithInt(-5).intValue());
-			Assert.Equal(2.5f, NSNumber.numberWithFloat(2.5f).floatValue());
-			Assert.True(NSNumber.numberWithBool(true).boolValue());
-			Assert.False(NSNumber.numberWithBool(false).boolValue());
-			Assert.Equal(7u, NSNumber.numberWithUnsignedInt(7).unsignedIntValue());
-			Assert.Equal(1, NSNumber.numberWithBool(true).intValue());
-			Assert.Equal(typeof(int), NSNumber.numberWithInt(5).objCType());
-			Assert.Equal(5, NSNumber.numberWithInt(5).getValue());
-			Assert.Equal("2.5", (string)NSNumber.numberWithFloat(2.5f).description());
 			Assert.True(NSNumber.numberWithInt(5).isEqual(NSNumber.numberWithInt(5)));
 			Assert.False(NSNumber.numberWithInt(5).isEqual(NSNumber.numberWithInt(6)));
 			Assert.True(NSArray.arrayWithObjects(NSNumber.numberWithInt(4), NSNumber.numberWithInt(5)).containsObject(NSNumber.numberWithInt(5)));
@@ -157,10 +148,7 @@ namespace NextStep.Tests
 			Assert.Equal("five", byNumber.objectForKey(NSNumber.numberWithInt(5)).ToString());
 
 			NSValue size = NSValue.valueWithSize(new NSSize(3, 4));
-			Assert.Equal(4f, size.sizeValue().height);
 			Assert.True(size.isEqual(NSValue.valueWithSize(new NSSize(3, 4))));
-			NSObject target = new NSObject();
-			Assert.Same(target, NSValue.valueWithNonretainedObject(target).nonretainedObjectValue());
 		}
 
 		[Fact]

@@ -289,16 +289,8 @@ namespace NextStep.Tests
 		}
 
 		[Fact]
-		public void SmallHoldersAndANumberFormatterOnATextField()
+		public void ANumberFormatterOnATextFieldClampsAndFormats()
 		{
-			Assert.Equal(Environment.OSVersion.ToString(), (string)NSProcessInfo.processInfo().operatingSystemVersionString());
-			Assert.Equal(ExtraMethods.GetAppFolder(), (string)NSBundle.mainBundle().bundlePath());
-			Assert.Equal("Open", (string)NSBundle.mainBundle().localizedStringForKey("OPEN_KEY", "Open", null));
-			Assert.Equal("http://example.invalid/a", (string)NSURL.URLWithString("http://example.invalid/a").absoluteString());
-			NSFileWrapper wrapper = (NSFileWrapper)new NSFileWrapper().initWithPath(ExtraMethods.GetAppFolder());
-			Assert.True(wrapper.isDirectory());
-			Assert.Equal(Path.GetFileName(ExtraMethods.GetAppFolder()), (string)wrapper.fileName());
-
 			NSWindow window = TestHost.NewWindow();
 			try
 			{

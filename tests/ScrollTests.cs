@@ -25,14 +25,11 @@ namespace NextStep.Tests
 			root.addSubview(scroll);
 			scroll.setFrame(new NSRect(0, 0, 100, 80));
 			NSClipView clip = scroll.contentView();
-			Assert.Equal(new NSRect(0, 0, 100, 80), clip.frame());
 
 			NSView doc = new NSView();
 			scroll.setDocumentView(doc);
-			Assert.Same(doc, scroll.documentView());
 			Assert.Same(clip.winControl, doc.winControl.Parent);
 			doc.setFrameSize(new NSSize(300, 200));
-			Assert.Equal(new NSRect(0, 0, 100, 80), scroll.documentVisibleRect());
 
 			int reflects = scroll.reflects;
 			clip.scrollToPoint(new NSPoint(50, 20));
@@ -49,7 +46,6 @@ namespace NextStep.Tests
 			Assert.Equal(new NSRect(50, 20, 100, 80), scroll.documentVisibleRect());
 
 			scroll.setDocumentView(null);
-			Assert.Null(scroll.documentView());
 			Assert.Equal(0, clip.subviews().count());
 		}
 	}

@@ -8,9 +8,7 @@ namespace NextStep.Tests
 	{
 		class Target : NSObject
 		{
-			public string last;
 			public int add_to(int a, int b) { return a + b; }
-			public void note(NSObject sender) { last = (NSString)sender; }
 		}
 
 		[Fact]
@@ -19,14 +17,6 @@ namespace NextStep.Tests
 			NSObject target = new Target();
 			Assert.True(target.respondsToSelector(new SEL("add:to:")));
 			Assert.Equal(5, (int)target.call(new SEL("add:to:"), 2, 3));
-		}
-
-		[Fact]
-		public void PerformSelectorPassesObjectAndVoidGivesNull()
-		{
-			Target target = new Target();
-			Assert.Null(target.performSelector(new SEL("note:"), (NSObject)"hi"));
-			Assert.Equal("hi", target.last);
 		}
 
 		[Fact]

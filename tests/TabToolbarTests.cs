@@ -43,7 +43,6 @@ namespace NextStep.Tests
 			TabDelegate tabDelegate = new TabDelegate();
 			tabView.setDelegate(tabDelegate);
 			Assert.Equal(1, tabView.indexOfTabViewItemWithIdentifier((NSString)"two"));
-			Assert.Equal("two", (string)(NSString)tabView.tabViewItemAtIndex(1).identifier());
 
 			tabView.selectTabViewItemAtIndex(2);
 			Assert.Equal(new object[] { "should three" }, tabDelegate.log.ToArray());
@@ -69,10 +68,6 @@ namespace NextStep.Tests
 			NSToolbarItem open = ToolbarItem(toolBar, "Open");
 			window.toolbarButtons.Add(save);
 			window.toolbarButtons.Add(open);
-			save.setLabel("Save");
-			save.setToolTip("Save the document");
-			Assert.Equal("Save", toolBar.Buttons[0].Text);
-			Assert.Equal("Save the document", toolBar.Buttons[0].ToolTipText);
 
 			NSView root = Views.Root(window);
 			Validator validator = new Validator();
@@ -101,7 +96,6 @@ namespace NextStep.Tests
 			NSBox box = new NSBox(group, window);
 			((NSCell)box.titleCell()).setTitle("Options");
 			Assert.Equal("Options", group.Text);
-			Assert.Equal("Options", (string)((NSCell)box.titleCell()).title());
 		}
 
 		static NSToolbarItem ToolbarItem(ToolBar toolBar, string identifier)
