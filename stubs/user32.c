@@ -13,11 +13,12 @@
 #define GW_HWNDNEXT 2
 
 static Display *dpy;
+static Atom wm_state;
 
 static int open_display(void)
 {
-	if (!dpy)
-		dpy = XOpenDisplay(NULL);
+	if (!dpy && (dpy = XOpenDisplay(NULL)))
+		wm_state = XInternAtom(dpy, "WM_STATE", False);
 	return dpy != NULL;
 }
 
@@ -56,64 +57,78 @@ static Window descend(Window w, int depth)
 	return w;
 }
 
-/*
- * A window handle is the client window inside a frame window (one more, a window manager's, may
- * enclose it). The frames stacked with it are the children of the first ancestor that is the
- * root or holds more than one window; *top is h's frame there, *depth the levels from it to h.
- */
-static Window stacking_parent(Window h, Window *top, int *depth)
+/* The window stacked on the root that holds w: a window manager's frame or the program's window. */
+static Window frame_of(Window w)
 {
-	Window root = DefaultRootWindow(dpy), w = parent_of(h), p;
-	*depth = 1;
-	for (;;) {
-		Window *list;
-		unsigned int n;
-		p = parent_of(w);
-		if (!p)
-			return 0;
-		n = children(p, &list, NULL);
-		if (list)
-			XFree(list);
-		if (p == root || n > 1)
-			break;
+	Window root = DefaultRootWindow(dpy), p;
+	while (w && (p = parent_of(w)) != root)
 		w = p;
-		(*depth)++;
-	}
-	*top = w;
-	return p;
+	return w;
+}
+
+/*
+ * The window in w (w itself or a descendant) that carries WM_STATE, which a window manager sets on
+ * the windows it manages; 0 if there is none.
+ */
+static Window managed(Window w)
+{
+	Window *list, found = 0;
+	Atom type = None;
+	int format;
+	unsigned long items, after;
+	unsigned char *data = NULL;
+	unsigned int n;
+	XGetWindowProperty(dpy, w, wm_state, 0, 0, False, AnyPropertyType, &type, &format, &items, &after,
+		&data);
+	if (data)
+		XFree(data);
+	if (type != None)
+		return w;
+	n = children(w, &list, NULL);
+	while (n > 0 && !found)
+		found = managed(list[--n]);
+	if (list)
+		XFree(list);
+	return found;
+}
+
+/*
+ * A window handle is the client window inside Mono's window, which is stacked on the root itself
+ * or, under a window manager, is the managed window somewhere inside the manager's frame.
+ */
+static Window handle_in(Window frame)
+{
+	Window w = managed(frame);
+	return descend(w ? w : frame, 1);
 }
 
 unsigned long GetWindow(unsigned long hwnd, unsigned int flag)
 {
-	Window top = 0, *list, result = 0;
-	int depth, i, found = 0;
+	Window top, *list, result = 0;
+	int i, found = 0;
 	unsigned int n;
-	Window p;
 	if (!hwnd || !open_display())
 		return 0;
-	p = stacking_parent(hwnd, &top, &depth);
-	if (!p)
+	top = frame_of(hwnd);
+	if (!top)
 		return 0;
-	n = children(p, &list, NULL);
+	n = children(DefaultRootWindow(dpy), &list, NULL);
 	for (i = (int)n - 1; i >= 0 && !result; i--) {
-		Window h = descend(list[i], depth);
 		if (flag == GW_HWNDNEXT && !found) {
 			found = list[i] == top;
 			continue;
 		}
-		if (h && (flag == GW_HWNDFIRST || flag == GW_HWNDNEXT))
-			result = h;
+		if (flag == GW_HWNDFIRST || flag == GW_HWNDNEXT)
+			result = handle_in(list[i]);
 	}
 	if (list)
 		XFree(list);
 	return result;
 }
 
-/* Virtual-key codes and the keys that give them. */
+/* Virtual-key codes of the shift and control keys (what MainMessageFilter reads) and their keys. */
 static const struct { int vk; KeySym sym; } keys[] = {
-	{ 0x10, XK_Shift_L }, { 0x10, XK_Shift_R }, { 0x11, XK_Control_L }, { 0x11, XK_Control_R },
-	{ 0x12, XK_Alt_L }, { 0x12, XK_Alt_R }, { 0xA0, XK_Shift_L }, { 0xA1, XK_Shift_R },
-	{ 0xA2, XK_Control_L }, { 0xA3, XK_Control_R }, { 0xA4, XK_Alt_L }, { 0xA5, XK_Alt_R },
+	{ 0xA0, XK_Shift_L }, { 0xA1, XK_Shift_R }, { 0xA2, XK_Control_L }, { 0xA3, XK_Control_R },
 };
 
 int GetKeyboardState(unsigned char *state)
@@ -128,11 +143,6 @@ int GetKeyboardState(unsigned char *state)
 		KeyCode code = XKeysymToKeycode(dpy, keys[i].sym);
 		if (code && (map[code / 8] & (1 << (code % 8))))
 			state[keys[i].vk] = 0x80;
-	}
-	for (i = 0; i < 36; i++) {
-		KeyCode code = XKeysymToKeycode(dpy, i < 10 ? XK_0 + i : XK_a + i - 10);
-		if (code && (map[code / 8] & (1 << (code % 8))))
-			state[i < 10 ? 0x30 + i : 0x41 + i - 10] = 0x80;
 	}
 	return 1;
 }

@@ -1,4 +1,6 @@
+using System;
 using System.Collections;
+using System.Diagnostics;
 using System.Windows.Forms;
 using Xunit;
 using NextStep;
@@ -107,7 +109,7 @@ namespace NextStep.Tests
 			public override void drawRect(NSRect rect) { draws++; }
 		}
 
-		/// <summary>A view asking for display repaints when its window is in the windows' z-order.</summary>
+		/// <summary>A view asking for display repaints when its window is in the windows' z-order, also under a window manager.</summary>
 		[Fact]
 		public void ViewsOfWindowsInTheStackingOrderRepaint()
 		{
@@ -118,11 +120,25 @@ namespace NextStep.Tests
 				window.setContentView(canvas);
 				window.addSubView(canvas);
 			}
-			TestHost.Pump(() => false, 200);
-			canvases[0].draws = canvases[1].draws = 0;
-			foreach (Canvas canvas in canvases) canvas.setNeedsDisplay(true);
-			NSApplication.NSApp.ProcessWindowsEvent(canvases[0], new SEL("needsDisplay"));
-			Assert.True(TestHost.Pump(() => canvases[0].draws > 0 && canvases[1].draws > 0));
+			Func<bool> repaint = () =>
+			{
+				TestHost.Pump(() => false, 200);
+				canvases[0].draws = canvases[1].draws = 0;
+				foreach (Canvas canvas in canvases) canvas.setNeedsDisplay(true);
+				NSApplication.NSApp.ProcessWindowsEvent(canvases[0], new SEL("needsDisplay"));
+				return TestHost.Pump(() => canvases[0].draws > 0 && canvases[1].draws > 0);
+			};
+			Assert.True(repaint());
+			// openbox frames the windows before it runs its startup command.
+			Process wm = AppHost.Run("openbox", "--startup \"echo up\"");
+			try
+			{
+				string line;
+				while ((line = wm.StandardOutput.ReadLine()) != null && line != "up") { }
+				Assert.Equal("up", line);
+				Assert.True(repaint());
+			}
+			finally { AppHost.Run("openbox", "--exit").WaitForExit(); wm.WaitForExit(); }
 			Assert.Empty(AppHost.errors);
 		}
 
