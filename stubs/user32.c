@@ -66,23 +66,26 @@ static Window frame_of(Window w)
 	return w;
 }
 
-/*
- * The window in w (w itself or a descendant) that carries WM_STATE, which a window manager sets on
- * the windows it manages; 0 if there is none.
- */
-static Window managed(Window w)
+/* Whether w carries WM_STATE, which a window manager sets on the windows it manages. */
+static int has_wm_state(Window w)
 {
-	Window *list, found = 0;
 	Atom type = None;
 	int format;
 	unsigned long items, after;
 	unsigned char *data = NULL;
-	unsigned int n;
 	XGetWindowProperty(dpy, w, wm_state, 0, 0, False, AnyPropertyType, &type, &format, &items, &after,
 		&data);
 	if (data)
 		XFree(data);
-	if (type != None)
+	return type != None;
+}
+
+/* The window in w (w itself or a descendant) that carries WM_STATE; 0 if there is none. */
+static Window managed(Window w)
+{
+	Window *list, found = 0;
+	unsigned int n;
+	if (has_wm_state(w))
 		return w;
 	n = children(w, &list, NULL);
 	while (n > 0 && !found)
@@ -102,24 +105,34 @@ static Window handle_in(Window frame)
 	return descend(w ? w : frame, 1);
 }
 
+/*
+ * An MDI child's window is stacked with its siblings inside the MDI client, each sibling holding
+ * its handle one level down; the program's other windows are stacked on the root.
+ */
 unsigned long GetWindow(unsigned long hwnd, unsigned int flag)
 {
-	Window top, *list, result = 0;
+	Window root, stack, top, *list, result = 0;
 	int i, found = 0;
 	unsigned int n;
 	if (!hwnd || !open_display())
 		return 0;
-	top = frame_of(hwnd);
-	if (!top)
+	root = DefaultRootWindow(dpy);
+	top = parent_of(hwnd);
+	stack = parent_of(top);
+	if (!stack)
 		return 0;
-	n = children(DefaultRootWindow(dpy), &list, NULL);
+	if (stack == root || has_wm_state(top)) {
+		stack = root;
+		top = frame_of(hwnd);
+	}
+	n = children(stack, &list, NULL);
 	for (i = (int)n - 1; i >= 0 && !result; i--) {
 		if (flag == GW_HWNDNEXT && !found) {
 			found = list[i] == top;
 			continue;
 		}
 		if (flag == GW_HWNDFIRST || flag == GW_HWNDNEXT)
-			result = handle_in(list[i]);
+			result = stack == root ? handle_in(list[i]) : descend(list[i], 1);
 	}
 	if (list)
 		XFree(list);
