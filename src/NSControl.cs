@@ -175,10 +175,11 @@ namespace NextStep
 			}
 			else
 			{
-				if ((nextResponder() != null) && (_targetEventActionMethod != null))
+				if (_targetEventActionMethod != null)
 				{
 					SEL evSel = new SEL(_targetEventActionMethod.Method);
-					nextResponder().call(evSel, sender);
+					NSObject target = NSApplication.NSApp.targetForAction(evSel);
+					if (target != null) target.call(evSel, sender);
 				}
 			}
 		}

@@ -184,12 +184,9 @@ namespace NextStep
             foreach (NSObject o in array.winArray)
                 if (o.respondsToSelector(sel))
                 {
-                    if (o is NSResponder && ((NSResponder)o).HandlesKeyboardEvents)
-                    {
-                        break;
-                    }
-                    else
+                    if (!(o is NSResponder && ((NSResponder)o).HandlesKeyboardEvents))
                         o.performSelector(sel, evt);
+                    break;
                 }
         }
         private void _winControl_KeyPress(object sender, KeyPressEventArgs e)
@@ -210,12 +207,9 @@ namespace NextStep
             foreach (NSObject o in array.winArray)
                 if (o.respondsToSelector(sel))
                 {
-                    if (o is NSResponder && ((NSResponder)o).HandlesKeyboardEvents)
-                    {
-                        break;
-                    }
-                    else
+                    if (!(o is NSResponder && ((NSResponder)o).HandlesKeyboardEvents))
                         o.performSelector(sel, evt);
+                    break;
                 }
         }
         private void _winControl_Leave(object sender, EventArgs e)
@@ -246,7 +240,7 @@ namespace NextStep
                 _mouseClickTimer = null;
             }
             _mouseClickTimer = new System.Threading.Timer(new System.Threading.TimerCallback(mouseClickTimerCallback), null, 500, -1);
-            NSEvent evt = new NSEvent(NSEventType.NSLeftMouseDown, e, this);
+            NSEvent evt = new NSEvent(e.Button == MouseButtons.Left ? NSEventType.NSLeftMouseDown : e.Button == MouseButtons.Right ? NSEventType.NSRightMouseDown : NSEventType.NSOtherMouseDown, e, this);
             evt.setClickCount(_mouseClickCount);
 
             string downSelectorText;
@@ -273,7 +267,7 @@ namespace NextStep
         }
         private void _winControl_MouseUp(object sender, MouseEventArgs e)
         {
-            NSEvent evt = new NSEvent(NSEventType.NSLeftMouseUp, e, this);
+            NSEvent evt = new NSEvent(e.Button == MouseButtons.Left ? NSEventType.NSLeftMouseUp : e.Button == MouseButtons.Right ? NSEventType.NSRightMouseUp : NSEventType.NSOtherMouseUp, e, this);
             evt.setClickCount(_mouseClickCount);
             if (this is NSView)
                 NSApplication.NSApp.SetCurrentView((NSView)this);

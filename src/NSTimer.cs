@@ -57,7 +57,7 @@ namespace NextStep
         {
             if (_target != null && _selector != null)
             {
-                _selector.performSelectorWithParams(_target, new object[] { this });
+                NSApplication.NSApp.ProcessWindowsEvent(_target, _selector, new object[] { this });
             }
 
             if (!_repeats && !_invalidated)

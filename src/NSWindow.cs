@@ -145,6 +145,7 @@ namespace NextStep {
 			if (_contentView) _contentView._setWindow(null);
 			_contentView = view;
 			view._setWindow(this);
+			view.setNextResponder(this);
 			if (!(_contentView.winControl is Form)) _window.Controls.Add(_contentView.winControl);
 		}
 		private void SetFormAsTransparentIfNeeded() {
@@ -206,7 +207,8 @@ namespace NextStep {
 
 			Panel panelContentView = new Panel();
 			NSView nsContentView = new NSView(panelContentView, this);
-			_window.SetBounds((int)contentRect.origin.x, (int)contentRect.origin.y, (int)contentRect.size.width, (int)contentRect.size.height);
+			_window.StartPosition = FormStartPosition.Manual;
+			setFrame(contentRect, false);
 			NSRect _frameRect = new NSRect(0,0,contentRect.size.width,contentRect.size.height);
 			setContentView(nsContentView);
 			nsContentView.setFrame(_frameRect);

@@ -31,6 +31,7 @@ namespace NextStep.Tests
 			public override void mouseUp(NSEvent e) { Note("mouseUp", e); }
 			public override void mouseDragged(NSEvent e) { Note("mouseDragged", e); }
 			public override void rightMouseDown(NSEvent e) { Note("rightMouseDown", e); }
+			public override void rightMouseUp(NSEvent e) { Note("rightMouseUp", e); }
 			public override void rightMouseDragged(NSEvent e) { Note("rightMouseDragged", e); }
 			public override void keyDown(NSEvent e) { if (e.keyCode() > 0x20) Note("keyDown " + (string)e.charactersIgnoringModifiers() + " " + (e.modifierFlags() & (Constants_NS.NSShiftKeyMask | Constants_NS.NSAlternateKeyMask)), e); }
 		}
@@ -64,8 +65,8 @@ namespace NextStep.Tests
 			Assert.Same(pad, window.firstResponder());
 
 			TestHost.Xdo("mousemove " + at + " mousedown 3 mousemove " + by + " mouseup 3");
-			TestHost.Pump(() => pad.log.Count == 2);
-			Assert.Equal("rightMouseDown NSLeftMouseDown\nrightMouseDragged NSRightMouseDragged", Lines(pad.log));
+			TestHost.Pump(() => pad.log.Count == 3);
+			Assert.Equal("rightMouseDown NSRightMouseDown\nrightMouseDragged NSRightMouseDragged\nrightMouseUp NSRightMouseUp", Lines(pad.log));
 
 			pad.track = true; // paced as a hand moves, so each event comes on its own
 			TestHost.Xdo("mousemove " + at + " mousedown 1 sleep 0.2 mousemove " + by + " sleep 0.2 mouseup 1");
@@ -76,7 +77,7 @@ namespace NextStep.Tests
 			TestHost.Xdo("windowfocus " + window.winForm.Handle + " keydown shift sleep 0.2 key a sleep 0.2 keyup shift keydown alt key b keyup alt");
 			TestHost.Pump(() => pad.log.Count == 2);
 			Assert.Equal("keyDown A " + Constants_NS.NSShiftKeyMask + " NSKeyDown\nkeyDown B " + Constants_NS.NSAlternateKeyMask + " NSKeyDown", Lines(pad.log));
-			Assert.Contains("NSKeyUp 65", controller.log.ToArray());
+			Assert.Single(controller.log.ToArray(), "NSKeyUp 65"); // passed on by the pad, once
 			Assert.Empty(AppHost.errors);
 		}
 	}

@@ -57,7 +57,8 @@ namespace NextStep.Tests
 			ChainDocument doc = new ChainDocument();
 			NSWindow window = DocumentWindow(controller, doc);
 			ChainView view = new ChainView(window);
-			window.addSubView(view);
+			window.setContentView(new NSView());
+			window.contentView().addSubview(view);
 			window.makeFirstResponder(view);
 			ChainDelegate del = new ChainDelegate();
 			NSApplication app = NSApplication.NSApp;

@@ -64,6 +64,11 @@ namespace NextStep.Tests
 			TestHost.Pump(() => false, 200);
 			Assert.Equal(ticks, ticker.ticks);
 			Assert.Equal(1, once.ticks);
+			NSException caught = null; // a timer's method runs in the run loop, which hands on its exception
+			Methods_NS.NSSetUncaughtExceptionHandler(e => caught = e);
+			Later(() => NSException.raise("Timer", "failed"));
+			Assert.True(TestHost.Pump(() => caught != null));
+			Methods_NS.NSSetUncaughtExceptionHandler(null);
 
 			NSWindow window = AppHost.Window(new NSWindowController());
 			NSCursor hand = new NSCursor().initWithImage(new NSImage(new NSImageRep(Cursors.Hand)));

@@ -136,6 +136,7 @@ namespace NextStep.Tests
 			Assert.True(NSApplication.NSApp.windows().winArray.Contains(window));
 			window.show();
 			Assert.True(window.isVisible());
+			Assert.Equal(new NSRect(10, 20, 200, 100), window.frame());
 			window.winForm.Close();
 			Assert.True(window.isWindowClosed);
 			Assert.Empty(AppHost.errors);

@@ -76,12 +76,15 @@ namespace NextStep.Tests
 			Assert.Equal("Go", button.Text);
 			Assert.Equal("Go", (string)push.cell().stringValue());
 
-			// Without a target the action goes to the next responder.
+			// Without a target the action goes along the responder chain to the first that answers it.
 			Catcher catcher = new Catcher();
 			window.setContentView(catcher);
 			NSButton loose = new NSButton();
-			catcher.addSubview(loose);
+			NSView inner = new NSView();
+			catcher.addSubview(inner);
+			inner.addSubview(loose);
 			loose.setAction(target.clicked);
+			window.makeFirstResponder(loose);
 			loose.winButton.PerformClick();
 			Assert.Same(loose, catcher.senders[0]);
 
