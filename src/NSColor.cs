@@ -194,11 +194,11 @@ namespace NextStep
 		} 
 
 		public override int GetHashCode() {
-			return this._colour.GetHashCode();
+			return this._colour.ToArgb();
 		}
 		
 		public override bool Equals(object obj) {
-			if (obj != null) return ((NSColor) obj).winColour == _colour;
+			if (obj != null) return ((NSColor) obj).winColour.ToArgb() == _colour.ToArgb();
 			return false;
 		}
 		
@@ -427,7 +427,7 @@ namespace NextStep
 			if (alpha > 1)
 				alpha = 1;
 			
-		    return new NSColor(NSColor.GetWinColourFromHLS(hue, saturation, brightness));
+		    return new NSColor(Color.FromArgb(WinColourValue(alpha), NSColor.GetWinColourFromHLS(hue, saturation, brightness)));
 		}
 		
 		public void set()

@@ -21,7 +21,7 @@ namespace NextStep {
 		}
 
 		public float pointSize() {
-			return _font.Size;
+			return (_font.Size - 1) / 0.75f;
 		}
 		#endregion
         public static NSFont systemFontOfSize(float fontSize) {

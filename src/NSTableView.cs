@@ -673,6 +673,7 @@ namespace NextStep
         public void deselectAll(NSObject sender)
         {
             selectedRows.Clear();
+            NSGraphicsContext.currentContext().InvalidateControl(this._winControl);
         }
 
         public void selectRow(int row, bool extend)

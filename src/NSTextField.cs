@@ -195,12 +195,14 @@ using NextStep.Definitions;
 					textBox.Text = minValue.ToString ();
 					FormatText ();
 					callTargetAndAction();
+					_value = textBox.Text;
 				}
 				else if (userValue > maxValue)
 				{
 					textBox.Text = maxValue.ToString ();
 					FormatText ();
 					callTargetAndAction();
+					_value = textBox.Text;
 				}
 				else textBox.Text = (string) _value;
 			}

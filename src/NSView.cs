@@ -332,6 +332,7 @@ namespace NextStep
         public void lockFocus()
         {
             NSGraphicsContext.currentContext().LockFocusOnATemporaryContext(this.winGraphicsContext, this.winBitmap);
+            requiresFlushToScreen = true;
         }		
         public void unlockFocus()
         {
@@ -720,7 +721,7 @@ namespace NextStep
 
             bool oldPaintingStatus = NSApplication.NSApp.isInPaintEvent;
             NSApplication.NSApp.isInPaintEvent = true;
-            NSRect rect = new NSRect(this.winControl.Bounds);
+            NSRect rect = new NSRect(this.winControl.ClientRectangle);
             if(optionalNSRect != null)
                 rect = (NSRect)optionalNSRect;
 

@@ -20,8 +20,8 @@ namespace NextStep.Tests
 			Assert.Equal(7 / 12f, colour.hueComponent(), 5);
 			Assert.Equal(2 / 3f, colour.saturationComponent(), 5);
 			Assert.Equal(0.6f, colour.brightnessComponent(), 5);
-			Color hue = NSColor.colorWithCalibratedHue(7 / 12f, 2 / 3f, 0.6f, 1).winColour;
-			Assert.True(hue.A == 255 && hue.R - 51 <= 1 && hue.G - 102 <= 1 && hue.B - 153 <= 1);
+			Color hue = NSColor.colorWithCalibratedHue(7 / 12f, 2 / 3f, 0.6f, 0.5f).winColour;
+			Assert.True(hue.A == 128 && hue.R - 51 <= 1 && hue.G - 102 <= 1 && hue.B - 153 <= 1);
 			Assert.Equal(Color.Red, NSColor.redColor().winColour);
 			Assert.Equal(1f, NSColor.blueColor().blueComponent());
 			Assert.True(NSColor.clearColor().isClearColour);
@@ -33,6 +33,7 @@ namespace NextStep.Tests
 				NSColor written = new NSColor(Color.FromArgb(v, v / 2, 255 - v, (v * 7) % 256));
 				Assert.Equal(written, new NSColor((string)written.description()));
 			}
+			Assert.Equal(NSColor.redColor(), new NSColor((string)NSColor.redColor().description()));
 
 			NSPasteboard pasteboard = NSPasteboard.generalPasteboard();
 			pasteboard.declareTypes(new NSArray(Constants_NS.NSColorPboardType), null);
@@ -47,7 +48,7 @@ namespace NextStep.Tests
 			NSFont font = NSFont.fontWithName("DejaVu Sans", 16);
 			NSFont big = NSFont.fontWithName("DejaVu Sans", 32);
 			Assert.Equal("DejaVu Sans", (string)font.fontName());
-			Assert.Equal(13f, font.pointSize());
+			Assert.Equal(16f, font.pointSize());
 			Assert.True(font.widthOfString("Hello") > 20);
 			Assert.True(font.widthOfString("Hello Hello") > font.widthOfString("Hello"));
 			Assert.True(big.widthOfString("Hello") > font.widthOfString("Hello"));
@@ -55,10 +56,10 @@ namespace NextStep.Tests
 			Assert.Equal((string)NSFont.fontWithName("Arial", 12).fontName(), (string)NSFont.fontWithName("Copperplate", 12).fontName());
 
 			NSFont system = NSFont.systemFontOfSize(12);
-			Assert.Equal(10f, system.pointSize());
+			Assert.Equal(12f, system.pointSize());
 			Assert.False(system.winFont.Bold);
 			Assert.True(NSFont.boldSystemFontOfSize(12).winFont.Bold);
-			Assert.Equal(10f, NSFont.boldSystemFontOfSize(12).pointSize());
+			Assert.Equal(12f, NSFont.boldSystemFontOfSize(12).pointSize());
 		}
 	}
 }

@@ -204,8 +204,11 @@ namespace NextStep.Tests
 				Assert.Equal(2, table.selectedRow());
 				table.deselectRow(2);
 				Assert.Equal("0", TableUi.Selected(table));
+				Rectangle first = grid.GetCellBounds(0, 0);
+				Assert.True(TestHost.Pump(() => ViewTests.ScreenArgb(table, first.Right - 3, first.Y + 3) == Color.Blue.ToArgb()));
 				table.deselectAll(null);
 				Assert.Equal(0, table.numberOfSelectedRows());
+				Assert.True(TestHost.Pump(() => ViewTests.ScreenArgb(table, first.Right - 3, first.Y + 3) == Color.White.ToArgb()));
 			}
 			finally { TableUi.Close(window); }
 		}

@@ -45,6 +45,9 @@ namespace NextStep.Tests
 			box.Text = "12";
 			Controls.Raise(box, "OnKeyPress", new KeyPressEventArgs('\r'));
 			Assert.Equal("10.00", box.Text);
+			box.Text = "x";
+			Controls.Raise(box, "OnKeyPress", new KeyPressEventArgs('\r'));
+			Assert.Equal("10.00", box.Text);
 			box.Text = "2.5";
 			Controls.Raise(box, "OnLeave", EventArgs.Empty);
 			Assert.Equal("2.50", box.Text);

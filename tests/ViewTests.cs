@@ -44,6 +44,8 @@ namespace NextStep.Tests
 			public override void drawRect(NSRect rect)
 			{
 				draws++;
+				NSColor.whiteColor().set();
+				Methods_NS.NSRectFill(rect);
 				NSColor.redColor().set();
 				Methods_NS.NSRectFill(new NSRect(10, 10, 30, 20));
 			}
@@ -182,12 +184,20 @@ namespace NextStep.Tests
 			int before = box.draws;
 			NSApplication.NSApp.ProcessWindowsEvent(box, new SEL("setNeedsDisplay:"), true);
 
-			// The fill at (10, 10, 30, 20) of an 80 high view is 50 to 70 down from its top.
+			// The fill at (10, 10, 30, 20) of an 80 high view is 50 to 70 down from its top; the rect given is the whole view.
 			Assert.True(TestHost.Pump(() => box.draws > before && ScreenArgb(box, 25, 60) == Color.Red.ToArgb()));
-			Assert.NotEqual(Color.Red.ToArgb(), ScreenArgb(box, 60, 60));
+			Assert.Equal(Color.White.ToArgb(), ScreenArgb(box, 3, 77));
+
+			// Drawing under lockFocus reaches the screen when the window is flushed.
+			box.lockFocus();
+			NSColor.blueColor().set();
+			Methods_NS.NSRectFill(new NSRect(50, 10, 20, 20));
+			box.unlockFocus();
+			window.flushWindow();
+			Assert.True(TestHost.Pump(() => ScreenArgb(box, 60, 60) == Color.Blue.ToArgb()));
 		}
 
-		static int ScreenArgb(NSView view, int x, int y)
+		internal static int ScreenArgb(NSView view, int x, int y)
 		{
 			using (Bitmap pixel = new Bitmap(1, 1))
 			using (Graphics g = Graphics.FromImage(pixel))
