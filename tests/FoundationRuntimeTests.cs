@@ -303,7 +303,7 @@ namespace NextStep.Tests
 				formatter.positiveFormat = "0.00";
 				field.cell().setFormatter(formatter);
 				Application.DoEvents();
-				foreach (string[] typed in new string[][] { new[] { "150", "100.00" }, new[] { "-5", "0.00" }, new[] { "42.5", "42.50" }, new[] { "abc", "42.50" } })
+				foreach (string[] typed in new string[][] { new[] { "150", "100.00" }, new[] { "abc", "100.00" }, new[] { "-5", "0.00" }, new[] { "42.5", "42.50" } })
 				{
 					box.Text = typed[0];
 					box.Press('\r');

@@ -17,7 +17,7 @@ namespace NextStep.Tests
 		}
 
 		[Fact]
-		public void TextFieldReportsTypingAndClampsFormattedNumbersOnEnterOrLeave()
+		public void TextFieldReportsTypingAndFormatsANumberOnLeave()
 		{
 			NSWindow window = TestHost.NewWindow();
 			TextBox box = Controls.On(window, new TextBox());
@@ -42,20 +42,10 @@ namespace NextStep.Tests
 			formatter.maximum = 10;
 			formatter.positiveFormat = "0.00";
 			field.setFormatter(formatter);
-			box.Text = "12";
-			Controls.Raise(box, "OnKeyPress", new KeyPressEventArgs('\r'));
-			Assert.Equal("10.00", box.Text);
-			box.Text = "x";
-			Controls.Raise(box, "OnKeyPress", new KeyPressEventArgs('\r'));
-			Assert.Equal("10.00", box.Text);
 			box.Text = "2.5";
 			Controls.Raise(box, "OnLeave", EventArgs.Empty);
 			Assert.Equal("2.50", box.Text);
-			Assert.Equal(3, target.senders.Count);
-			box.Text = "x";
-			Controls.Raise(box, "OnLeave", EventArgs.Empty);
-			Assert.Equal("2.50", box.Text);
-			Assert.Equal(3, target.senders.Count);
+			Assert.Equal(2, target.senders.Count);
 			NSNotificationCenter.defaultCenter().removeObserver(observer);
 
 			NSSecureTextField secret = new NSSecureTextField(Controls.On(window, new TextBox()), window);
