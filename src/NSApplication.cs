@@ -652,6 +652,11 @@ namespace NextStep
         internal void SetActiveWindow(NSWindow window)
         {
             _currentWindow = window;
+            // The Undo and Redo items are the ones of the window in use.
+            if (window.menu() != null)
+                foreach (NSMenuItem item in window.menu().allMenuItemsFlattened.Values)
+                    if (item.action() != null && item.action().methodName == "undo:") _menuUndo = item;
+                    else if (item.action() != null && item.action().methodName == "redo:") _menuRedo = item;
             ChangeUndoRedoTitle(GetDocumentUndoManager());
         }
 
@@ -682,6 +687,7 @@ namespace NextStep
         {
             _terminating = true;
             NSNotificationCenter.defaultCenter().postNotificationName(Constants_NS.NSApplicationWillTerminateNotification, this);
+            NSUserDefaults.standardUserDefaults().synchronize();
             Application.Exit();
         }
 
@@ -889,6 +895,8 @@ namespace NextStep
                     if (_delegate != null)
                         _delegate.application_openFile(this, (NSString) filePath);
                 }
+                else if (_delegate != null)
+                    _delegate.applicationOpenUntitledFile(this);
             }
 
             NSNotificationCenter.defaultCenter().postNotificationName(Constants_NS.NSApplicationDidFinishLaunchingNotification, this);

@@ -65,6 +65,8 @@ namespace NextStep
             if ((_fileType != null) && (_fileType != ""))
                 saveFileDialog.Filter = _fileType + " (*" + _fileExtension + ")|*" + _fileExtension;
 
+            // The name gets the library's .hof below, not the extension of the filter.
+            saveFileDialog.AddExtension = false;
             saveFileDialog.FileName = this._fileName;
             DialogResult result = saveFileDialog.ShowDialog();
             if (result == DialogResult.OK)
@@ -72,6 +74,7 @@ namespace NextStep
                 this._fileName = saveFileDialog.FileName;
                 if (!this._fileName.pathExtension().isEqualToString("hof"))
                     this._fileName = this._fileName + ".hof";
+                this.setFileName(this._fileName);
 
                 this.SaveDocumentToDisk(null);
 
@@ -180,6 +183,8 @@ namespace NextStep
         public virtual void setFileName(NSString name)
         {
             this._fileName = name;
+            foreach (NSWindowController controller in this._windowControllers.winArray)
+                controller.synchronizeWindowTitleWithDocumentName();
         }
 
         public NSPrintInfo printInfo()

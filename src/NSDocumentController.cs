@@ -95,7 +95,7 @@ namespace NextStep {
 						doc = (NSDocument)_documents.objectAtIndex(i);
 						if(!doc.isDocumentEdited()) continue;
                         doc._window_BringToFrontAndMaximize();
-						messageText = "Do you want to save the changes to \"" + doc.fileName() + "\" ?";
+						messageText = "Do you want to save the changes to \"" + doc.displayName() + "\" ?";
 						result = MessageBox.Show(messageText, "Document Studio", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
 
                         if(result == DialogResult.Yes) {
@@ -104,6 +104,7 @@ namespace NextStep {
 							if(!successful) return false;
 						}
 						else if(result == DialogResult.Cancel) return false;
+						else doc.updateChangeCount(NSDocumentChangeType.NSChangeCleared);
 					}
 				}
 

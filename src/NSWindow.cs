@@ -171,7 +171,7 @@ namespace NextStep {
 				if (saveSucceeded) {
 					_window.BringToFront();
 					if (_window.WindowState == FormWindowState.Minimized) _window.WindowState = FormWindowState.Normal;
-					string bodyMessage = "Do you want to save the changes to \"" + _controller._window_DocumentFilename(this) + "\" ?";
+					string bodyMessage = "Do you want to save the changes to \"" + _controller._window_DocumentDisplayName(this) + "\" ?";
 					DialogResult answer = MessageBox.Show(bodyMessage, _controller._window_DocumentDisplayName(this), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
 					if (answer == DialogResult.Yes) {
 						bool temp = doc.win_saveDocument(sender);

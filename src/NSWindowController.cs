@@ -51,7 +51,7 @@ namespace NextStep
 
 		public virtual NSString windowTitleForDocumentDisplayName(NSString displayName)
 		{
-			return "";
+			return displayName;
 		}
 
 		public virtual NSDocument document()

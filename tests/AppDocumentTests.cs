@@ -98,7 +98,8 @@ namespace NextStep.Tests
 		public void UntitledDocumentSavesThroughThePanel()
 		{
 			AppHost.errors.Clear();
-			NSDocumentController.setSharedDocumentController(new Notes());
+			Notes notes = new Notes();
+			NSDocumentController.setSharedDocumentController(notes);
 			Note doc = new Note();
 			doc.updateChangeCount(NSDocumentChangeType.NSChangeDone);
 			string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
@@ -112,6 +113,14 @@ namespace NextStep.Tests
 			Assert.Equal(path + ".hof", (string)doc.fileName());
 			Assert.Equal("saved", File.ReadAllText(path + ".hof"));
 			Assert.False(doc.isDocumentEdited());
+
+			File.WriteAllText(path + ".txt", "opened");
+			Note opened = Open(notes, path + ".txt");
+			string name = Path.GetFileNameWithoutExtension(path) + "7";
+			AppHost.Answer("Save", name);
+			Send(opened, "saveDocumentAs:");
+			Assert.Equal(Path.Combine(Path.GetTempPath(), name + ".hof"), (string)opened.fileName());
+			Assert.Equal(name, ((NSWindowController)opened.windowControllers().objectAtIndex(0)).window().winForm.Text);
 		}
 
 		[Fact]
@@ -161,6 +170,9 @@ namespace NextStep.Tests
 			Send(doc, "setText:", new NSString("two"));
 			AppHost.Answer("Cancel");
 			Assert.False(notes.win_autoSaveAllDocuments(null));
+			AppHost.Answer("No");
+			Assert.True(notes.win_autoSaveAllDocuments(null));
+			Assert.False(doc.isDocumentEdited());
 			Send(notes, "saveAllDocuments:");
 			Assert.Equal("two", File.ReadAllText(path));
 			Assert.True(notes.win_autoSaveAllDocuments(null));

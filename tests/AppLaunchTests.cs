@@ -34,8 +34,8 @@ namespace NextStep.Tests
 			finally { NSApplication.NSApp.setDelegate(null); }
 			string[] args = Environment.GetCommandLineArgs();
 			ArrayList expected = new ArrayList { "will", "did" };
-			if (args.Length == 1) expected.Insert(1, "untitled");
-			else if (File.Exists(args[1])) expected.Insert(1, "open " + args[1]);
+			if (args.Length > 1 && File.Exists(args[1])) expected.Insert(1, "open " + args[1]);
+			else expected.Insert(1, "untitled");
 			Assert.Equal(expected.ToArray(), launcher.log.ToArray());
 		}
 

@@ -94,6 +94,8 @@ namespace NextStep.Tests
 			menu.RegisterWindowsMenuItem(undo, "undo:");
 			menu.RegisterWindowsMenuItem(redo, "redo:");
 			controller.setMenu(menu);
+			new NSMenu(new MainMenu()).RegisterWindowsMenuItem(new MenuItem("&Undo"), "undo:");
+			((AppForm)controller.window().winForm).RaiseActivated();
 
 			act.PerformClick();
 			fire.PerformClick();
