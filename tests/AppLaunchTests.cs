@@ -58,7 +58,7 @@ namespace NextStep.Tests
 			return found;
 		}
 
-		/// <summary>The example program, started with a file and without one: it opens the file, or an untitled document, at launch, and quits on its Quit key.</summary>
+		/// <summary>The example program, started with a file, without one and with a missing one: it opens the file, or an untitled document, at launch, and quits on its Quit key.</summary>
 		[Fact]
 		public void ExampleOpensTheFileItIsGivenOrAnUntitledDocumentAndQuits()
 		{
@@ -67,7 +67,7 @@ namespace NextStep.Tests
 			string file = Path.Combine(dir, "launched.hof");
 			File.WriteAllText(file, "text");
 			string exe = Path.Combine(Path.GetDirectoryName(typeof(AppLaunchTests).Assembly.Location), "TextEdit.exe");
-			foreach (string[] start in new[] { new[] { "\"" + file + "\"", "launched" }, new[] { "", "Untitled1" } })
+			foreach (string[] start in new[] { new[] { "\"" + file + "\"", "launched" }, new[] { "", "Untitled1" }, new[] { "\"" + file + ".missing\"", "Untitled1" } })
 			{
 				Process example = AppHost.Run("mono", "\"" + exe + "\" " + start[0]);
 				try
