@@ -527,6 +527,9 @@ namespace NextStep
             if (sets.Landscape) dest = new Rectangle(sets.Margins.Left, sets.Margins.Bottom, sets.PaperSize.Height - sets.Margins.Bottom - sets.Margins.Top, sets.PaperSize.Width - sets.Margins.Left - sets.Margins.Right);
             else dest = new Rectangle(sets.Margins.Left, sets.Margins.Top, sets.PaperSize.Width - sets.Margins.Left - sets.Margins.Right, sets.PaperSize.Height - sets.Margins.Bottom - sets.Margins.Top);
             g.DrawImage(NSGraphicsContext.currentContext().currentWinBitmap, dest, 0, 0, NSGraphicsContext.currentContext().currentWinBitmap.Width, NSGraphicsContext.currentContext().currentWinBitmap.Height, GraphicsUnit.Pixel);
+            // Mono's printer keeps a link to the back buffer it drew, which crashes the program when the
+            // buffer is freed before its Graphics (at a collection or exit); a flush cuts the link.
+            winGraphicsContext.Flush();
             results.usesOwnbitmap = true;
             results.hasMorePages = false;
             return results;

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Xunit;
@@ -101,7 +102,7 @@ namespace NextStep.Tests
 		}
 
 		[Fact]
-		public void WithPanelsTheViewIsDrawnIntoThePrintPreview()
+		public void TheViewIsDrawnIntoThePrintPreviewAndOnThePrinter()
 		{
 			NSWindow window = TestHost.NewWindow();
 			Drawing view = new Drawing();
@@ -123,7 +124,18 @@ namespace NextStep.Tests
 			NSSize page = info.paperSize();
 			Assert.Equal(page.width - info.leftMargin() - info.rightMargin(), view.drawn.size.width, 2);
 			Assert.Equal(page.height - info.topMargin() - info.bottomMargin(), view.drawn.size.height, 2);
+
+			// Printed without panels, the program runs on when a collection or exit frees the view's
+			// back buffer before its Graphics (a buffer this big is unmapped when freed).
+			view.setFrame(Methods_NS.NSMakeRect(0, 0, 3000, 3000));
+			string[] before = PrintedBefore();
+			operation = NSPrintOperation.printOperationWithView(view, info);
+			operation.setShowPanels(false);
+			operation.runOperationModalForWindow(window, null, null, null);
+			Assert.Single(PrintedPages(before));
 			window.winForm.Close();
+			foreach (string buffer in new string[] { "_backBufferBitmap", "_backBufferContext" })
+				((IDisposable)typeof(NSView).GetField(buffer, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view)).Dispose();
 		}
 	}
 }
