@@ -96,7 +96,7 @@ namespace NextStep
                     foreach (DataGridTextStyle eachColumn in this.winControl.TableStyles[0].GridColumnStyles)
                     {
                         width = eachColumn.Width;
-                        eachRect.origin.x = x + info.leftMargin() + startX;
+                        eachRect.origin.x = x + e.MarginBounds.Left + startX;
                         eachRect.origin.y = y - pageTopOffset + e.MarginBounds.Top;
 
                         eachRect.size.width = width;
@@ -104,7 +104,7 @@ namespace NextStep
                         //Drop the line if it is outside the page.
                         if (eachRect.origin.y >= e.MarginBounds.Top)
                         {
-                            if (eachRect.origin.y <= e.MarginBounds.Bottom)
+                            if (eachRect.origin.y < e.MarginBounds.Bottom)
                             {
                                 eachColumn.Paint(g, (Rectangle)eachRect, row);
 

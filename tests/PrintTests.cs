@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -15,7 +16,7 @@ namespace NextStep.Tests
 	{
 		public class Rows : NSObject, INSTableDataSource
 		{
-			public int numberOfRowsInTableView(NSTableView aTableView) { return 90; }
+			public int numberOfRowsInTableView(NSTableView aTableView) { return 100; }
 			public NSObject tableView_objectValueforTableColumn_row(NSTableView aTableView, NSTableColumn aTableColumn, int rowIndex) { return (NSString)("Row " + rowIndex); }
 		}
 
@@ -46,6 +47,7 @@ namespace NextStep.Tests
 		}
 
 		static string printed = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
+		static string lastPrinted;
 
 		/// <summary>Waits for the PDF printer's next file and gives the share of dark pixels on each page.</summary>
 		static double[] PrintedPages(string[] before)
@@ -59,6 +61,7 @@ namespace NextStep.Tests
 				if (pdf == null) System.Threading.Thread.Sleep(200);
 			}
 			Assert.NotNull(pdf);
+			lastPrinted = pdf;
 			string prefix = Path.Combine(Path.GetTempPath(), "printed" + Guid.NewGuid());
 			Process.Start(new ProcessStartInfo("pdftoppm", "-r 20 -gray \"" + pdf + "\" " + prefix) { UseShellExecute = false }).WaitForExit();
 			return Directory.GetFiles(Path.GetDirectoryName(prefix), Path.GetFileName(prefix) + "*.pgm").OrderBy(f => f).Select(f => {
@@ -89,6 +92,11 @@ namespace NextStep.Tests
 			document.table.addTableColumn(new NSTableColumn("Name", "name", 150));
 			document.table.setDataSource(new Rows());
 			document.table.BuildListCallback(null);
+			// A margin box of 960 hundredths of an inch (691.2 points, the margin being cut to whole
+			// hundredths), which 60 rows of 16 fill exactly.
+			NSPrintInfo info = new NSPrintInfo();
+			info.setBottomMargin(info.paperSize().height - info.topMargin() - 691.1f);
+			document.setPrintInfo(info);
 			Application.DoEvents();
 			string[] before = PrintedBefore();
 
@@ -98,6 +106,12 @@ namespace NextStep.Tests
 			double[] pages = PrintedPages(before);
 			Assert.Equal(2, pages.Length);
 			Assert.All(pages, dark => Assert.InRange(dark, 0.001, 0.2));
+			// Each row printed once, and the column of 150 hundredths (108 points) centred.
+			Process text = Process.Start(new ProcessStartInfo("pdftotext", "-bbox \"" + lastPrinted + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
+			MatchCollection rows = Regex.Matches(text.StandardOutput.ReadToEnd(), "xMin=\"([0-9.]+)\"[^>]*>Row<");
+			Assert.Equal(100, rows.Count);
+			double left = (info.paperSize().width - 108) / 2;
+			Assert.All(rows.Cast<Match>(), row => Assert.InRange(double.Parse(row.Groups[1].Value, CultureInfo.InvariantCulture), left - 2, left + 2));
 			document.window.winForm.Close();
 		}
 
