@@ -410,8 +410,8 @@ namespace NextStep
                 if (this is NSView)
                 {
                     NSView v = (NSView)this;
-                    Point p = FindThisControlsWindowCoordinates();
-                    NSPoint dst = new NSPoint(e.X - p.X, NSGraphicsContext.FlipY(e.Y - p.Y, v.frame().size));
+                    Point p = winControl.PointToClient(new Point(e.X, e.Y));
+                    NSPoint dst = new NSPoint(p.X, NSGraphicsContext.FlipY(p.Y, v.frame().size));
                     NSPasteboard pasteBoard = NSPasteboard.pasteboardWithName(Constants_NS.NSDragPboard);
                     NSDraggingInfo info = new NSDraggingInfo();
                     info._draggingPasteboard = pasteBoard;

@@ -35,6 +35,9 @@ namespace NextStep.Tests
 		{
 			NSWindow window = TestHost.NewWindow();
 			window.winForm.SetBounds(0, 0, 400, 300);
+			// A host's window has its menu, which lies in the window's frame, like a window manager's title bar.
+			window.winForm.Menu = new MainMenu();
+			window.winForm.Menu.MenuItems.Add("&File");
 			NSView content = new NSView();
 			content.winControl.Dock = DockStyle.Fill;
 			window.setContentView(content);
