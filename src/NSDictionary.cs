@@ -130,7 +130,7 @@ namespace NextStep
             else
             {
                 value.winString = value.winString.Replace("\"", "\\\"");
-                if (value.hasWhiteSpaceChars() || value.winString.IndexOfAny(new char[] { ',', ';', '(', '{', '[' }) >= 0)
+                if (value.hasWhiteSpaceChars() || value.winString.IndexOfAny(new char[] { ',', ';', '(', '{', '[', ')', '}', ']' }) >= 0)
                     value.winString = "\"" + value.winString + "\"";
             }
             return value.winString;

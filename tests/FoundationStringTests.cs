@@ -104,8 +104,9 @@ namespace NextStep.Tests
 			NSMutableDictionary inner = new NSMutableDictionary();
 			inner.setObject((NSString)"v w", (NSString)"inner key");
 			NSMutableArray nested = new NSMutableArray();
-			nested.addObject((NSString)"p");
+			nested.addObject((NSString)"p)");
 			nested.addObject((NSString)"q r");
+			nested.addObject((NSString)"s}]");
 			NSMutableArray list = new NSMutableArray();
 			foreach (string item in new string[] { "a", "b c", "x,y", "semi;colon", "(paren)", "say \"hi\"", "" })
 				list.addObject((NSString)item);
@@ -134,7 +135,7 @@ namespace NextStep.Tests
 				Assert.Equal(list.objectAtIndex(i).ToString(), listBack.objectAtIndex(i).ToString());
 			Assert.Equal("v w", ((NSDictionary)listBack.objectAtIndex(7)).objectForKey((NSString)"inner key").ToString());
 			Assert.True(((NSData)listBack.objectAtIndex(8)).isEqualToData(new NSData(new byte[] { 1, 2, 3, 250 })));
-			Assert.Equal("q r", ((NSArray)listBack.objectAtIndex(9)).objectAtIndex(1).ToString());
+			Assert.Equal("p)|q r|s}]", (string)((NSArray)listBack.objectAtIndex(9)).componentsJoinedByString("|"));
 
 			// the same text read by the converters, untrimmed as the writers leave it
 			Assert.Equal(6, NSString.convertStringToDictionary(text).count());
