@@ -215,7 +215,8 @@ namespace NextStep
             stkActionListUndo.Clear();
             stkActionListRedo.Clear();
 
-            currentGroup.clear();
+            if (currentGroup != null)
+                currentGroup.clear();
  
             // then reset our trackers
             this.bRedoPerformed = false;

@@ -123,6 +123,13 @@ namespace NextStep.Tests
 				Send(model, "forget");
 				Assert.False(manager.canUndo());
 				Assert.Equal("&Undo", (string)manager.undoMenuItemTitle());
+
+				// and between passes
+				Send(model, "edit:", (NSString)"fourth");
+				Send(model, "undo");
+				model.forget();
+				Assert.False(manager.canUndo());
+				Assert.False(manager.canRedo());
 			}
 			finally
 			{
