@@ -1,7 +1,9 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Xunit;
@@ -14,7 +16,7 @@ namespace NextStep.Tests
 	{
 		public class Rows : NSObject, INSTableDataSource
 		{
-			public int numberOfRowsInTableView(NSTableView aTableView) { return 90; }
+			public int numberOfRowsInTableView(NSTableView aTableView) { return 100; }
 			public NSObject tableView_objectValueforTableColumn_row(NSTableView aTableView, NSTableColumn aTableColumn, int rowIndex) { return (NSString)("Row " + rowIndex); }
 		}
 
@@ -45,6 +47,7 @@ namespace NextStep.Tests
 		}
 
 		static string printed = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
+		static string lastPrinted;
 
 		/// <summary>Waits for the PDF printer's next file and gives the share of dark pixels on each page.</summary>
 		static double[] PrintedPages(string[] before)
@@ -58,6 +61,7 @@ namespace NextStep.Tests
 				if (pdf == null) System.Threading.Thread.Sleep(200);
 			}
 			Assert.NotNull(pdf);
+			lastPrinted = pdf;
 			string prefix = Path.Combine(Path.GetTempPath(), "printed" + Guid.NewGuid());
 			Process.Start(new ProcessStartInfo("pdftoppm", "-r 20 -gray \"" + pdf + "\" " + prefix) { UseShellExecute = false }).WaitForExit();
 			return Directory.GetFiles(Path.GetDirectoryName(prefix), Path.GetFileName(prefix) + "*.pgm").OrderBy(f => f).Select(f => {
@@ -88,6 +92,11 @@ namespace NextStep.Tests
 			document.table.addTableColumn(new NSTableColumn("Name", "name", 150));
 			document.table.setDataSource(new Rows());
 			document.table.BuildListCallback(null);
+			// A margin box of 960 hundredths of an inch (691.2 points, the margin being cut to whole
+			// hundredths), which 60 rows of 16 fill exactly.
+			NSPrintInfo info = new NSPrintInfo();
+			info.setBottomMargin(info.paperSize().height - info.topMargin() - 691.1f);
+			document.setPrintInfo(info);
 			Application.DoEvents();
 			string[] before = PrintedBefore();
 
@@ -97,11 +106,17 @@ namespace NextStep.Tests
 			double[] pages = PrintedPages(before);
 			Assert.Equal(2, pages.Length);
 			Assert.All(pages, dark => Assert.InRange(dark, 0.001, 0.2));
+			// Each row printed once, and the column of 150 hundredths (108 points) centred.
+			Process text = Process.Start(new ProcessStartInfo("pdftotext", "-bbox \"" + lastPrinted + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
+			MatchCollection rows = Regex.Matches(text.StandardOutput.ReadToEnd(), "xMin=\"([0-9.]+)\"[^>]*>Row<");
+			Assert.Equal(100, rows.Count);
+			double left = (info.paperSize().width - 108) / 2;
+			Assert.All(rows.Cast<Match>(), row => Assert.InRange(double.Parse(row.Groups[1].Value, CultureInfo.InvariantCulture), left - 2, left + 2));
 			document.window.winForm.Close();
 		}
 
 		[Fact]
-		public void WithPanelsTheViewIsDrawnIntoThePrintPreview()
+		public void TheViewIsDrawnIntoThePrintPreviewAndOnThePrinter()
 		{
 			NSWindow window = TestHost.NewWindow();
 			Drawing view = new Drawing();
@@ -123,7 +138,18 @@ namespace NextStep.Tests
 			NSSize page = info.paperSize();
 			Assert.Equal(page.width - info.leftMargin() - info.rightMargin(), view.drawn.size.width, 2);
 			Assert.Equal(page.height - info.topMargin() - info.bottomMargin(), view.drawn.size.height, 2);
+
+			// Printed without panels, the program runs on when a collection or exit frees the view's
+			// back buffer before its Graphics (a buffer this big is unmapped when freed).
+			view.setFrame(Methods_NS.NSMakeRect(0, 0, 3000, 3000));
+			string[] before = PrintedBefore();
+			operation = NSPrintOperation.printOperationWithView(view, info);
+			operation.setShowPanels(false);
+			operation.runOperationModalForWindow(window, null, null, null);
+			Assert.Single(PrintedPages(before));
 			window.winForm.Close();
+			foreach (string buffer in new string[] { "_backBufferBitmap", "_backBufferContext" })
+				((IDisposable)typeof(NSView).GetField(buffer, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view)).Dispose();
 		}
 	}
 }
