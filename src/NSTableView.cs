@@ -272,7 +272,7 @@ namespace NextStep
 					_selectedRows.Add(toToggle);
 				}
 
-                NSGraphicsContext.currentContext().InvalidateControl(this.winControl);
+                this.winControl.Invalidate();
             }
 
 

@@ -181,6 +181,14 @@ namespace NextStep.Tests
 				NSNotificationCenter.defaultCenter().addObserver(del, delegate(NSNotification n) { posted++; }, Constants_NS.NSTableViewSelectionDidChangeNotification, table);
 				DataGrid grid = table.winControl;
 
+				// The row selected at the reload is painted selected, and stays so when clicked.
+				Rectangle first = grid.GetCellBounds(0, 0);
+				Assert.Equal("0", TableUi.Selected(table));
+				Assert.True(TestHost.Pump(() => ViewTests.ScreenArgb(table, first.Right - 3, first.Y + 3) == Color.Blue.ToArgb()));
+				TestHost.Xdo("mousemove " + TableUi.Cell(grid, 0, 0) + " click 1");
+				Assert.True(TestHost.Pump(() => del.log.Count == 1));
+				Assert.True(TestHost.Pump(() => ViewTests.ScreenArgb(table, first.Right - 3, first.Y + 3) == Color.Blue.ToArgb()));
+				del.log.Clear();
 				TestHost.Xdo("mousemove " + TableUi.Cell(grid, 1, 0) + " click 1");
 				Assert.True(TestHost.Pump(() => del.log.Count == 2));
 				Assert.Equal("changed 1,clicked name", string.Join(",", del.log.ToArray()));
@@ -204,7 +212,6 @@ namespace NextStep.Tests
 				Assert.Equal(2, table.selectedRow());
 				table.deselectRow(2);
 				Assert.Equal("0", TableUi.Selected(table));
-				Rectangle first = grid.GetCellBounds(0, 0);
 				Assert.True(TestHost.Pump(() => ViewTests.ScreenArgb(table, first.Right - 3, first.Y + 3) == Color.Blue.ToArgb()));
 				table.deselectAll(null);
 				Assert.Equal(0, table.numberOfSelectedRows());
