@@ -90,6 +90,7 @@ namespace NextStep {
 				if(saveSuccessful) {
 					String messageText;
 					DialogResult result;
+					ArrayList answeredNo = new ArrayList();
 
 					for(int i = 0; i < docCount; i++) {
 						doc = (NSDocument)_documents.objectAtIndex(i);
@@ -104,8 +105,9 @@ namespace NextStep {
 							if(!successful) return false;
 						}
 						else if(result == DialogResult.Cancel) return false;
-						else doc.updateChangeCount(NSDocumentChangeType.NSChangeCleared);
+						else answeredNo.Add(doc);
 					}
+					foreach(NSDocument no in answeredNo) no.updateChangeCount(NSDocumentChangeType.NSChangeCleared);
 				}
 
 

@@ -170,9 +170,16 @@ namespace NextStep.Tests
 			Send(doc, "setText:", new NSString("two"));
 			AppHost.Answer("Cancel");
 			Assert.False(notes.win_autoSaveAllDocuments(null));
-			AppHost.Answer("No");
+			// "No" for the first and "Cancel" for the second keeps both edited; "No" for both quits.
+			Note other = Open(notes, NewFile("three"));
+			Send(other, "setText:", new NSString("four"));
+			AppHost.Answer("No").Disposed += delegate { AppHost.Answer("Cancel"); };
+			Assert.False(notes.win_autoSaveAllDocuments(null));
+			Assert.True(doc.isDocumentEdited());
+			AppHost.Answer("No").Disposed += delegate { AppHost.Answer("No"); };
 			Assert.True(notes.win_autoSaveAllDocuments(null));
 			Assert.False(doc.isDocumentEdited());
+			Assert.False(other.isDocumentEdited());
 			Send(notes, "saveAllDocuments:");
 			Assert.Equal("two", File.ReadAllText(path));
 			Assert.True(notes.win_autoSaveAllDocuments(null));
@@ -180,7 +187,7 @@ namespace NextStep.Tests
 			Notes next = new Notes();
 			next.recentMenuItem = new MenuItem("Recent");
 			next._windows_Load_Recent();
-			Assert.Equal(new[] { path, "Clear All" }, Titles(next.recentMenuItem));
+			Assert.Equal(new[] { (string)other.fileName(), path, "Clear All" }, Titles(next.recentMenuItem));
 			next.clearRecentDocuments(null);
 			Assert.Empty(Titles(next.recentMenuItem));
 			Notes last = new Notes();
