@@ -76,12 +76,12 @@ namespace NextStep
                     this._fileName = this._fileName + ".hof";
                 this.setFileName(this._fileName);
 
-                this.SaveDocumentToDisk(null);
+                bool saved = this.SaveDocumentToDisk(null);
 
                 if ((delegate_ != null) && (didSaveSelector != null))
-                    didSaveSelector.performSelectorWithParams(delegate_, this, true, contextInfo);
+                    didSaveSelector.performSelectorWithParams(delegate_, this, saved, contextInfo);
 
-                return true;
+                return saved;
             }
             return false;
         }
@@ -297,7 +297,7 @@ namespace NextStep
         {
             bool returnSuccessfulSave = true;
             if (this._fileName != null && this._fileName != "" && !isNewDocument)
-                SaveDocumentToDisk(sender);
+                returnSuccessfulSave = SaveDocumentToDisk(sender);
             else
             {
                 this._window_BringToFrontAndMaximize();
@@ -312,7 +312,7 @@ namespace NextStep
             return returnSuccessfulSave;
         }
 
-        private void SaveDocumentToDisk(NSObject sender)
+        private bool SaveDocumentToDisk(NSObject sender)
         {
             try
             {
@@ -322,11 +322,13 @@ namespace NextStep
                 fs.Write(outData, 0, outData.Length);
                 fs.Close();
                 isNewDocument = false;
+                return true;
             }
             catch (UnauthorizedAccessException)
             {
                 MessageBox.Show("Document could not be saved.", "Save Error", MessageBoxButtons.OK,
                                 MessageBoxIcon.Warning);
+                return false;
             }
         }
 

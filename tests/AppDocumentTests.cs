@@ -108,6 +108,11 @@ namespace NextStep.Tests
 			AppHost.Answer("Cancel");
 			Send(doc, "saveDocument:");
 			Assert.True(doc.isDocumentEdited());
+			Directory.CreateDirectory(path + ".hof");
+			AppHost.Answer("Save", path).Disposed += delegate { AppHost.Answer("OK"); };
+			Send(doc, "saveDocumentAs:");
+			Assert.True(doc.isDocumentEdited());
+			Directory.Delete(path + ".hof");
 			AppHost.Answer("Save", path);
 			Send(doc, "saveDocumentAs:");
 			Assert.Equal(path + ".hof", (string)doc.fileName());
@@ -138,6 +143,13 @@ namespace NextStep.Tests
 			window.performClose(null);
 			Assert.True(window.isVisible());
 			Assert.True(doc.isDocumentEdited());
+			// A save that is denied keeps the window and its edits.
+			doc.setFileName(Path.GetTempPath());
+			AppHost.Answer("Yes").Disposed += delegate { AppHost.Answer("OK"); };
+			window.performClose(null);
+			Assert.True(window.isVisible());
+			Assert.True(doc.isDocumentEdited());
+			doc.setFileName(path);
 			AppHost.Answer("Yes");
 			window.performClose(null);
 			Assert.True(window.isWindowClosed);
