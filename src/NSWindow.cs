@@ -318,7 +318,7 @@ namespace NextStep {
 		}
 		public virtual bool isMinimized () { return winForm.WindowState == FormWindowState.Minimized; }
 		public virtual bool isMaximized () { return winForm.WindowState == FormWindowState.Maximized;}
-		public virtual void Maximize () { winForm.WindowState = FormWindowState.Normal;}
+		public virtual void Maximize () { winForm.WindowState = FormWindowState.Maximized;}
 		public virtual void orderFront (NSObject sender) {
             if (_window != null) _window.BringToFront();
 		}

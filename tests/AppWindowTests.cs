@@ -73,6 +73,9 @@ namespace NextStep.Tests
 			window.setFrameUsingName("AppWindowTests");
 			Assert.Equal(new NSRect(20, 300, 300, 200), window.frame());
 			window.performClose(null);
+			NSWindow hidden = AppHost.Load(new NSWindowController()).getWindow();
+			hidden.Maximize();
+			Assert.True(hidden.isMaximized());
 		}
 
 		[Fact]
