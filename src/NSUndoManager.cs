@@ -245,7 +245,7 @@ namespace NextStep
                 ActionInfoGroup currentGroup = (ActionInfoGroup)stkActionListRedo.Peek();
                 currentGroup.setActionName(actionName.winString);
             }
-            else
+            else if (this.currentGroup != null)
             {
                 if (this.currentGroup.Count == 0)
                     dummy(); // add one to get things going

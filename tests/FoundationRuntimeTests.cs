@@ -130,6 +130,8 @@ namespace NextStep.Tests
 				model.forget();
 				Assert.False(manager.canUndo());
 				Assert.False(manager.canRedo());
+				model.edit("fifth");
+				Assert.Equal("fifth", model.name);
 			}
 			finally
 			{
