@@ -463,13 +463,16 @@ namespace NextStep
                             if (!window.isMinimized())
                                 returnList.Add(window);
                         }
+                        previusRegion.Dispose();
                         if (window.isMaximized() && counter == 0)
                         {
                             break;
                         }
                         counter++;
                     }
+                    g.Dispose();
                 }
+                totalWindowRegion.Dispose();
             }
             
             // return new filtered list.
