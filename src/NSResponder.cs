@@ -227,19 +227,23 @@ namespace NextStep
         }
         protected void _winControl_MouseDown(object sender, MouseEventArgs e)
         {
-            if (last_Mouse_Button == e.Button && e.X > last_Mouse_X - 10 && e.X < last_Mouse_X + 10 && e.Y > last_Mouse_Y - 10 && e.Y < last_Mouse_Y + 10)
-                _mouseClickCount++;
-            else
-                _mouseClickCount = 1;
-            last_Mouse_X = e.X;
-            last_Mouse_Y = e.Y;
-            last_Mouse_Button = e.Button;
-            if (this._mouseClickTimer != null)
+            // The timer's callback runs on a pool thread: it takes the same lock.
+            lock (this)
             {
-                _mouseClickTimer.Dispose();
-                _mouseClickTimer = null;
+                if (last_Mouse_Button == e.Button && e.X > last_Mouse_X - 10 && e.X < last_Mouse_X + 10 && e.Y > last_Mouse_Y - 10 && e.Y < last_Mouse_Y + 10)
+                    _mouseClickCount++;
+                else
+                    _mouseClickCount = 1;
+                last_Mouse_X = e.X;
+                last_Mouse_Y = e.Y;
+                last_Mouse_Button = e.Button;
+                if (this._mouseClickTimer != null)
+                {
+                    _mouseClickTimer.Dispose();
+                    _mouseClickTimer = null;
+                }
+                _mouseClickTimer = new System.Threading.Timer(new System.Threading.TimerCallback(mouseClickTimerCallback), null, 500, -1);
             }
-            _mouseClickTimer = new System.Threading.Timer(new System.Threading.TimerCallback(mouseClickTimerCallback), null, 500, -1);
             NSEvent evt = new NSEvent(e.Button == MouseButtons.Left ? NSEventType.NSLeftMouseDown : e.Button == MouseButtons.Right ? NSEventType.NSRightMouseDown : NSEventType.NSOtherMouseDown, e, this);
             evt.setClickCount(_mouseClickCount);
 
@@ -281,11 +285,14 @@ namespace NextStep
         }
         private void mouseClickTimerCallback(object obj)
         {
-            if (this._mouseClickTimer != null)
+            lock (this)
             {
-                _mouseClickTimer.Dispose();
-                _mouseClickTimer = null;
-                _mouseClickCount = 0;
+                if (this._mouseClickTimer != null)
+                {
+                    _mouseClickTimer.Dispose();
+                    _mouseClickTimer = null;
+                    _mouseClickCount = 0;
+                }
             }
         }
         private void _winControl_MouseEnter(object sender, EventArgs e)
