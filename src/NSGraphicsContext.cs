@@ -329,7 +329,8 @@ public void Initialize()
     /// </summary>
     private static NSGraphicsContext _currentContext;
 
-    private static NSGraphicsContext _backedUpContext;
+    private static System.Collections.Generic.Stack<NSGraphicsContext> _backedUpContexts = new System.Collections.Generic.Stack<NSGraphicsContext>();
+    private GraphicsState _savedWinState;
     private Graphics _temporyContextFocus;
     private Bitmap _temporaryBitmap;
     private NSView _viewOfCurrentContext;
@@ -355,8 +356,8 @@ public void Initialize()
     }
     
     /// <summary>
-    /// Backs up the single global variables, so that the graphics state on the same context of these vars can be saved.
-    /// We assume that saving/restoring can't be done to different graphics pages (the only other reason for a non-global context).
+    /// Pushes a copy of the current context, with the clip and transform of its graphics, so that nested saves
+    /// are restored in turn.
     /// </summary>
     public void saveGraphicsState()
     {
@@ -364,17 +365,14 @@ public void Initialize()
     }
 
     /// <summary>
-    /// Backs up the single global variables, so that the graphics state on the same context of these vars can be saved.
-    /// We assume that saving/restoring can't be done to different graphics pages (the only other reason for a non-global context).
+    /// Pushes a copy of the current context, with the clip and transform of its graphics, so that nested saves
+    /// are restored in turn.
     /// </summary>
     public static void saveGraphicsState_()
     {
-        _backedUpContext = new NSGraphicsContext(_currentContext._viewOfCurrentContext);
-        _backedUpContext._cachedImage = _currentContext._cachedImage;
-        _backedUpContext._cachedImageRect = _currentContext._cachedImageRect;
-        _backedUpContext._currentColour = _currentContext._currentColour;
-        _backedUpContext._currentMatrix = _currentContext._currentMatrix;
-        _backedUpContext._delegate = _currentContext._delegate;
+        NSGraphicsContext backup = (NSGraphicsContext)_currentContext.MemberwiseClone();
+        backup._savedWinState = _currentContext.currentWinContext.Save();
+        _backedUpContexts.Push(backup);
     }
     
     /// <summary>
@@ -409,16 +407,19 @@ public void Initialize()
         _temporaryBitmap = null;
     }
     /// <summary>
-    /// Restores the single global variables with the last saved graphics state.
+    /// Restores the last saved graphics state, with the clip and transform of its graphics.
     /// </summary>
     public static void restoreGraphicsState_()
     {
-        if(_backedUpContext != null)
-            _currentContext = _backedUpContext;
+        if(_backedUpContexts.Count > 0)
+        {
+            _currentContext = _backedUpContexts.Pop();
+            _currentContext.currentWinContext.Restore(_currentContext._savedWinState);
+        }
     }
 
     /// <summary>
-    /// Restores the single global variables with the last saved graphics state.
+    /// Restores the last saved graphics state, with the clip and transform of its graphics.
     /// </summary>
     public void restoreGraphicsState()
     {

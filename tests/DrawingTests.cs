@@ -68,8 +68,12 @@ namespace NextStep.Tests
 				NSColor.greenColor().set();
 				g.clipRect(new RectangleF(70, 5, 10, 10));
 				Methods_NS.NSRectFill(new NSRect(65, 0, 30, 30));
+				NSGraphicsContext.currentContext().saveGraphicsState();
+				NSColor.redColor().set();
+				NSGraphicsContext.currentContext().restoreGraphicsState();
 				g.restoreGraphicsState();
 				g = NSGraphicsContext.currentContext();
+				g.RectFill(85, 40, 10, 10); // nested states restored in turn, and the clip with them
 				g.setClip(new RectangleF(0, 0, 100, 60));
 				g.RectFill(70, 40, 10, 10);
 				GraphicsPath topLeft = new GraphicsPath();
@@ -91,6 +95,7 @@ namespace NextStep.Tests
 			Assert.Equal(Lime, At(b, 75, 10));
 			Assert.Equal(White, At(b, 67, 2));
 			Assert.Equal(Blue, At(b, 75, 45));
+			Assert.Equal(Blue, At(b, 90, 45));
 			Assert.Equal(Red, At(b, 10, 55));
 			Assert.Equal(White, At(b, 40, 55));
 			Assert.Equal(0, DrawView.At(b, 17, 10).A);
@@ -194,14 +199,18 @@ namespace NextStep.Tests
 				NSGraphicsContext.currentContext().clear(NSColor.whiteColor());
 				NSAffineTransform transform = NSAffineTransform.transform();
 				transform.translateXBy(30, 20);
-				transform.concat();
 				NSColor.redColor().set();
+				NSGraphicsContext.currentContext().saveGraphicsState();
+				transform.concat();
 				NSGraphicsContext.currentContext().RectFill(0, 30, 10, 10);
+				NSGraphicsContext.currentContext().restoreGraphicsState();
+				NSGraphicsContext.currentContext().RectFill(0, 0, 10, 10);
 			});
 
 			// As written, the translation applies after the flip: 30 to the right and 20 down.
 			Assert.Equal(Red, b.GetPixel(35, 45).ToArgb());
 			Assert.Equal(White, b.GetPixel(5, 25).ToArgb());
+			Assert.Equal(Red, b.GetPixel(5, 55).ToArgb()); // the saved state is restored untranslated
 		}
 	}
 }

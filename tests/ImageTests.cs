@@ -67,6 +67,8 @@ namespace NextStep.Tests
 			canvas.lockFocus();
 			NSColor.greenColor().set();
 			NSGraphicsContext.currentContext().RectFill(0, 0, 22, 6);
+			NSGraphicsContext.currentContext().saveGraphicsState();
+			NSGraphicsContext.currentContext().restoreGraphicsState(); // drawing still goes into the image
 			halves.compositeToPoint(new NSPoint(0, 0), NSCompositingOperation.NSCompositeCopy);
 			halves.compositeToPoint(new NSPoint(5, 0), new NSRect(0, 0, 4, 3), NSCompositingOperation.NSCompositeCopy);
 			halves.compositeToPoint(new NSPoint(10, 0), new NSRect(0, 3, 4, 3), NSCompositingOperation.NSCompositeCopy);
