@@ -12,7 +12,7 @@ namespace NextStep
 	public class NSBezierPath : NSObject
 	{
 		private static NSRect _rect;
-		private Point _currentPoint;
+		private NSPoint _currentPoint;
 		private GraphicsPath _bezierPath;
 		private float _lineWidth = 1;
 
@@ -68,10 +68,10 @@ namespace NextStep
 
 		public void relativeLineToPoint(NSPoint point)
 		{
-			Point p = _currentPoint;
-			point.x += p.X;
-			point.y += p.Y;
-			_bezierPath.AddLine(p, point);
+			NSPoint p = _currentPoint;
+			point.x += p.x;
+			point.y += p.y;
+			_bezierPath.AddLine(p.x, p.y, point.x, point.y);
 			_currentPoint = point;
 		}
 
@@ -100,7 +100,7 @@ namespace NextStep
 
 		public void lineToPoint(NSPoint aPoint)
 		{
-			_bezierPath.AddLine(_currentPoint, aPoint);
+			_bezierPath.AddLine(_currentPoint.x, _currentPoint.y, aPoint.x, aPoint.y);
 			_currentPoint = aPoint;
 		}
 		public void lineToPoint(float x, float y)
@@ -133,7 +133,7 @@ namespace NextStep
 			foreach (PointF p in pointFArray)
 				if (p.X == point.x && p.Y == point.y)
 					return true;
-			return false;
+			return _bezierPath.IsVisible(point.x, point.y);
 		}
 
 		public void appendBezierPathWithRect(NSRect rect)

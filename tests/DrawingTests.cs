@@ -188,6 +188,13 @@ namespace NextStep.Tests
 			Assert.Equal(Lime, At(b, 7, 45));
 			Assert.Equal(White, At(b, 12, 45));
 			Assert.Equal(new RectangleF(70, 10, 20, 20), (RectangleF)lineBounds);
+			NSBezierPath oval = NSBezierPath.bezierPathWithOvalInRect(new NSRect(40, 5, 20, 20));
+			Assert.True(oval.containsPoint(new NSPoint(50, 15)));
+			Assert.False(oval.containsPoint(new NSPoint(41, 6)));
+			NSBezierPath steps = new NSBezierPath();
+			steps.moveToPoint(0, 0);
+			for (int i = 0; i < 4; i++) steps.relativeLineToPoint(new NSPoint(0.5f, 0.5f));
+			Assert.Equal(new RectangleF(0, 0, 2, 2), (RectangleF)steps.bounds()); // fractions add up
 			Assert.Equal(new RectangleF(0.5f, 1.25f, 10.5f, 4.75f), (RectangleF)NSBezierPath.bezierPathWithRect(new NSRect(0.5f, 1.25f, 10.5f, 4.75f)).bounds());
 			Assert.Equal(new RectangleF(0.5f, 1.5f, 3, 2), (RectangleF)NSBezierPath.bezierPathWithOvalInRect(new NSRect(0.5f, 1.5f, 3, 2)).bounds());
 		}
