@@ -13,7 +13,7 @@ namespace NextStep
 
 	public class NSImageRep : NSObject
 	{
-		bool _hasAlpha;
+		protected bool _hasAlpha;
 		protected object _image;
 		protected object _sizeToDraw;
 		protected object _locationToDraw;
@@ -118,7 +118,8 @@ namespace NextStep
 
 			_isPlanar = isPlanar;
 			_samplesPerPixel = samplesPerPixel;
-			_image = new Bitmap(width, height, PixelFormat.Format24bppRgb);
+			setAlpha(hasAlpha);
+			_image = new Bitmap(width, height, hasAlpha ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb);
 			return this;
 		}
 
@@ -149,7 +150,7 @@ namespace NextStep
 		{
 			if (_lockedBits) throw new Exception("bitmapData() bits are already locked, call unlockBitmapData() first");
 			Rectangle bitmapRect = new Rectangle(0, 0, winBitmap.Width, winBitmap.Height);
-			_bitmapData = winBitmap.LockBits(bitmapRect, ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+			_bitmapData = winBitmap.LockBits(bitmapRect, ImageLockMode.ReadWrite, _hasAlpha ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb);
 			_lockedBits = true;
 			return _bitmapData.Scan0;
 		}

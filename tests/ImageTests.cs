@@ -141,6 +141,13 @@ namespace NextStep.Tests
 			Assert.Equal(new byte[] { 0, 0, 255 }, new byte[] { Marshal.ReadByte(bits, 0), Marshal.ReadByte(bits, 1), Marshal.ReadByte(bits, 2) });
 			Assert.Equal(new byte[] { 255, 0, 0 }, new byte[] { Marshal.ReadByte(bits, 5 * stride), Marshal.ReadByte(bits, 5 * stride + 1), Marshal.ReadByte(bits, 5 * stride + 2) });
 			captured.unlockBitmapData();
+
+			// Four samples with alpha are four bytes a pixel, blue first.
+			NSBitmapImageRep rgba = (NSBitmapImageRep)new NSBitmapImageRep().initWithBitmapDataPlanes(null, 2, 1, 8, 4, true, false, Constants_NS.NSCalibratedRGBColorSpace, 8, 32);
+			Marshal.Copy(new byte[] { 0, 0, 255, 128, 255, 0, 0, 255 }, 0, rgba.bitmapData(), 8);
+			rgba.unlockBitmapData();
+			Assert.Equal(Color.FromArgb(128, 255, 0, 0), rgba.winBitmap.GetPixel(0, 0));
+			Assert.Equal(Blue, rgba.winBitmap.GetPixel(1, 0).ToArgb());
 			view.window().close();
 		}
 
