@@ -196,7 +196,7 @@ public NSImage initWithSize(NSSize size)
     {
         if (winBitmap != null)
         {
-            string tempFile = Path.Combine(Path.GetTempPath(), "tempImage.tiff");
+            string tempFile = Path.GetTempFileName();
             winBitmap.Save(tempFile, System.Drawing.Imaging.ImageFormat.Tiff);
 
             FileStream fsr = new FileStream(tempFile, FileMode.Open);
@@ -204,6 +204,7 @@ public NSImage initWithSize(NSSize size)
             BinaryReader br = new BinaryReader(fsr);
             Byte[] bytes = br.ReadBytes((Int32)fsr.Length); 
             br.Close();
+            File.Delete(tempFile);
 
             NSData data = new NSData(bytes);
             return data;
@@ -292,7 +293,7 @@ public NSImage initWithSize(NSSize size)
 	public NSObject initWithContentsOfFile(NSString filename) 
 	{
 		NSImage docImage = LoadImage((string)filename);
-		_imageReps = docImage._imageReps;
+		_imageReps = docImage._imageReps.mutableCopy();
 		_name = docImage._name;
 
 		return this;
@@ -305,7 +306,7 @@ public NSImage initWithSize(NSSize size)
         string imageFileName = Path.GetFileNameWithoutExtension(imagePath);
         string appFolder = Path.GetDirectoryName(imagePath) + Path.DirectorySeparatorChar;
 
-        NSImage returnedImage = (NSImage)_cachedImages[imageFileName];
+        NSImage returnedImage = (NSImage)_cachedImages[appFolder + imageFileName];
 
         if (returnedImage == null)
         {
@@ -326,7 +327,7 @@ public NSImage initWithSize(NSSize size)
 
             returnedImage.setName(imageFileName);
             returnedImage.AddRepresentation(winImage);
-            _cachedImages.Add(imageFileName, returnedImage);
+            _cachedImages.Add(appFolder + imageFileName, returnedImage);
         }
 
         return returnedImage;

@@ -62,6 +62,8 @@ namespace NextStep.Tests
 			Assert.NotNull(new NSCursor().initWithImage(pointer));
 			NSImage fromFile = (NSImage)new NSImage().initWithContentsOfFile(Path.Combine(Resources, "halves.bmp"));
 			Assert.Equal(Red, fromFile.winBitmap.GetPixel(0, 0).ToArgb());
+			fromFile.setSize(new NSSize(2, 2)); // leaves the resource as loaded
+			Assert.Equal(1, NSImage.imageNamed("halves").representations().count());
 
 			NSImage canvas = new NSImage().initWithSize(new NSSize(22, 6));
 			canvas.lockFocus();
@@ -100,6 +102,13 @@ namespace NextStep.Tests
 			Assert.True(tiff[0] == 'I' || tiff[0] == 'M');
 			using (Bitmap read = new Bitmap(new MemoryStream(tiff)))
 				Assert.Equal(Blue, read.GetPixel(1, 4).ToArgb());
+			// Two callers at once each get their own image.
+			NSImage[] images = { halves, new NSImage(new NSBitmapImageRep(new Bitmap(300, 200))) };
+			System.Threading.Tasks.Parallel.For(0, 2, i => {
+				for (int n = 0; n < 20; n++)
+					using (Bitmap read = new Bitmap(new MemoryStream(images[i].TIFFRepresentation().bytes())))
+						Assert.Equal(images[i].winBitmap.Size, read.Size);
+			});
 
 			NSImage copy = halves.copyWithZone(null);
 			Assert.NotSame(halves.winBitmap, copy.winBitmap);
