@@ -198,7 +198,7 @@ namespace NextStep
 		}
 		
 		public override bool Equals(object obj) {
-			if (obj != null) return ((NSColor) obj).winColour.ToArgb() == _colour.ToArgb();
+			if (obj is NSColor) return ((NSColor) obj).winColour.ToArgb() == _colour.ToArgb();
 			return false;
 		}
 		

@@ -12,6 +12,7 @@ namespace NextStep.Tests
 			NSColor colour = NSColor.colorWithCalibratedRed(0.2f, 0.4f, 0.6f, 0.5f);
 			Assert.Equal(Color.FromArgb(128, 51, 102, 153), colour.winColour);
 			Assert.Equal(colour, NSColor.colorWithDeviceRed(0.2f, 0.4f, 0.6f, 0.5f));
+			Assert.False(colour.isEqual((NSString)"colour"));
 			Assert.Equal(Color.FromArgb(64, 51, 102, 153), colour.colorWithAlphaComponent(0.25f).winColour);
 			float red, green, blue, alpha;
 			colour.getRed(out red, out green, out blue, out alpha);
