@@ -62,11 +62,15 @@ namespace NextStep.Tests
 			Assert.NotNull(new NSCursor().initWithImage(pointer));
 			NSImage fromFile = (NSImage)new NSImage().initWithContentsOfFile(Path.Combine(Resources, "halves.bmp"));
 			Assert.Equal(Red, fromFile.winBitmap.GetPixel(0, 0).ToArgb());
+			fromFile.setSize(new NSSize(2, 2)); // leaves the resource as loaded
+			Assert.Equal(1, NSImage.imageNamed("halves").representations().count());
 
 			NSImage canvas = new NSImage().initWithSize(new NSSize(22, 6));
 			canvas.lockFocus();
 			NSColor.greenColor().set();
 			NSGraphicsContext.currentContext().RectFill(0, 0, 22, 6);
+			NSGraphicsContext.currentContext().saveGraphicsState();
+			NSGraphicsContext.currentContext().restoreGraphicsState(); // drawing still goes into the image
 			halves.compositeToPoint(new NSPoint(0, 0), NSCompositingOperation.NSCompositeCopy);
 			halves.compositeToPoint(new NSPoint(5, 0), new NSRect(0, 0, 4, 3), NSCompositingOperation.NSCompositeCopy);
 			halves.compositeToPoint(new NSPoint(10, 0), new NSRect(0, 3, 4, 3), NSCompositingOperation.NSCompositeCopy);
@@ -98,6 +102,13 @@ namespace NextStep.Tests
 			Assert.True(tiff[0] == 'I' || tiff[0] == 'M');
 			using (Bitmap read = new Bitmap(new MemoryStream(tiff)))
 				Assert.Equal(Blue, read.GetPixel(1, 4).ToArgb());
+			// Two callers at once each get their own image.
+			NSImage[] images = { halves, new NSImage(new NSBitmapImageRep(new Bitmap(300, 200))) };
+			System.Threading.Tasks.Parallel.For(0, 2, i => {
+				for (int n = 0; n < 20; n++)
+					using (Bitmap read = new Bitmap(new MemoryStream(images[i].TIFFRepresentation().bytes())))
+						Assert.Equal(images[i].winBitmap.Size, read.Size);
+			});
 
 			NSImage copy = halves.copyWithZone(null);
 			Assert.NotSame(halves.winBitmap, copy.winBitmap);
@@ -139,6 +150,13 @@ namespace NextStep.Tests
 			Assert.Equal(new byte[] { 0, 0, 255 }, new byte[] { Marshal.ReadByte(bits, 0), Marshal.ReadByte(bits, 1), Marshal.ReadByte(bits, 2) });
 			Assert.Equal(new byte[] { 255, 0, 0 }, new byte[] { Marshal.ReadByte(bits, 5 * stride), Marshal.ReadByte(bits, 5 * stride + 1), Marshal.ReadByte(bits, 5 * stride + 2) });
 			captured.unlockBitmapData();
+
+			// Four samples with alpha are four bytes a pixel, blue first.
+			NSBitmapImageRep rgba = (NSBitmapImageRep)new NSBitmapImageRep().initWithBitmapDataPlanes(null, 2, 1, 8, 4, true, false, Constants_NS.NSCalibratedRGBColorSpace, 8, 32);
+			Marshal.Copy(new byte[] { 0, 0, 255, 128, 255, 0, 0, 255 }, 0, rgba.bitmapData(), 8);
+			rgba.unlockBitmapData();
+			Assert.Equal(Color.FromArgb(128, 255, 0, 0), rgba.winBitmap.GetPixel(0, 0));
+			Assert.Equal(Blue, rgba.winBitmap.GetPixel(1, 0).ToArgb());
 			view.window().close();
 		}
 
