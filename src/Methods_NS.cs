@@ -255,16 +255,16 @@ namespace NextStep
         }
 
         /// <summary>
-        /// Moves the origin by half of dX and dY and shrinks the size by the full amount, which
-        /// keeps the centre fixed: (0,0,10,10) with dX = 4 gives x = 2 and width = 6.
+        /// Moves each side in by dX and dY, which keeps the centre fixed: (0,0,10,10) with
+        /// dX = 4 gives x = 4 and width = 2.
         /// </summary>
         public static NSRect NSInsetRect(NSRect aRect, float dX, float dY)
         {
             NSRect returnRect = new NSRect();
-            returnRect.origin.x = aRect.origin.x + dX / 2;
-            returnRect.size.width = aRect.size.width - dX;
-            returnRect.origin.y = aRect.origin.y + dY / 2;
-            returnRect.size.height = aRect.size.height - dY;
+            returnRect.origin.x = aRect.origin.x + dX;
+            returnRect.size.width = aRect.size.width - 2 * dX;
+            returnRect.origin.y = aRect.origin.y + dY;
+            returnRect.size.height = aRect.size.height - 2 * dY;
             return returnRect;
         }
 

@@ -273,7 +273,7 @@ namespace NextStep.Tests
 			Assert.True(Methods_NS.NSIsEmptyRect(Methods_NS.NSIntersectionRect(a, Methods_NS.NSMakeRect(10, 0, 5, 5))));
 			Assert.True(Methods_NS.NSIntersectsRect(a, b));
 			Assert.False(Methods_NS.NSIntersectsRect(a, Methods_NS.NSMakeRect(20, 20, 1, 1)));
-			Assert.True(Methods_NS.NSEqualRects(Methods_NS.NSMakeRect(2, 2, 6, 6), Methods_NS.NSInsetRect(a, 4, 4)));
+			Assert.True(Methods_NS.NSEqualRects(Methods_NS.NSMakeRect(1, 2, 8, 6), Methods_NS.NSInsetRect(a, 1, 2)));
 			Assert.True(Methods_NS.NSEqualRects(Methods_NS.NSMakeRect(1, 2, 10, 10), Methods_NS.NSOffsetRect(a, 1, 2)));
 			NSRect slice, rest;
 			Methods_NS.NSDivideRect(Methods_NS.NSMakeRect(0, 0, 10, 4), out slice, out rest, 3, NSRectEdge.NSMinXEdge);
