@@ -79,6 +79,7 @@ namespace NextStep
         public NSObject lastObject()
         {
             int index = _array.Count - 1;
+            if (index < 0) return null;
             return (NSObject)_array[index];
         }
 

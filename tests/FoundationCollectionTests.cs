@@ -70,6 +70,7 @@ namespace NextStep.Tests
 			Assert.Null(same.firstObjectCommonWithArray(NSArray.arrayWithObjects((NSString)"w")));
 			Assert.ThrowsAny<Exception>(() => same.subarrayWithRange(new NSRange(2, 2)));
 			Assert.Equal("", (string)new NSArray().componentsJoinedByString(","));
+			Assert.Null(new NSArray().lastObject());
 			NSEnumerator e = new NSArray().objectEnumerator();
 			Assert.Null(e.nextObject());
 			Assert.Null(e.nextObject());
