@@ -88,6 +88,7 @@ namespace NextStep
 			{
 				throw new Exception("Error in NSData trying to convert base64 text into binary format.");
 			}
+			this._dataIsBinaryData = true;
 		}
 
 		public byte[] winByteArray

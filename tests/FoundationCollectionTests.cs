@@ -136,6 +136,10 @@ namespace NextStep.Tests
 				Assert.True(loaded.dataIsBinaryData);
 			}
 			finally { File.Delete(file); }
+			// data made from base64 text is written as base64 again
+			NSMutableDictionary dict = new NSMutableDictionary();
+			dict.setObject(new NSData("AAn/", true), (NSString)"blob");
+			Assert.Equal(new byte[] { 0, 9, 255 }, ((NSData)dict.description().propertyList().objectForKey((NSString)"blob")).bytes());
 		}
 
 		[Fact]
