@@ -42,9 +42,9 @@ namespace NextStep
             int i = 0;
             while (inputBytes.Length - (i) > 4)
             {
-                myTransform.TransformBlock(inputBytes, i, 4, outputBytes, 0);
+                int written = myTransform.TransformBlock(inputBytes, i, 4, outputBytes, 0);
                 i += 4;
-                ms.Write(outputBytes, 0, myTransform.OutputBlockSize);
+                ms.Write(outputBytes, 0, written);
             }
             // Mark the end of our data for the last block.
             outputBytes = myTransform.TransformFinalBlock(inputBytes, i, inputBytes.Length - (i));

@@ -192,6 +192,7 @@ namespace NextStep.Tests
 				Assert.Equal(Convert.ToBase64String(bytes), text);
 				Assert.Equal(bytes, NSUnarchiver.DecodeFromString(text));
 			}
+			Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 }, NSUnarchiver.DecodeFromString("AQID\nBAUG\r\nBwgJ"));
 		}
 
 		[Fact]
