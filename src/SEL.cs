@@ -21,7 +21,7 @@ namespace NextStep
 		public SEL(System.Delegate method)
 		{
 			_methodReference = method.Method;
-			_methodName = method.Method.Name;
+			_methodName = ConvertMethodInfoIntoSignature(method.Method);
 		}
 		// Use this when the method is off of another object that should be protected.
 
@@ -183,8 +183,11 @@ namespace NextStep
 
 				if (_methodReference == null || (_methodReference != null && _methodReference.DeclaringType != (objOnWhichToCallMethod.GetType())))
 				{
-
-					cachedPointer = (CachedMethodPointer)_cachedMethodPointers[objOnWhichToCallMethod.GetType().Name + _methodName];
+					// the full type name and the argument types, so each class and overload has its own entry
+					string cacheKey = objOnWhichToCallMethod.GetType().FullName + _methodName;
+					foreach (object param in values)
+						cacheKey += " " + (param != null ? param.GetType().FullName : "null");
+					cachedPointer = (CachedMethodPointer)_cachedMethodPointers[cacheKey];
 					if (cachedPointer == null)
 					{
 						this._methodReference = GetMethodFromInterface(true, objOnWhichToCallMethod.GetType(), this._methodName, values);
@@ -205,7 +208,7 @@ namespace NextStep
 						cachedPointer.paramCount = this._methodReference.GetParameters().Length;
 						if (_methodReference is MethodInfo && ((MethodInfo)_methodReference).ReturnType != typeof(void))
 							cachedPointer.hasReturnType = true;
-						_cachedMethodPointers.Add(objOnWhichToCallMethod.GetType().Name + _methodName, cachedPointer);
+						_cachedMethodPointers.Add(cacheKey, cachedPointer);
 					}
 					else
 						_methodReference = cachedPointer.methodBase;
