@@ -83,9 +83,8 @@ namespace NextStep
         {
             try
             {
-                StreamWriter sw = new StreamWriter(GetFilePath(), false); // Create for writing
-                sw.Write( (String) _data.description());
-                sw.Close();
+                using (StreamWriter sw = new StreamWriter(GetFilePath(), false)) // Create for writing
+                    sw.Write( (String) _data.description());
             }
             catch (Exception err)
             {
@@ -238,7 +237,7 @@ namespace NextStep
         }
 
         public override bool isEqual(NSObject other) {
-            return object.ReferenceEquals(other, _wrappedObject);
+            return object.ReferenceEquals(other is _NSPointerValue ? ((_NSPointerValue)other)._wrappedObject : other, _wrappedObject);
         }
     }
 }

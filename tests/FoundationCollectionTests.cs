@@ -154,6 +154,9 @@ namespace NextStep.Tests
 
 			NSValue size = NSValue.valueWithSize(new NSSize(3, 4));
 			Assert.True(size.isEqual(NSValue.valueWithSize(new NSSize(3, 4))));
+			NSObject pointee = new NSObject();
+			Assert.True(NSValue.valueWithPointer(pointee).isEqual(NSValue.valueWithPointer(pointee)));
+			Assert.False(NSValue.valueWithPointer(pointee).isEqual(NSValue.valueWithPointer(new NSObject())));
 		}
 
 		[Fact]
