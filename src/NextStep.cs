@@ -781,7 +781,7 @@ namespace NextStep {
         
         public NSString stringByDeletingLastPathComponent ()
         {
-            return new NSString (System.IO.Directory.GetParent (_string).FullName);
+            return new NSString (System.IO.Path.GetDirectoryName (_string) ?? _string);
         }
 
         public NSData dataUsingEncoding(NSStringEncoding encoding) {

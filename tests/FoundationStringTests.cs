@@ -88,6 +88,8 @@ namespace NextStep.Tests
 			Assert.Equal("\\usr\\local\\lib\\file.tar.gz", (string)joined);
 			Assert.Equal("/usr/local\\bin", (string)((NSString)"/usr/local").stringByAppendingPathComponent("\\bin"));
 			Assert.Equal("/usr/local/lib", (string)p.stringByDeletingLastPathComponent().winString.Replace('\\', '/'));
+			Assert.Equal("lib", (string)((NSString)"lib/file.txt").stringByDeletingLastPathComponent());
+			Assert.Equal("/", (string)((NSString)"/").stringByDeletingLastPathComponent());
 			Assert.Equal("/usr/local/lib/file.tar", (string)p.stringByDeletingPathExtension().winString.Replace('\\', '/'));
 			Assert.Equal("lib/file", (string)((NSString)"lib/file.txt").stringByDeletingPathExtension());
 			Assert.Equal("/usr/bin", ((NSString)"/usr/./local/../bin").stringByStandardizingPath().winString.Replace('\\', '/'));
