@@ -40,7 +40,7 @@ namespace NextStep {
 				return true;
 			} catch(System.Exception e) {
 				NSDictionary errorDict = new NSDictionary().initWithObjectsAndKeys(new NSObject[]{(NSString)e.Message, (NSString)"message", null});
-				return (bool)handler.call(new SEL("fileManager:shouldProceedAfterError:"), new object[] {this, errorDict});
+				return handler != null && (bool)handler.call(new SEL("fileManager:shouldProceedAfterError:"), new object[] {this, errorDict});
 			}
 		}
 
@@ -79,7 +79,7 @@ namespace NextStep {
 			}
 			catch(System.Exception e) {
 				NSDictionary errorDict = new NSDictionary().initWithObjectsAndKeys(new NSObject[]{(NSString)e.Message, (NSString)"message", null});
-				return (bool)handler.call(new SEL("fileManager:shouldProceedAfterError:"), new object[] {this, errorDict});
+				return handler != null && (bool)handler.call(new SEL("fileManager:shouldProceedAfterError:"), new object[] {this, errorDict});
 			}
 
 			return true;
