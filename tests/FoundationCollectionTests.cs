@@ -70,6 +70,7 @@ namespace NextStep.Tests
 			Assert.Null(same.firstObjectCommonWithArray(NSArray.arrayWithObjects((NSString)"w")));
 			Assert.ThrowsAny<Exception>(() => same.subarrayWithRange(new NSRange(2, 2)));
 			Assert.Equal("", (string)new NSArray().componentsJoinedByString(","));
+			Assert.Null(new NSArray().lastObject());
 			NSEnumerator e = new NSArray().objectEnumerator();
 			Assert.Null(e.nextObject());
 			Assert.Null(e.nextObject());
@@ -135,6 +136,10 @@ namespace NextStep.Tests
 				Assert.True(loaded.dataIsBinaryData);
 			}
 			finally { File.Delete(file); }
+			// data made from base64 text is written as base64 again
+			NSMutableDictionary dict = new NSMutableDictionary();
+			dict.setObject(new NSData("AAn/", true), (NSString)"blob");
+			Assert.Equal(new byte[] { 0, 9, 255 }, ((NSData)dict.description().propertyList().objectForKey((NSString)"blob")).bytes());
 		}
 
 		[Fact]
@@ -149,6 +154,9 @@ namespace NextStep.Tests
 
 			NSValue size = NSValue.valueWithSize(new NSSize(3, 4));
 			Assert.True(size.isEqual(NSValue.valueWithSize(new NSSize(3, 4))));
+			NSObject pointee = new NSObject();
+			Assert.True(NSValue.valueWithPointer(pointee).isEqual(NSValue.valueWithPointer(pointee)));
+			Assert.False(NSValue.valueWithPointer(pointee).isEqual(NSValue.valueWithPointer(new NSObject())));
 		}
 
 		[Fact]
