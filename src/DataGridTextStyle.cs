@@ -37,8 +37,9 @@ namespace NextStep
 
 
 		/// <summary>
-		/// Expects an open box. It reads the box's text, hides the box, drops the reference and
-		/// clears the table's editing mode, then returns the text.
+		/// Expects an open box. It reads the box's text, hides, removes and disposes the box,
+		/// drops the reference, stops listening for focus changes and clears the table's editing
+		/// mode, then returns the text.
 		/// </summary>
 		public string EndEdit() {
 			string str = _text.Text;
@@ -50,7 +51,10 @@ namespace NextStep
 			{
 			}
 			catch (Exception e1) {}
+			_text.Parent.Controls.Remove(_text);
+			_text.Dispose();
 			_text = null;
+			NSApplication.NSApp.controlGotFocus -= new  NSApplication.ControlGotFocusEventHandler (NSApp_controlGotFocus);
 			_parent._editingMode = false;
 
 			return str;
