@@ -16,7 +16,7 @@ namespace NextStep {
         private bool _alreadyInUpdateView = false;
 		private NSObject lastItemBeforeCollapseExpand = null;
 
-		public NSOutlineView() {}
+		public NSOutlineView() : this(CreateDataGrid(), null) {}
 		private void ensureLoaded() {
 			if (!_hasBeenLoaded) {
 				ForceBuildHierarchy();

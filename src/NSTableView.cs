@@ -35,7 +35,7 @@ namespace NextStep
                 base.HandlesKeyboardEvents = value;
             }
         }
-        public NSTableView() : base(CreateDataGrid(), null) {}
+        public NSTableView() : this(CreateDataGrid(), null) {}
 
 
         public NSTableView(DataGrid control, NSWindow parentWindow) : base(control, parentWindow) 
