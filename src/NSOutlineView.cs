@@ -18,7 +18,7 @@ namespace NextStep {
 
 		public NSOutlineView() : this(CreateDataGrid(), null) {}
 		private void ensureLoaded() {
-			if (!_hasBeenLoaded) {
+			if (!_hasBeenLoaded && _outlineDataSource!=null) {
 				ForceBuildHierarchy();
 				_hasBeenLoaded = true;
 			}
@@ -252,7 +252,8 @@ namespace NextStep {
 			}
 			setNeedsDisplay(true);
 			this._hasBeenLoaded = true;
-			this._itemsVisibleAndFlattened = this._allItemsFlattened;
+			//UpdateView reads the rows shown until now to keep the selected item, then lists the new ones
+			if (this._itemsVisibleAndFlattened == null) this._itemsVisibleAndFlattened = new ArrayList();
 			this.UpdateView();
 		}
 		private void BuildHierarchyCallback(object contextInfo) {
