@@ -700,7 +700,7 @@ namespace NextStep
 
         public virtual void HandleClick(MouseEventArgs e)
         {
-            if (winControl.CurrentCell.ColumnNumber == 0 && this._delegate != null)
+            if (this._delegate != null)
             {
                 SEL tableColumnClickSEL = new SEL("tableView:didClickTableColumn:");
                 if (this._delegate.respondsToSelector(tableColumnClickSEL))
