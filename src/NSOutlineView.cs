@@ -385,7 +385,7 @@ namespace NextStep {
 		}
 		public void HandleDoubleClick(EventArgs e) {
 			if (winControl.CurrentCell.ColumnNumber==0) {
-				if (_itemsVisibleAndFlattened.Count==0) return;
+				if (_itemsVisibleAndFlattened==null || _itemsVisibleAndFlattened.Count==0) return;
 				OutlineViewItem item = (OutlineViewItem)_itemsVisibleAndFlattened[winControl.CurrentCell.RowNumber];
 				if (item!=null && item.isExpandable) {
 					item.isExpanded = !item.isExpanded;
@@ -395,7 +395,7 @@ namespace NextStep {
 		}
 		public override void HandleClick(MouseEventArgs e) {
 			if (winControl.CurrentCell.ColumnNumber==0) {
-				if (this.visibleRows.Count==0) return;
+				if (this.visibleRows==null || this.visibleRows.Count==0) return;
 				OutlineViewItem item = (OutlineViewItem)visibleRows[winControl.CurrentCell.RowNumber];
 				
 				if (item!=null) {
