@@ -60,12 +60,21 @@ namespace NextStep.Tests
 				Tree tree = new Tree();
 				tree.root = new Node("", fruit, veg, new Node("Nuts"));
 				TreeDelegate del = new TreeDelegate();
-				NSOutlineView outline = new NSOutlineView(new DataGrid(), window);
+				// Made with no arguments, it is set up as one made on a grid.
+				NSView root = new NSView();
+				window.setContentView(root);
+				root.setFrame(new NSRect(0, 0, 420, 280));
+				NSOutlineView outline = new NSOutlineView();
+				root.addSubview(outline);
 				outline.winControl.SetBounds(10, 10, 300, 250);
-				window.winForm.Controls.Add(outline.winControl);
 				outline.setOutlineTableColumn(new NSTableColumn("Name", "name", 150));
 				outline.addTableColumn(new NSTableColumn("Kids", "kids", 60));
+				// Drawn and double-clicked before it has a data source, it loads the one it gets later.
+				TableUi.Event(outline, "setNeedsDisplay:", true);
+				Assert.True(TestHost.Pump(() => !outline.needsDisplay()));
+				TestHost.Xdo("mousemove " + TableUi.At(outline.winControl, 30, 60) + " click --repeat 2 --delay 80 1");
 				outline.setDataSource(tree);
+				Assert.Equal(3, outline.numberOfRows());
 				outline.setDelegate(del);
 				int posted = 0;
 				NSNotificationCenter.defaultCenter().addObserver(del, delegate(NSNotification n) { posted++; }, Constants_NS.NSOutlineViewSelectionDidChangeNotification, outline);
@@ -84,6 +93,10 @@ namespace NextStep.Tests
 				Assert.True(TestHost.Pump(() => TableUi.Painted(outline, 1, 0) == "apple"));
 				TableViewCell apple = (TableViewCell)((TableViewItem)outline.visibleRows[1]).cells[0];
 				Assert.Equal(grid.GetCellBounds(1, 0).X + 15, apple.rect.X);
+				// A reload keeps the selected item.
+				outline.selectRow(4, false);
+				TableUi.Event(outline, "reloadData");
+				Assert.Equal("Nuts", ((Node)outline.itemAtRow(outline.selectedRow())).name);
 
 				outline.collapseItem(fruit, false);
 				Assert.Equal("Fruit Veg Nuts", Rows(outline));

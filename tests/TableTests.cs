@@ -216,6 +216,20 @@ namespace NextStep.Tests
 				table.deselectAll(null);
 				Assert.Equal(0, table.numberOfSelectedRows());
 				Assert.True(TestHost.Pump(() => ViewTests.ScreenArgb(table, first.Right - 3, first.Y + 3) == Color.White.ToArgb()));
+
+				// A table made with no arguments is set up as one made on a grid: a click selects.
+				NSView root = new NSView();
+				window.setContentView(root);
+				root.setFrame(new NSRect(0, 0, 420, 280));
+				root.winControl.BringToFront();
+				NSTableView plain = new NSTableView();
+				root.addSubview(plain);
+				plain.winControl.SetBounds(10, 10, 330, 200);
+				plain.addTableColumn(new NSTableColumn("Name", "name", 100));
+				plain.setDataSource(new Fruit("x 1", "y 2"));
+				TableUi.Event(plain, "reloadData");
+				TestHost.Xdo("mousemove " + TableUi.Cell(plain.winControl, 1, 0) + " click 1");
+				Assert.True(TestHost.Pump(() => plain.selectedRow() == 1));
 			}
 			finally { TableUi.Close(window); }
 		}
@@ -229,6 +243,10 @@ namespace NextStep.Tests
 				FruitDelegate del = new FruitDelegate();
 				NSTableView table = Table(window, new Fruit("apple red", "pear green", "plum purple"), del);
 				DataGrid grid = table.winControl;
+				NSView pad = new NSView(new Panel(), window);
+				pad.winControl.SetBounds(360, 10, 40, 40);
+				window.winForm.Controls.Add(pad.winControl);
+				int controls = grid.Parent.Controls.Count;
 
 				TestHost.Xdo("mousemove " + TableUi.Cell(grid, 2, 1) + " click --repeat 2 --delay 80 1");
 				Assert.True(TestHost.Pump(() => TableUi.Editor(table) != null));
@@ -248,6 +266,15 @@ namespace NextStep.Tests
 				TestHost.Xdo("mousemove " + TableUi.Cell(grid, 1, 1) + " click 1");
 				Assert.True(TestHost.Pump(() => del.log.Contains("set fig name 0")));
 				Assert.True(TestHost.Pump(() => TableUi.Painted(table, 0, 0) == "fig"));
+
+				// So does a click on a view that takes no keys; each edit is reported for its own
+				// cell, and the boxes closed are gone.
+				TestHost.Xdo("mousemove " + TableUi.Cell(grid, 1, 0) + " click --repeat 2 --delay 80 1");
+				Assert.True(TestHost.Pump(() => TableUi.Editor(table) != null && TableUi.Editor(table).Text == "pear"));
+				TestHost.Xdo("mousemove " + TableUi.At(TableUi.Editor(table), 5, 5) + " click 1 key ctrl+a type kiwi");
+				TestHost.Xdo("mousemove " + TableUi.At(pad.winControl, 20, 20) + " click 1");
+				Assert.True(TestHost.Pump(() => del.log.Contains("set kiwi name 1")));
+				Assert.Equal(controls, grid.Parent.Controls.Count);
 			}
 			finally { TableUi.Close(window); }
 		}
