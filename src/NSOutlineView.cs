@@ -16,9 +16,9 @@ namespace NextStep {
         private bool _alreadyInUpdateView = false;
 		private NSObject lastItemBeforeCollapseExpand = null;
 
-		public NSOutlineView() {}
+		public NSOutlineView() : this(CreateDataGrid(), null) {}
 		private void ensureLoaded() {
-			if (!_hasBeenLoaded) {
+			if (!_hasBeenLoaded && _outlineDataSource!=null) {
 				ForceBuildHierarchy();
 				_hasBeenLoaded = true;
 			}
@@ -252,7 +252,8 @@ namespace NextStep {
 			}
 			setNeedsDisplay(true);
 			this._hasBeenLoaded = true;
-			this._itemsVisibleAndFlattened = this._allItemsFlattened;
+			//UpdateView reads the rows shown until now to keep the selected item, then lists the new ones
+			if (this._itemsVisibleAndFlattened == null) this._itemsVisibleAndFlattened = new ArrayList();
 			this.UpdateView();
 		}
 		private void BuildHierarchyCallback(object contextInfo) {
@@ -384,7 +385,7 @@ namespace NextStep {
 		}
 		public void HandleDoubleClick(EventArgs e) {
 			if (winControl.CurrentCell.ColumnNumber==0) {
-				if (_itemsVisibleAndFlattened.Count==0) return;
+				if (_itemsVisibleAndFlattened==null || _itemsVisibleAndFlattened.Count==0) return;
 				OutlineViewItem item = (OutlineViewItem)_itemsVisibleAndFlattened[winControl.CurrentCell.RowNumber];
 				if (item!=null && item.isExpandable) {
 					item.isExpanded = !item.isExpanded;
@@ -394,7 +395,7 @@ namespace NextStep {
 		}
 		public override void HandleClick(MouseEventArgs e) {
 			if (winControl.CurrentCell.ColumnNumber==0) {
-				if (this.visibleRows.Count==0) return;
+				if (this.visibleRows==null || this.visibleRows.Count==0) return;
 				OutlineViewItem item = (OutlineViewItem)visibleRows[winControl.CurrentCell.RowNumber];
 				
 				if (item!=null) {

@@ -35,7 +35,7 @@ namespace NextStep
                 base.HandlesKeyboardEvents = value;
             }
         }
-        public NSTableView() : base(CreateDataGrid(), null) {}
+        public NSTableView() : this(CreateDataGrid(), null) {}
 
 
         public NSTableView(DataGrid control, NSWindow parentWindow) : base(control, parentWindow) 
@@ -700,7 +700,7 @@ namespace NextStep
 
         public virtual void HandleClick(MouseEventArgs e)
         {
-            if (winControl.CurrentCell.ColumnNumber == 0 && this._delegate != null)
+            if (this._delegate != null)
             {
                 SEL tableColumnClickSEL = new SEL("tableView:didClickTableColumn:");
                 if (this._delegate.respondsToSelector(tableColumnClickSEL))
