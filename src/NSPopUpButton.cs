@@ -9,7 +9,10 @@ namespace NextStep {
 		{
 			comboBox.SelectedIndexChanged  += new EventHandler(winControl_SelectedIndexChanged);
 		}
-		public NSPopUpButton () : base (CreateComboBox(), null) { }
+		public NSPopUpButton () : base (CreateComboBox(), null)
+		{
+			comboBox.SelectedIndexChanged  += new EventHandler(winControl_SelectedIndexChanged);
+		}
 		protected static ComboBox CreateComboBox () { return new ComboBox(); }
 		public void selectItemWithTitle (NSString title) {
 			for (int i = 0; i < comboBox.Items.Count; i++)
@@ -54,9 +57,7 @@ namespace NextStep {
 		}
 		public void addItemWithTitle (NSString title) {
 			if (title == null) title = "";
-			comboBox.Items.Add(title.ToString());
-
-			int index = comboBox.FindString(title.ToString());
+			int index = comboBox.Items.Add(title.ToString());
 			if (comboBox.SelectedItem == null) selectItemAtIndex(index);
 		}
 		public int indexOfSelectedItem () { return comboBox.SelectedIndex; }

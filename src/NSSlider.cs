@@ -44,6 +44,7 @@ namespace NextStep
 
 		public NSSlider():base(NSSlider.CreateSlider(),null)
 		{
+			this.winTrackBar.Scroll += new EventHandler (this.winTrackBar_Scroll);
 		}
 		
 		protected static System.Windows.Forms.TrackBar CreateSlider()

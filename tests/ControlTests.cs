@@ -151,6 +151,12 @@ namespace NextStep.Tests
 			Assert.Same(popUp, target.senders[0]);
 			popUp.selectItemWithTitle("One");
 			Assert.Equal(0, popUp.indexOfSelectedItem());
+			NSPopUpButton barePopUp = new NSPopUpButton();
+			barePopUp.setTargetAndAction(target, target.clicked);
+			barePopUp.addItemWithTitle("One");
+			barePopUp.addItemWithTitle("Two");
+			barePopUp.comboBox.SelectedIndex = 1;
+			Assert.Same(barePopUp, target.senders[target.senders.Count - 1]);
 
 			Button wellButton = Controls.On(window, new Button());
 			NSColorWell well = new NSColorWell(wellButton, window);
@@ -205,6 +211,10 @@ namespace NextStep.Tests
 			Assert.Equal(NSScrollerPart.NSScrollerDecrementPage, scroller.hitPart());
 			Assert.Equal(7f / 71f, scroller.floatValue());
 			Assert.Equal(7, target.senders.Count);
+			NSSlider bareSlider = new NSSlider();
+			bareSlider.setTargetAndAction(target, target.clicked);
+			Controls.Raise(bareSlider.winTrackBar, "OnScroll", EventArgs.Empty);
+			Assert.Same(bareSlider, target.senders[7]);
 		}
 
 		static void ChooseFirstColor(Timer chooser)
