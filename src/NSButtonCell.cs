@@ -121,8 +121,8 @@ namespace NextStep
 		{
 			if (winControl is CheckBox) {
 				bool check = ((CheckBox) winControl).Checked;
-				if (value == eButtonStates.NSOnState && check == false)
-					((CheckBox) winControl).Checked = true;
+				if (value == eButtonStates.NSOnState && ((CheckBox) winControl).CheckState != CheckState.Checked)
+					((CheckBox) winControl).CheckState = CheckState.Checked;
 				else if (value == eButtonStates.NSOffState && check == true)
 					((CheckBox) winControl).Checked = false;
 				else if (value == eButtonStates.NSMixedState && ((CheckBox) winControl).CheckState != CheckState.Indeterminate)

@@ -194,7 +194,7 @@ namespace NextStep
 		public virtual int intValue()
 		{
 			if (_value_ != null)
-				return System.Convert.ToInt32(_value_.ToString());
+				return (int)System.Convert.ToDouble(_value_.ToString());
 			else
 				return 0;
 		}
@@ -208,7 +208,7 @@ namespace NextStep
 		{
 			_value_ = value;
 			if (_winControl != null)
-				_winControl.Text = value.ToString();
+				_winControl.Text = System.Convert.ToString(value);
 		}
 
 		public virtual NSString stringValue()

@@ -89,7 +89,7 @@ namespace NextStep
 			int intValue;
 			try
 			{
-				intValue = Convert.ToInt32(winControl.Text.ToString());
+				intValue = (int)Convert.ToDouble(winControl.Text.ToString());
 			}
 			catch(FormatException)
 			{
@@ -131,7 +131,7 @@ namespace NextStep
 			int tag;
 			try
 			{
-				tag = Convert.ToInt32(winControl.Tag.ToString());
+				tag = Convert.ToInt32(Convert.ToString(winControl.Tag));
 			}
 			catch(FormatException)
 			{

@@ -75,7 +75,7 @@ using NextStep.Definitions;
 			int value=0;
 			try
 			{
-				value = System.Convert.ToInt32 (_TextView.winControl.Tag.ToString());
+				value = System.Convert.ToInt32 (System.Convert.ToString(_TextView.winControl.Tag));
 			}
 			catch (System.FormatException)
 			{

@@ -96,8 +96,8 @@ namespace NextStep
 			{
                 _evadeEvents = true;
                 bool lastValue = ((System.Windows.Forms.CheckBox)winControl).Checked;
-                if (value == eButtonStates.NSOnState && lastValue == false)
-                    ((System.Windows.Forms.CheckBox)winControl).Checked = true;
+                if (value == eButtonStates.NSOnState && ((System.Windows.Forms.CheckBox)winControl).CheckState != CheckState.Checked)
+                    ((System.Windows.Forms.CheckBox)winControl).CheckState = CheckState.Checked;
                 else if (value == eButtonStates.NSOffState && lastValue != false)
                     ((System.Windows.Forms.CheckBox)winControl).Checked = false;
                 else if (((System.Windows.Forms.CheckBox)winControl).ThreeState && (value == eButtonStates.NSMixedState)
@@ -281,7 +281,9 @@ namespace NextStep
 				boolValue = true;
 			else
 				boolValue = false;
-			checkBox.Checked = boolValue;
+			_evadeEvents = true;
+			checkBox.CheckState = boolValue ? CheckState.Checked : CheckState.Unchecked;
+			_evadeEvents = false;
 		}
 	}
 }

@@ -71,10 +71,31 @@ namespace NextStep.Tests
 			Assert.Equal(eButtonStates.NSOnState, lockButton.state());
 			check.setState(eButtonStates.NSOffState);
 			Assert.Equal(eButtonStates.NSOffState, check.state());
+			check.setAllowsMixedState(true);
+			check.setState(eButtonStates.NSMixedState);
+			check.setState(eButtonStates.NSOnState);
+			Assert.Equal(eButtonStates.NSOnState, check.state());
 			Assert.Equal(4, target.senders.Count);
 			push.setStringValue("Go");
 			Assert.Equal("Go", button.Text);
 			Assert.Equal("Go", (string)push.cell().stringValue());
+			Assert.Equal(0, push.tag());
+			push.setDoubleValue(2.5);
+			Assert.Equal(2, push.cell().intValue());
+			Assert.Equal(2, push.intValue());
+			push.setStringValue(null);
+			Assert.Equal("", button.Text);
+
+			// A check box made bare is set without sending its action, and leaves the mixed state.
+			aMWCheckBox bare = new aMWCheckBox();
+			bare.setAllowsMixedState(true);
+			bare.checkBox.CheckState = CheckState.Indeterminate;
+			bare.setTargetAndAction(target, target.clicked);
+			bare.setState(eButtonStates.NSOnState);
+			Assert.Equal(eButtonStates.NSOnState, bare.state());
+			bare.setState(eButtonStates.NSOffState);
+			Assert.Equal(eButtonStates.NSOffState, bare.state());
+			Assert.Equal(4, target.senders.Count);
 
 			// Without a target the action goes along the responder chain to the first that answers it.
 			Catcher catcher = new Catcher();

@@ -46,6 +46,7 @@ namespace NextStep.Tests
 			Controls.Raise(box, "OnLeave", EventArgs.Empty);
 			Assert.Equal("2.50", box.Text);
 			Assert.Equal(2, target.senders.Count);
+			Assert.Equal(0, field.tag());
 			NSNotificationCenter.defaultCenter().removeObserver(observer);
 
 			NSSecureTextField secret = new NSSecureTextField(Controls.On(window, new TextBox()), window);
