@@ -51,7 +51,7 @@ namespace NextStep
         {
             if ((object)notification.object_() == (object)((NSWindowController)this._delegate).getWindow()) {
                 NSTabViewItem tabItem = this.GetNSTabViewItem(this.tabControl.SelectedTab);
-                if (tabItem.getView() != null)
+                if (tabItem != null && tabItem.getView() != null)
                     NSApplication.NSApp.currentDocumentView = tabItem.getView();
             }
         }
@@ -143,7 +143,7 @@ namespace NextStep
             this.tabControl.SelectedIndex = index;
             this.SetCurrrentIndexOfWindowsTab();
             NSTabViewItem tabItem = GetNSTabViewItem(this.tabControl.TabPages[index]);
-            if (tabItem.getView() != null)
+            if (tabItem != null && tabItem.getView() != null)
                 NSApplication.NSApp.currentDocumentView = tabItem.getView();
         }
 
@@ -178,10 +178,10 @@ namespace NextStep
 
                 tabItem = (NSTabViewItem)cocaTabsArr.objectAtIndex(i);
 
-                tagForTabEquality = ((NSTabViewItem)cocaTabsArr.objectAtIndex(i)).winTabPage().Tag.ToString();
-                identifierForTabPage = tabPage.Tag.ToString();
+                tagForTabEquality = Convert.ToString(((NSTabViewItem)cocaTabsArr.objectAtIndex(i)).winTabPage().Tag);
+                identifierForTabPage = Convert.ToString(tabPage.Tag);
 
-                if (tagForTabEquality == identifierForTabPage)
+                if (tabItem.winTabPage() == tabPage || (identifierForTabPage != "" && tagForTabEquality == identifierForTabPage))
                 {
                     EqualItem = tabItem;
                     // found the correct tab item to assign.

@@ -57,6 +57,21 @@ namespace NextStep.Tests
 
 			Rectangle page = tabs.TabPages[0].ClientRectangle;
 			Assert.Equal(new NSRect(page.X, tabs.Height - page.Bottom, page.Width, page.Height), tabView.contentRect());
+
+			// A page the tab view holds no item for is selected, also when its window becomes main.
+			TabPage four = new TabPage("four");
+			four.Tag = "four";
+			tabs.TabPages.Add(four);
+			tabView.selectTabViewItemAtIndex(3);
+			Assert.Equal(3, tabs.SelectedIndex);
+			Assert.Null(tabView.selectedTabViewItem());
+			tabView.setDelegate(window.windowController());
+			tabView.documentWindowChanged(new NSNotification(Constants_NS.NSWindowDidBecomeMainNotification, window));
+			// An item given no identifier is found by its page.
+			NSTabViewItem five = new NSTabViewItem(new TabPage("five"));
+			tabView.addTabViewItem(five);
+			tabs.SelectedIndex = 4;
+			Assert.Same(five, tabView.selectedTabViewItem());
 		}
 
 		[Fact]
