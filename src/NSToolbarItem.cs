@@ -14,6 +14,7 @@ namespace NextStep
 
 		public NSToolbarItem()
 		{
+			_winControl = new ToolBarButton();
 		}
 
 		public NSToolbarItem(ToolBarButton toolbarButton) {

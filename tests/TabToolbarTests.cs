@@ -100,6 +100,10 @@ namespace NextStep.Tests
 			NSApplication.NSApp.SetCurrentView(validator);
 			NSApplication.NSApp.ProcessWindowsEvent(null, null);
 			Assert.True(open.enabled());
+			NSToolbarItem bare = new NSToolbarItem().initWithItemIdentifier("Print");
+			bare.setToolTip("Print");
+			bare.setEnabled(false);
+			Assert.False(bare.enabled());
 
 			PictureBox picture = Controls.On(window, new PictureBox());
 			NSProgressIndicator progress = new NSProgressIndicator(picture, window);
