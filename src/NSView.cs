@@ -724,28 +724,34 @@ namespace NextStep
 
             bool oldPaintingStatus = NSApplication.NSApp.isInPaintEvent;
             NSApplication.NSApp.isInPaintEvent = true;
-            NSRect rect = new NSRect(this.winControl.ClientRectangle);
-            if(optionalNSRect != null)
-                rect = (NSRect)optionalNSRect;
+            try
+            {
+                NSRect rect = new NSRect(this.winControl.ClientRectangle);
+                if(optionalNSRect != null)
+                    rect = (NSRect)optionalNSRect;
 
-            this.setGraphicsContextFromPaintEvent(graphics);
-            if (this is NSOpenGLView)
-                ((NSOpenGLView)this).openGLContext().makeCurrentContext();
-            else if(isWinGraphicsContextInitialized)
-                this.winGraphicsContext.Clear(System.Drawing.Color.Transparent);
+                this.setGraphicsContextFromPaintEvent(graphics);
+                if (this is NSOpenGLView)
+                    ((NSOpenGLView)this).openGLContext().makeCurrentContext();
+                else if(isWinGraphicsContextInitialized)
+                    this.winGraphicsContext.Clear(System.Drawing.Color.Transparent);
 
-            this.drawRect(rect);
+                this.drawRect(rect);
 
-            NSGraphicsContext.currentContext().flushWindow();
-            if (this is NSOpenGLView)
-                ((NSOpenGLView)this).update();
+                NSGraphicsContext.currentContext().flushWindow();
+                if (this is NSOpenGLView)
+                    ((NSOpenGLView)this).update();
 
-            this.setGraphicsContextFromPaintEvent(null);
+                this.setGraphicsContextFromPaintEvent(null);
 
-            this.setNeedsDisplay(false);
-            NSOpenGLContext.clearCurrentContext();
-            _isInCallDrawRect = false;
-            NSApplication.NSApp.isInPaintEvent = oldPaintingStatus;
+                this.setNeedsDisplay(false);
+                NSOpenGLContext.clearCurrentContext();
+            }
+            finally
+            {
+                _isInCallDrawRect = false;
+                NSApplication.NSApp.isInPaintEvent = oldPaintingStatus;
+            }
         }
         public void CallDrawRect(Graphics graphics) // Don't ever call this.
         {

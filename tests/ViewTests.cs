@@ -40,10 +40,12 @@ namespace NextStep.Tests
 		class RedBox : NSView
 		{
 			public int draws;
+			public bool fail;
 			public RedBox() { implementsDrawRect = true; }
 			public override void drawRect(NSRect rect)
 			{
 				draws++;
+				if (fail) { fail = false; throw new InvalidOperationException(); }
 				NSColor.whiteColor().set();
 				Methods_NS.NSRectFill(rect);
 				NSColor.redColor().set();
@@ -195,6 +197,14 @@ namespace NextStep.Tests
 			box.unlockFocus();
 			window.flushWindow();
 			Assert.True(TestHost.Pump(() => ScreenArgb(box, 60, 60) == Color.Blue.ToArgb()));
+
+			// A draw that throws leaves the view drawn again the next time.
+			box.fail = true;
+			Assert.Throws<InvalidOperationException>(() => box.CallDrawRect_private(null, null));
+			Assert.False(NSApplication.NSApp.isInPaintEvent);
+			before = box.draws;
+			box.CallDrawRect_private(null, null);
+			Assert.Equal(before + 1, box.draws);
 		}
 
 		internal static int ScreenArgb(NSView view, int x, int y)
