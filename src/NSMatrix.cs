@@ -154,11 +154,17 @@ public class NSMatrix : NSControl
             return;
 
         _alreadyInSetNewSelectedCell = true;
-        NSApplication.NSApp.ProcessWindowsEvent(fakeEvent, this, new SEL("HandleClick:"), new object[] {cell});
-        _alreadyInSetNewSelectedCell = false;
+        try
+        {
+            NSApplication.NSApp.ProcessWindowsEvent(fakeEvent, this, new SEL("HandleClick:"), new object[] {cell});
+        }
+        finally
+        {
+            _alreadyInSetNewSelectedCell = false;
+        }
     }
     
-    private static bool _alreadyInSetNewSelectedCell;
+    private bool _alreadyInSetNewSelectedCell;
 
     /// <summary>
     /// Only sets the values of any selected row or column but ensures no matrix events are triggered by the change.
