@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
@@ -329,7 +330,7 @@ public void Initialize()
     /// </summary>
     private static NSGraphicsContext _currentContext;
 
-    private static System.Collections.Generic.Stack<NSGraphicsContext> _backedUpContexts = new System.Collections.Generic.Stack<NSGraphicsContext>();
+    private static Stack _backedUpContexts = new Stack();
     private GraphicsState _savedWinState;
     private Graphics _temporyContextFocus;
     private Bitmap _temporaryBitmap;
@@ -413,7 +414,7 @@ public void Initialize()
     {
         if(_backedUpContexts.Count > 0)
         {
-            _currentContext = _backedUpContexts.Pop();
+            _currentContext = (NSGraphicsContext)_backedUpContexts.Pop();
             _currentContext.currentWinContext.Restore(_currentContext._savedWinState);
         }
     }
