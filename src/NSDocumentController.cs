@@ -206,6 +206,7 @@ namespace NextStep {
 				recentMenuItem.MenuItems.Clear();
 				recentMenuItem.Enabled = false;
 			}
+			_windows_Save_Recent();
 
 			return null;
 		}
