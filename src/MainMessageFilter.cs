@@ -74,13 +74,13 @@ namespace NextStep
 
         bool IMessageFilter.PreFilterMessage(ref Message m)
         {
-            int keyCode = ((IntPtr)m.WParam).ToInt32();
+            int keyCode = m.WParam.ToInt32();
             
             {
                 switch (m.Msg)
                 {
                     case WM_NCLBUTTONDOWN:
-                        if ((IntPtr)m.WParam == (IntPtr)HTCAPTION)
+                        if (m.WParam == (IntPtr)HTCAPTION)
                         {
                             foreach (NSWindow win in NSApplication.NSApp.windows())
                             {

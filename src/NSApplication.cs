@@ -212,7 +212,7 @@ namespace NextStep
             if (_currentView == view)
                 return;
             _currentView = view;
-            if ((bool)(NSObject)view && view.window() != null)
+            if ((bool)view && view.window() != null)
                 view.window().currentView = view;
             _needToValidateToolbarItems = true;
         }
@@ -223,7 +223,7 @@ namespace NextStep
             set
             {
                 _currentDocumentView = value;
-                if ((bool)(NSObject)_currentDocumentView)
+                if ((bool)_currentDocumentView)
                     Console.WriteLine("doc view: " + _currentDocumentView.GetType().Name.ToString());
             }
         }
@@ -643,7 +643,7 @@ namespace NextStep
             if (wCtrl != null)
             {
                 NSDocument doc = wCtrl.document();
-                if ((bool)(NSObject)doc)
+                if ((bool)doc)
                 {
                     if (doc.undoManager() != null)
                         return doc.undoManager();
@@ -896,7 +896,7 @@ namespace NextStep
                 if (System.IO.File.Exists(filePath))
                 {
                     if (_delegate != null)
-                        _delegate.application_openFile(this, (NSString) filePath);
+                        _delegate.application_openFile(this, filePath);
                 }
                 else if (_delegate != null)
                     _delegate.applicationOpenUntitledFile(this);

@@ -37,7 +37,7 @@ namespace NextStep
         public virtual void makeWindowControllers()
         {
             string noibname;
-            noibname = (string)this.windowNibName();
+            noibname = this.windowNibName();
             if (noibname != null)
                 this.addWindowController(new NSWindowController().initWithWindowNibName(noibname));
         }

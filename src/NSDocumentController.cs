@@ -192,7 +192,7 @@ namespace NextStep {
 		private ArrayList _recentDocumentMenuItems = new ArrayList();
 		private ArrayList _recentDocumentURLS = new ArrayList();
 
-		private uint _maximumRecentDocumentCount = (uint)MAX_RECENT_ITEMS;
+		private uint _maximumRecentDocumentCount = MAX_RECENT_ITEMS;
 		public virtual uint maximumRecentDocumentCount {
 			get { return _maximumRecentDocumentCount; }
 		}

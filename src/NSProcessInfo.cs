@@ -29,7 +29,7 @@ namespace NextStep
 		/// <returns></returns>
 		public virtual NSString operatingSystemVersionString()
 		{
-			return (NSString)_operatingSystem;
+			return _operatingSystem;
 		}
 	}
 }

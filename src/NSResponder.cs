@@ -176,7 +176,7 @@ namespace NextStep
                 Console.WriteLine("13");
             NSEvent evt = new NSEvent(NSEventType.NSKeyDown, e, this);
             SEL mySel=new SEL("keyDown:");
-            NSApplication.NSApp.ProcessWindowsEvent(evt, (NSResponder)this, new SEL("HandleKeyDown::"), new object[] { mySel, evt });
+            NSApplication.NSApp.ProcessWindowsEvent(evt, this, new SEL("HandleKeyDown::"), new object[] { mySel, evt });
         }
         public void HandleKeyDown(SEL sel, NSEvent evt)
         {
@@ -198,7 +198,7 @@ namespace NextStep
 
             NSEvent evt = new NSEvent(NSEventType.NSKeyUp, e, this);
             SEL mySel = new SEL("keyUp:");
-            NSApplication.NSApp.ProcessWindowsEvent(evt, (NSResponder)this, new SEL("HandleKeyUp::"), new object[] { mySel, evt });
+            NSApplication.NSApp.ProcessWindowsEvent(evt, this, new SEL("HandleKeyUp::"), new object[] { mySel, evt });
 
         }
         public void HandleKeyUp(SEL sel, NSEvent evt)
@@ -258,7 +258,7 @@ namespace NextStep
             SEL downSelector = new SEL(downSelectorText);
             if (this is NSView)
                 NSApplication.NSApp.SetCurrentView((NSView)this);
-            NSApplication.NSApp.ProcessWindowsEvent(evt, (NSResponder)this, new SEL("HandleMouseClick:::"), new object[] { evt, downSelector, e });
+            NSApplication.NSApp.ProcessWindowsEvent(evt, this, new SEL("HandleMouseClick:::"), new object[] { evt, downSelector, e });
         }
         protected virtual void _winControl_MouseClick(object sender, EventArgs e)
         {
@@ -275,7 +275,7 @@ namespace NextStep
             evt.setClickCount(_mouseClickCount);
             if (this is NSView)
                 NSApplication.NSApp.SetCurrentView((NSView)this);
-            NSApplication.NSApp.ProcessWindowsEvent(evt, e, (NSResponder)this, new SEL("HandleMouseUp::"), new object[] { e, evt });
+            NSApplication.NSApp.ProcessWindowsEvent(evt, e, this, new SEL("HandleMouseUp::"), new object[] { e, evt });
         }
         public void HandleMouseUp(MouseEventArgs e, NSEvent evt)
         {
@@ -299,7 +299,7 @@ namespace NextStep
         {
             NSEvent evt = new NSEvent(NSEventType.NSMouseEntered, e, this);
             SEL sel = new SEL("mouseEntered:");
-            NSApplication.NSApp.ProcessWindowsEvent(evt, (NSResponder)this, sel, new object[] { evt });
+            NSApplication.NSApp.ProcessWindowsEvent(evt, this, sel, new object[] { evt });
 
         }
         private void _winControl_MouseHover(object sender, EventArgs e)
@@ -310,7 +310,7 @@ namespace NextStep
         {
             NSEvent evt = new NSEvent(NSEventType.NSMouseExited, e, this);
             SEL sel = new SEL("mouseExited:");
-            NSApplication.NSApp.ProcessWindowsEvent(evt, (NSResponder)this, sel, new object[] { evt });
+            NSApplication.NSApp.ProcessWindowsEvent(evt, this, sel, new object[] { evt });
         }
         private int m_debugCount = 0;
         private void _winControl_MouseMove(object sender, MouseEventArgs e)
@@ -322,27 +322,27 @@ namespace NextStep
                 m_debugCount++;
                 NSEvent evt = new NSEvent(NSEventType.NSLeftMouseDragged, e, this);
                 SEL sel = new SEL("mouseDragged:");
-                NSApplication.NSApp.ProcessWindowsEvent(evt, (NSResponder)this, sel, new object[] { evt });
+                NSApplication.NSApp.ProcessWindowsEvent(evt, this, sel, new object[] { evt });
             }
             else if (NSApplication.NSApp.currentKeyState.rightMouseIsDown)
             {
                 NSEvent evt = new NSEvent(NSEventType.NSRightMouseDragged, e, this);
                 SEL sel = new SEL("rightMouseDragged:");
-                NSApplication.NSApp.ProcessWindowsEvent(evt, (NSResponder)this, sel, new object[] { evt });
+                NSApplication.NSApp.ProcessWindowsEvent(evt, this, sel, new object[] { evt });
             }
             else
             {
                 m_debugCount++;
                 NSEvent evt = new NSEvent(NSEventType.NSMouseMoved, e, this);
                 SEL sel = new SEL("mouseMoved:");
-                NSApplication.NSApp.ProcessWindowsEvent(evt, (NSResponder)this, sel, new object[] { evt });
+                NSApplication.NSApp.ProcessWindowsEvent(evt, this, sel, new object[] { evt });
             }
         }
         private void _winControl_MouseWheel(object sender, MouseEventArgs e)
         {
             NSEvent evt = new NSEvent(NSEventType.NSScrollWheel, e, this);
             SEL sel = new SEL("scrollWheel:");
-            NSApplication.NSApp.ProcessWindowsEvent(evt, (NSResponder)this, sel, new object[] { evt });
+            NSApplication.NSApp.ProcessWindowsEvent(evt, this, sel, new object[] { evt });
         }
         public virtual void HandleResizeEvent()
         { 

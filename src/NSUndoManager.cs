@@ -52,7 +52,7 @@ namespace NextStep
         public void endUndoGrouping()
         {
             NSNotificationCenter.defaultCenter().postNotificationName(
-                Constants_NS.NSUndoManagerWillCloseUndoGroupNotification, (NSObject)this);
+                Constants_NS.NSUndoManagerWillCloseUndoGroupNotification, this);
             NSApplication.NSApp.UpdateUndoRedoTitle(this);
         }
 
@@ -77,7 +77,7 @@ namespace NextStep
         public void undo()
         {
             NSNotificationCenter.defaultCenter().postNotificationName(
-                Constants_NS.NSUndoManagerDidUndoChangeNotification, (NSObject)this);
+                Constants_NS.NSUndoManagerDidUndoChangeNotification, this);
             if (stkActionListUndo.Count > 0)
             {
                 ActionInfoGroup infoGroup = (ActionInfoGroup)stkActionListUndo.Pop();
@@ -107,7 +107,7 @@ namespace NextStep
         public void redo()
         {
             NSNotificationCenter.defaultCenter().postNotificationName(
-                Constants_NS.NSUndoManagerDidRedoChangeNotification, (NSObject)this);
+                Constants_NS.NSUndoManagerDidRedoChangeNotification, this);
             if (stkActionListRedo.Count > 0)
             {
                 ActionInfoGroup infoGroup = (ActionInfoGroup)stkActionListRedo.Pop();
@@ -276,7 +276,7 @@ namespace NextStep
         {
             // broadcast this notification to allow the client to do a final checkpoint
             NSNotificationCenter.defaultCenter().postNotificationName(
-                Constants_NS.NSUndoManagerCheckpointNotification, (NSObject)this);
+                Constants_NS.NSUndoManagerCheckpointNotification, this);
 
             if (stkActionListRedo.Count > 0)
                 return true;

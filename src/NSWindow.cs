@@ -291,7 +291,7 @@ namespace NextStep {
 			_window.Close();
 		}
 		public virtual NSRect frame () {
-			NSRect rect = (NSRect)_window.Bounds;
+			NSRect rect = _window.Bounds;
 			rect = NSGraphicsContext.FlipY_Rect(rect, NSScreen.mainScreen().visibleFrame().size);
 			return rect;
 		}
