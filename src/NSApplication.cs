@@ -791,7 +791,7 @@ namespace NextStep
             }
 
                 //Load this sheet as a form form
-                DialogResult dr = sheet._window.ShowDialog();
+                sheet._window.ShowDialog();
                 
                 //trigger delegate method for completion (just like WIndows SDK) - mimic of
                 if (modalDelegate != null && didEndSelector.respondsToSelector(modalDelegate))

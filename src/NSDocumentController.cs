@@ -288,9 +288,7 @@ namespace NextStep {
 		public void _windows_Save_Recent() {
 			NSUserDefaults dfts = NSUserDefaults.standardUserDefaults();
             if(dfts != null) {
-				NSArray arrayToSave = new NSArray(_recentDocumentURLS);
-
-				dfts.setObject(arrayToSave, NSRecentItemsKey);
+				dfts.setObject(new NSArray(_recentDocumentURLS), NSRecentItemsKey);
 			}
 		}
 

@@ -170,9 +170,7 @@ namespace NextStep {
 
 		#region NSObject
 		public override NSString description() {
-			NSString retVal = new NSString(String.Format("<NSEvent {0}: click count: {1}>", _windowsEventArgs.ToString(), _clickCount));
-
-			return retVal;
+			return new NSString(String.Format("<NSEvent {0}: click count: {1}>", _windowsEventArgs.ToString(), _clickCount));
         }
         #endregion
     }

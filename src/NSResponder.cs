@@ -175,8 +175,7 @@ namespace NextStep
             if (e.KeyValue == 13)
                 Console.WriteLine("13");
             NSEvent evt = new NSEvent(NSEventType.NSKeyDown, e, this);
-            SEL mySel=new SEL("keyDown:");
-            NSApplication.NSApp.ProcessWindowsEvent(evt, this, new SEL("HandleKeyDown::"), new object[] { mySel, evt });
+            NSApplication.NSApp.ProcessWindowsEvent(evt, this, new SEL("HandleKeyDown::"), new object[] { new SEL("keyDown:"), evt });
         }
         public void HandleKeyDown(SEL sel, NSEvent evt)
         {
@@ -197,8 +196,7 @@ namespace NextStep
         {
 
             NSEvent evt = new NSEvent(NSEventType.NSKeyUp, e, this);
-            SEL mySel = new SEL("keyUp:");
-            NSApplication.NSApp.ProcessWindowsEvent(evt, this, new SEL("HandleKeyUp::"), new object[] { mySel, evt });
+            NSApplication.NSApp.ProcessWindowsEvent(evt, this, new SEL("HandleKeyUp::"), new object[] { new SEL("keyUp:"), evt });
 
         }
         public void HandleKeyUp(SEL sel, NSEvent evt)
@@ -298,8 +296,7 @@ namespace NextStep
         private void _winControl_MouseEnter(object sender, EventArgs e)
         {
             NSEvent evt = new NSEvent(NSEventType.NSMouseEntered, e, this);
-            SEL sel = new SEL("mouseEntered:");
-            NSApplication.NSApp.ProcessWindowsEvent(evt, this, sel, new object[] { evt });
+            NSApplication.NSApp.ProcessWindowsEvent(evt, this, new SEL("mouseEntered:"), new object[] { evt });
 
         }
         private void _winControl_MouseHover(object sender, EventArgs e)
@@ -309,8 +306,7 @@ namespace NextStep
         private void _winControl_MouseLeave(object sender, EventArgs e)
         {
             NSEvent evt = new NSEvent(NSEventType.NSMouseExited, e, this);
-            SEL sel = new SEL("mouseExited:");
-            NSApplication.NSApp.ProcessWindowsEvent(evt, this, sel, new object[] { evt });
+            NSApplication.NSApp.ProcessWindowsEvent(evt, this, new SEL("mouseExited:"), new object[] { evt });
         }
         private int m_debugCount = 0;
         private void _winControl_MouseMove(object sender, MouseEventArgs e)
@@ -321,28 +317,24 @@ namespace NextStep
             {
                 m_debugCount++;
                 NSEvent evt = new NSEvent(NSEventType.NSLeftMouseDragged, e, this);
-                SEL sel = new SEL("mouseDragged:");
-                NSApplication.NSApp.ProcessWindowsEvent(evt, this, sel, new object[] { evt });
+                NSApplication.NSApp.ProcessWindowsEvent(evt, this, new SEL("mouseDragged:"), new object[] { evt });
             }
             else if (NSApplication.NSApp.currentKeyState.rightMouseIsDown)
             {
                 NSEvent evt = new NSEvent(NSEventType.NSRightMouseDragged, e, this);
-                SEL sel = new SEL("rightMouseDragged:");
-                NSApplication.NSApp.ProcessWindowsEvent(evt, this, sel, new object[] { evt });
+                NSApplication.NSApp.ProcessWindowsEvent(evt, this, new SEL("rightMouseDragged:"), new object[] { evt });
             }
             else
             {
                 m_debugCount++;
                 NSEvent evt = new NSEvent(NSEventType.NSMouseMoved, e, this);
-                SEL sel = new SEL("mouseMoved:");
-                NSApplication.NSApp.ProcessWindowsEvent(evt, this, sel, new object[] { evt });
+                NSApplication.NSApp.ProcessWindowsEvent(evt, this, new SEL("mouseMoved:"), new object[] { evt });
             }
         }
         private void _winControl_MouseWheel(object sender, MouseEventArgs e)
         {
             NSEvent evt = new NSEvent(NSEventType.NSScrollWheel, e, this);
-            SEL sel = new SEL("scrollWheel:");
-            NSApplication.NSApp.ProcessWindowsEvent(evt, this, sel, new object[] { evt });
+            NSApplication.NSApp.ProcessWindowsEvent(evt, this, new SEL("scrollWheel:"), new object[] { evt });
         }
         public virtual void HandleResizeEvent()
         { 

@@ -83,8 +83,7 @@ namespace NextStep {
 			} else {
 				if (createFlag) {
 					if (_sharedFieldEditor == null) {
-						TextBox tb = new TextBox();
-						_sharedFieldEditor = new NSText(tb, this);
+						_sharedFieldEditor = new NSText(new TextBox(), this);
 					}
 				}
 				retval = _sharedFieldEditor;
@@ -385,8 +384,7 @@ namespace NextStep {
 		public void SetWindowIsActive () {
 			NSApplication.NSApp.SetActiveWindow(this);
 			NSApplication.NSApp.SetCurrentView(currentView);
-			SEL selectorInfo = new SEL("RaiseNotificationWindowDidBecomeMain");
-			NSApplication.NSApp.ProcessWindowsEvent(this, selectorInfo);
+			NSApplication.NSApp.ProcessWindowsEvent(this, new SEL("RaiseNotificationWindowDidBecomeMain"));
 		}
 
 		private void _window_Activated (object sender, EventArgs e) {
@@ -406,8 +404,7 @@ namespace NextStep {
 		private void _window_GotFocus (object sender, EventArgs e) {SetWindowIsActive();}
 
 		private void _window_Deactivate (object sender, EventArgs e) {
-			SEL selectorInfo = new SEL("RaiseNotificationWindowDidResignMain");
-			NSApplication.NSApp.ProcessWindowsEvent(this, selectorInfo);
+			NSApplication.NSApp.ProcessWindowsEvent(this, new SEL("RaiseNotificationWindowDidResignMain"));
 		}
 
 		public void RaiseNotificationWindowDidResignMain () {
@@ -419,8 +416,7 @@ namespace NextStep {
 
 		private void _window_Resize (object sender, EventArgs e) {
 			if (_evadeWindowResize) return;
-			SEL selectorInfo = new SEL("HandleWindowResize");
-			NSApplication.NSApp.ProcessWindowsEvent(this, selectorInfo);
+			NSApplication.NSApp.ProcessWindowsEvent(this, new SEL("HandleWindowResize"));
 		}
 
 		public void HandleWindowResize () {NSNotificationCenter.defaultCenter().postNotificationName( Constants_NS.NSWindowDidResizeNotification, this);}
@@ -428,8 +424,7 @@ namespace NextStep {
 		// Events
 		public virtual void windowDidLoad () { }
 		private void _window_Load (object sender, EventArgs e) {
-			SEL selectorInfo = new SEL("HandleWindowLoad");
-			NSApplication.NSApp.ProcessWindowsEvent(this, selectorInfo);
+			NSApplication.NSApp.ProcessWindowsEvent(this, new SEL("HandleWindowLoad"));
 		}
 		private void HandleWindowLoad () {
 			windowDidLoad();

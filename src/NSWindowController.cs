@@ -45,8 +45,7 @@ namespace NextStep
 			if (_document == null)
 				return;
 
-			NSString sdisplayName = _document.displayName();
-			_window.winTitle = this.windowTitleForDocumentDisplayName(sdisplayName);
+			_window.winTitle = this.windowTitleForDocumentDisplayName(_document.displayName());
 		}
 
 		public virtual NSString windowTitleForDocumentDisplayName(NSString displayName)
