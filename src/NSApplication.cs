@@ -456,14 +456,14 @@ namespace NextStep
                     int counter = 0;
                     foreach (NSWindow window in sortedWindows)
                     {
-                        Region previusRegion = totalWindowRegion.Clone();
+                        Region previousRegion = totalWindowRegion.Clone();
                         totalWindowRegion.Union(window.winForm.Bounds);
-                        if (!totalWindowRegion.Equals(previusRegion, g) || (window.isVisible() && window.isMaximized()))
+                        if (!totalWindowRegion.Equals(previousRegion, g) || (window.isVisible() && window.isMaximized()))
                         {
                             if (!window.isMinimized())
                                 returnList.Add(window);
                         }
-                        previusRegion.Dispose();
+                        previousRegion.Dispose();
                         if (window.isMaximized() && counter == 0)
                         {
                             break;

@@ -36,10 +36,10 @@ namespace NextStep
 
         public virtual void makeWindowControllers()
         {
-            string noibname;
-            noibname = this.windowNibName();
-            if (noibname != null)
-                this.addWindowController(new NSWindowController().initWithWindowNibName(noibname));
+            string nibName;
+            nibName = this.windowNibName();
+            if (nibName != null)
+                this.addWindowController(new NSWindowController().initWithWindowNibName(nibName));
         }
 
         public NSString fileType()
@@ -364,14 +364,14 @@ namespace NextStep
 
         public virtual IBAction revertDocumentToSaved(NSObject sender)
         {
-            FileInfo filename = new FileInfo(this._fileName);
+            FileInfo file = new FileInfo(this._fileName);
 
-            string msg = string.Format("Do you want to revert to the most recently\nsaved revision of the document\n\"{0}\"?\n\nYour current changes will be lost.", filename.Name);
+            string msg = string.Format("Do you want to revert to the most recently\nsaved revision of the document\n\"{0}\"?\n\nYour current changes will be lost.", file.Name);
             DialogResult dlgresult = MessageBox.Show(msg, "Revert to Saved", MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
             if (dlgresult == DialogResult.OK)
             {
                 if (!this.revertToSavedFromFile(this._fileName, this._fileType))
-                    MessageBox.Show(string.Format("The document \"{0}\" could not be reverted.", filename.Name), "Revert to Saved Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageBox.Show(string.Format("The document \"{0}\" could not be reverted.", file.Name), "Revert to Saved Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
 
             return null;
@@ -380,12 +380,12 @@ namespace NextStep
         public virtual bool revertToSavedFromFile(NSString fileName, NSString type)
         {
 
-            FileInfo filename = new FileInfo(fileName);
+            FileInfo file = new FileInfo(fileName);
             this.initWithContentsOfFile(fileName, type);
             this.undoManager().removeAllActions();
             this.updateChangeCount(NSDocumentChangeType.NSChangeCleared);
 
-            return (filename.Exists);
+            return (file.Exists);
         }
 
         public virtual void close()

@@ -234,16 +234,16 @@ namespace NextStep
                 if (stkActionListUndo.Count == 0)
                     CreateNewUndoGroup();
 
-                ActionInfoGroup currentGroup = (ActionInfoGroup)stkActionListUndo.Peek();
-                currentGroup.setActionName(actionName.winString);
+                ActionInfoGroup group = (ActionInfoGroup)stkActionListUndo.Peek();
+                group.setActionName(actionName.winString);
            }
             else if (bUndoPerformed)
             {
                 if (stkActionListRedo.Count == 0)
                     CreateNewRedoGroup();
 
-                ActionInfoGroup currentGroup = (ActionInfoGroup)stkActionListRedo.Peek();
-                currentGroup.setActionName(actionName.winString);
+                ActionInfoGroup group = (ActionInfoGroup)stkActionListRedo.Peek();
+                group.setActionName(actionName.winString);
             }
             else if (this.currentGroup != null)
             {

@@ -265,8 +265,8 @@ namespace NextStep {
 
 
 		public virtual NSPoint convertBaseToScreen (NSPoint point) {
-			float fX = NSGraphicsContext.FlipY(point.y, _window.Bounds.Size);
-			Point pt = new Point((int)point.x, (int)fX);
+			float flippedY = NSGraphicsContext.FlipY(point.y, _window.Bounds.Size);
+			Point pt = new Point((int)point.x, (int)flippedY);
 			pt = _window.PointToScreen(pt);
 			pt.Y -= _window.Bounds.Height - _window.ClientRectangle.Height;
 			pt.Y = (int)NSGraphicsContext.FlipY(pt.Y, NSScreen.mainScreen().visibleFrame().size);
