@@ -172,7 +172,7 @@ namespace NextStep
         }
         private void _winControl_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyValue == 13)
+            if (e.KeyValue == (int)Keys.Enter)
                 Console.WriteLine("13");
             NSEvent evt = new NSEvent(NSEventType.NSKeyDown, e, this);
             NSApplication.NSApp.ProcessWindowsEvent(evt, this, new SEL("HandleKeyDown::"), new object[] { new SEL("keyDown:"), evt });
@@ -240,7 +240,7 @@ namespace NextStep
                     _mouseClickTimer.Dispose();
                     _mouseClickTimer = null;
                 }
-                _mouseClickTimer = new System.Threading.Timer(new System.Threading.TimerCallback(mouseClickTimerCallback), null, 500, -1);
+                _mouseClickTimer = new System.Threading.Timer(new System.Threading.TimerCallback(mouseClickTimerCallback), null, 500, System.Threading.Timeout.Infinite);
             }
             NSEvent evt = new NSEvent(e.Button == MouseButtons.Left ? NSEventType.NSLeftMouseDown : e.Button == MouseButtons.Right ? NSEventType.NSRightMouseDown : NSEventType.NSOtherMouseDown, e, this);
             evt.setClickCount(_mouseClickCount);
