@@ -150,10 +150,7 @@ namespace NextStep {
 		}
 
 		public bool modifierFlags_bool() {
-			int flags = modifierFlags();
-
-
-			return flags != 0 ? true: false;
+			return modifierFlags() != 0;
 		}
 
 		public int clickCount() { return _clickCount; }

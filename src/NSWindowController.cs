@@ -100,7 +100,6 @@ namespace NextStep
 		void LoadWindow()
 		{
 			_blnWindowIsLoaded = true;
-			NSWindow w = _window;
 
 			NSNotificationCenter.defaultCenter().addObserver(this, new NotificationEvent(windowDidResize), Constants_NS.NSWindowDidResizeNotification, _window);
 
