@@ -192,7 +192,7 @@ namespace NextStep {
 		private ArrayList _recentDocumentMenuItems = new ArrayList();
 		private ArrayList _recentDocumentURLS = new ArrayList();
 
-		private uint _maximumRecentDocumentCount = (uint)MAX_RECENT_ITEMS;
+		private uint _maximumRecentDocumentCount = MAX_RECENT_ITEMS;
 		public virtual uint maximumRecentDocumentCount {
 			get { return _maximumRecentDocumentCount; }
 		}
@@ -288,9 +288,7 @@ namespace NextStep {
 		public void _windows_Save_Recent() {
 			NSUserDefaults dfts = NSUserDefaults.standardUserDefaults();
             if(dfts != null) {
-				NSArray arrayToSave = new NSArray(_recentDocumentURLS);
-
-				dfts.setObject(arrayToSave, NSRecentItemsKey);
+				dfts.setObject(new NSArray(_recentDocumentURLS), NSRecentItemsKey);
 			}
 		}
 

@@ -150,10 +150,7 @@ namespace NextStep {
 		}
 
 		public bool modifierFlags_bool() {
-			int flags = modifierFlags();
-
-
-			return flags != 0 ? true: false;
+			return modifierFlags() != 0;
 		}
 
 		public int clickCount() { return _clickCount; }
@@ -170,9 +167,7 @@ namespace NextStep {
 
 		#region NSObject
 		public override NSString description() {
-			NSString retVal = new NSString(String.Format("<NSEvent {0}: click count: {1}>", _windowsEventArgs.ToString(), _clickCount));
-
-			return retVal;
+			return new NSString(String.Format("<NSEvent {0}: click count: {1}>", _windowsEventArgs.ToString(), _clickCount));
         }
         #endregion
     }

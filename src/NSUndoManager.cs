@@ -52,7 +52,7 @@ namespace NextStep
         public void endUndoGrouping()
         {
             NSNotificationCenter.defaultCenter().postNotificationName(
-                Constants_NS.NSUndoManagerWillCloseUndoGroupNotification, (NSObject)this);
+                Constants_NS.NSUndoManagerWillCloseUndoGroupNotification, this);
             NSApplication.NSApp.UpdateUndoRedoTitle(this);
         }
 
@@ -77,7 +77,7 @@ namespace NextStep
         public void undo()
         {
             NSNotificationCenter.defaultCenter().postNotificationName(
-                Constants_NS.NSUndoManagerDidUndoChangeNotification, (NSObject)this);
+                Constants_NS.NSUndoManagerDidUndoChangeNotification, this);
             if (stkActionListUndo.Count > 0)
             {
                 ActionInfoGroup infoGroup = (ActionInfoGroup)stkActionListUndo.Pop();
@@ -107,7 +107,7 @@ namespace NextStep
         public void redo()
         {
             NSNotificationCenter.defaultCenter().postNotificationName(
-                Constants_NS.NSUndoManagerDidRedoChangeNotification, (NSObject)this);
+                Constants_NS.NSUndoManagerDidRedoChangeNotification, this);
             if (stkActionListRedo.Count > 0)
             {
                 ActionInfoGroup infoGroup = (ActionInfoGroup)stkActionListRedo.Pop();
@@ -234,16 +234,16 @@ namespace NextStep
                 if (stkActionListUndo.Count == 0)
                     CreateNewUndoGroup();
 
-                ActionInfoGroup currentGroup = (ActionInfoGroup)stkActionListUndo.Peek();
-                currentGroup.setActionName(actionName.winString);
+                ActionInfoGroup group = (ActionInfoGroup)stkActionListUndo.Peek();
+                group.setActionName(actionName.winString);
            }
             else if (bUndoPerformed)
             {
                 if (stkActionListRedo.Count == 0)
                     CreateNewRedoGroup();
 
-                ActionInfoGroup currentGroup = (ActionInfoGroup)stkActionListRedo.Peek();
-                currentGroup.setActionName(actionName.winString);
+                ActionInfoGroup group = (ActionInfoGroup)stkActionListRedo.Peek();
+                group.setActionName(actionName.winString);
             }
             else if (this.currentGroup != null)
             {
@@ -276,7 +276,7 @@ namespace NextStep
         {
             // broadcast this notification to allow the client to do a final checkpoint
             NSNotificationCenter.defaultCenter().postNotificationName(
-                Constants_NS.NSUndoManagerCheckpointNotification, (NSObject)this);
+                Constants_NS.NSUndoManagerCheckpointNotification, this);
 
             if (stkActionListRedo.Count > 0)
                 return true;
