@@ -94,7 +94,7 @@ namespace NextStep
 
         public static CGLContextObj CGLGetCurrentContext()
         {
-            return (CGLContextObj)Methods_NS._cglCurrentContext;
+            return Methods_NS._cglCurrentContext;
         }
         #endregion
         #region Foundation methods

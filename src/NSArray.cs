@@ -288,7 +288,7 @@ namespace NextStep
         
         public static NSArray arrayWithObjects(NSObject[] objects, uint count)
         {
-            NSArray array = new NSArray();;
+            NSArray array = new NSArray();
             for (uint i = 0; i < count; i++) array.addObject(objects[i]);
             return array;
         }

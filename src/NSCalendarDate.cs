@@ -30,7 +30,7 @@ namespace NextStep
 		}
 		
 		public string descriptionWithCalendarFormat(string windowsDateFormat) {
-			return (String) this._date.ToString(windowsDateFormat);
+			return this._date.ToString(windowsDateFormat);
 		}
 		
 		public override int GetHashCode()

@@ -26,7 +26,7 @@ namespace NextStep
             _list = new Hashtable();
             for (int i = 0; i < array.Length; i += 2)
             {
-                NSObject objToAdd = (NSObject)array[i];
+                NSObject objToAdd = array[i];
                 if (objToAdd != null)
                     this._list.Add(array[i + 1], objToAdd);
             }
@@ -47,7 +47,7 @@ namespace NextStep
         public object initWithDictionary_(NSDictionary otherDictionary)
         {
             _list = new Hashtable(otherDictionary._list);
-            return (object)this;
+            return this;
         }
 
 
@@ -228,7 +228,7 @@ namespace NextStep
             ArrayList objects = new ArrayList();
             foreach (DictionaryEntry entry in this._list)
                 objects.Add(entry.Value);
-            return (NSArray)new NSArray(objects);
+            return new NSArray(objects);
         }
 
         public NSArray allKeys()
@@ -236,7 +236,7 @@ namespace NextStep
             ArrayList keys = new ArrayList();
             foreach (DictionaryEntry entry in this._list)
                 keys.Add(entry.Key);
-            return (NSArray)new NSArray(keys);
+            return new NSArray(keys);
         }
 
         public NSArray allKeysForObject(NSObject anObject)
@@ -244,7 +244,7 @@ namespace NextStep
             ArrayList keys = new ArrayList();
             foreach (DictionaryEntry entry in this._list)
                 if (anObject.isEqual((NSObject)entry.Value)) keys.Add(entry.Key);
-            return (NSArray)new NSArray(keys);
+            return new NSArray(keys);
         }
 
         public int count()

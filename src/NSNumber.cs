@@ -41,7 +41,7 @@ namespace NextStep
 
 		public NSNumber(int value)
 		{
-			_number = (int)0;
+			_number = 0;
 			thisType = typeof(int);
 			_number = value;
 		}

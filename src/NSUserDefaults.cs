@@ -149,7 +149,7 @@ namespace NextStep
         {
             try
             {
-                return (Int32)Convert.ToInt32(this.objectForKey(defaultName)._stringValue);
+                return Convert.ToInt32(this.objectForKey(defaultName)._stringValue);
             }
             catch (Exception)
             {

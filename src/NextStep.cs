@@ -1207,7 +1207,7 @@ namespace NextStep {
             return null;
         }
         public static implicit operator NSString (string x) {
-            if (x != null) return (NSString)ns(x);
+            if (x != null) return ns(x);
             return null;
         }
 
