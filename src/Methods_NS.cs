@@ -338,26 +338,22 @@ namespace NextStep
         /// </summary>
         public static NSPoint NSMakePoint(double x, double y)
         {
-            NSPoint point = new NSPoint((float)x, (float)y);
-            return point;
+            return new NSPoint((float)x, (float)y);
         }
 
         public static NSSize NSMakeSize(double w, double h)
         {
-            NSSize size = new NSSize((float)w, (float)h);
-            return size;
+            return new NSSize((float)w, (float)h);
         }
 
         public static NSRect NSMakeRect(double x, double y, double w, double h)
         {
-            NSRect rect = new NSRect((float)x, (float)y, (float)w, (float)h);
-            return rect;
+            return new NSRect((float)x, (float)y, (float)w, (float)h);
         }
 
         public static NSRange NSMakeRange(int location, int length)
         {
-            NSRange aRange = new NSRange(location, length);
-            return aRange;
+            return new NSRange(location, length);
         }
 
         /// <summary>

@@ -26,9 +26,7 @@ namespace NextStep
         public static NSData archivedDataWithRootObject(NSObject rootObject)
         {
 
-            NSString serializedObject = rootObject.description();
-            NSData nsData = new NSData( (string)serializedObject );
-            return nsData;
+            return new NSData( (string)rootObject.description() );
         }
 
         /// <summary>

@@ -15,8 +15,7 @@ namespace NextStep
 
 		public static NSArray array()
 		{
-			NSArray p = new NSArray();
-			return p;
+			return new NSArray();
 		}
 
         public virtual NSArray initWithObjects(params NSObject[] array)
@@ -182,14 +181,11 @@ namespace NextStep
                     result.Append(((NSArray)obj).GetDescriptionRecursive(newIndent));
                 else if (obj is NSData && ((NSData)obj).dataIsBinaryData)
                 {
-                    string formatString = "[" + ((NSData)obj).FormatForSerialization() + "]";
-                    result.Append(formatString);
+                    result.Append("[" + ((NSData)obj).FormatForSerialization() + "]");
                 }
                 else if (obj != null)
                 {
-                    NSString s = obj.description();
-                    string ss = NextStep.NSDictionary.FormatStringForOutput( s);
-                    result.Append(ss);
+                    result.Append(NextStep.NSDictionary.FormatStringForOutput(obj.description()));
                 }
                 result.Append(",\r\n");
             }

@@ -28,8 +28,7 @@ namespace NextStep
 
 		public static NSData data()
 		{
-			NSData result = new NSData();
-			return result;
+			return new NSData();
 		}
 		public object serializedObject
 		{
@@ -111,8 +110,7 @@ namespace NextStep
 		{
 			if (_dataIsBinaryData)
 			{
-				string returnString = System.Convert.ToBase64String(this._winByteArray);
-				return returnString;
+				return System.Convert.ToBase64String(this._winByteArray);
 			}
 			else
 			{
@@ -188,8 +186,7 @@ namespace NextStep
 				byte[] byteArray = new byte[length];
 				byte[] data = (byte[])dataToTurnIntoBytes;
 				Array.Copy(data, 0, byteArray, 0, length);
-				NSData returnData = new NSData(byteArray);
-				return returnData;
+				return new NSData(byteArray);
 			}
 			else
 			{

@@ -28,8 +28,7 @@ namespace NextStep
 		}
 		
 		public static NSDate date() {
-			NSDate newDate = new NSDate(System.DateTime.Now);
-			return newDate;
+			return new NSDate(System.DateTime.Now);
 		}
 		
 		public virtual NSComparisonResult compare(NSDate anotherDate) {

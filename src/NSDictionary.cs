@@ -17,8 +17,7 @@ namespace NextStep
 
         public static NSDictionary dictionaryWithObject(NSObject anObject, NSString forKey)
         {
-            NSDictionary result = new NSDictionary().initWithObjectsAndKeys(new NSObject[3] { anObject, forKey, null });
-            return result;
+            return new NSDictionary().initWithObjectsAndKeys(new NSObject[3] { anObject, forKey, null });
         }
 
         public NSDictionary initWithObjectsAndKeys(params NSObject[] array)
@@ -36,8 +35,7 @@ namespace NextStep
 
         public static NSDictionary dictionaryWithObjectsAndKeys(params NSObject[] array)
         {
-            NSDictionary result = new NSDictionary().initWithObjectsAndKeys(array);
-            return result;
+            return new NSDictionary().initWithObjectsAndKeys(array);
         }
 
         /// <summary>
@@ -53,8 +51,7 @@ namespace NextStep
 
         public static NSDictionary dictionaryWithDictionary_(NSDictionary original)
         {
-            NSDictionary result = (NSDictionary)new NSDictionary().initWithDictionary_(original);
-            return result;
+            return (NSDictionary)new NSDictionary().initWithDictionary_(original);
         }
 
         public virtual object copyWithZone(NSZone zone)
@@ -94,8 +91,7 @@ namespace NextStep
                 NSString st = key.description();
 
                 desc.Append(newIndent);
-                string keyString = FormatStringForOutput(st);
-                desc.Append(keyString);
+                desc.Append(FormatStringForOutput(st));
 
                 desc.Append(" = ");
 
@@ -107,13 +103,11 @@ namespace NextStep
                 else
                     if ((value is NSData) && (((NSData)value).dataIsBinaryData))
                 {
-                    string binaryData = "[" + ((NSData)value).FormatForSerialization() + "]";
-                    desc.Append(binaryData);
+                    desc.Append("[" + ((NSData)value).FormatForSerialization() + "]");
                 }
                 else
                 {
-                    string valueString = FormatStringForOutput(value.description());
-                    desc.Append(valueString);
+                    desc.Append(FormatStringForOutput(value.description()));
                 }
                 desc.Append(";\r\n");
             }

@@ -12,8 +12,7 @@ namespace NextStep
         public static NSString unarchiveObjectWithData(NSData data)
         {
 
-            NSString nsString = (NSString)data.ToString();
-            return nsString;
+            return (NSString)data.ToString();
         }
 
         /// <summary>

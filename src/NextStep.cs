@@ -419,8 +419,7 @@ namespace NextStep {
         /// </param>
         /// This functions as if <c>[theReceivingArray sortedArrayUsingFunction: comparator context: context]</c>.
         public void sortUsingFunction(SortFunctionEvent comparator, object context) {
-            NSArray temp = this.sortedArrayUsingFunction(comparator, context);
-            _array = temp.winArray;
+            _array = this.sortedArrayUsingFunction(comparator, context).winArray;
         }
         /// <summary>
         /// Sort an <see cref="NSMutableArray"/> using the underlying comparison criteria
@@ -432,8 +431,7 @@ namespace NextStep {
         /// objects in the array being sorted.
         /// </param>
         public void sortUsingSelector(SEL selector) {
-            NSArray temp = Sort(null, selector, null);
-            _array = temp.winArray;
+            _array = Sort(null, selector, null).winArray;
         }
 
         public NSMutableArray initWithCapacity(uint numItems) {
@@ -491,8 +489,7 @@ namespace NextStep {
             // this method returns an NSMutableData object of a given length,
             // with all bytes zeroed out.
             byte[] array = new byte[length];
-            NSMutableData mutableData = new NSMutableData(array);
-            return mutableData;
+            return new NSMutableData(array);
         }
 
         //

@@ -38,8 +38,7 @@ namespace NextStep.Definitions
         /// </summary>
         public NSFloatArray GetSubList(int startIndex)
         {
-            NSFloatArray returnObject = new NSFloatArray(this._floatData,startIndex);
-            return returnObject;
+            return new NSFloatArray(this._floatData,startIndex);
         }
 
     }
