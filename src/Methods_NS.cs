@@ -137,7 +137,7 @@ namespace NextStep
         public static void GetKeys(out KeyMap theKeys)
         {
             theKeys = new KeyMap();
-            if (NSApplication.NSApp.currentKeyState.currentKeyCodeDown == 32)
+            if (NSApplication.NSApp.currentKeyState.currentKeyCodeDown == (int)System.Windows.Forms.Keys.Space)
                 theKeys.keyMap[1] |= 512;
         }
 
@@ -285,7 +285,7 @@ namespace NextStep
             // Rects that do not overlap, including rects that only share an edge, give an all-zero
             // rect.
             if (Methods_NS.NSMaxX(aRect)<=Methods_NS.NSMinX(bRect) || Methods_NS.NSMaxX(bRect)<=Methods_NS.NSMinX(aRect) || Methods_NS.NSMaxY(aRect)<=Methods_NS.NSMinY(bRect) || Methods_NS.NSMaxY(bRect)<=Methods_NS.NSMinY(aRect)) 
-                return Methods_NS.NSMakeRect(0, 0, 0, 0);
+                return Constants_NS.NSZeroRect;
             if (Methods_NS.NSMinX(aRect)<=Methods_NS.NSMinX(bRect)) 
                 result.origin.x=bRect.origin.x;
             else result.origin.x=aRect.origin.x;
@@ -326,7 +326,7 @@ namespace NextStep
         /// </summary>
         public static NSSize _sizeForBorderType(NSBorderType type)
         {
-            return new NSSize(0, 0);
+            return Constants_NS.NSZeroSize;
         }
         #endregion
 
@@ -414,8 +414,8 @@ namespace NextStep
             // rects.
             if (Methods_NS.NSIsEmptyRect(aRect))
             {
-                slice = Methods_NS.NSMakeRect(0, 0, 0, 0);
-                remainder = Methods_NS.NSMakeRect(0, 0, 0, 0);
+                slice = Constants_NS.NSZeroRect;
+                remainder = Constants_NS.NSZeroRect;
             }
             else
             {
