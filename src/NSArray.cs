@@ -130,10 +130,10 @@ namespace NextStep
             _array = new ArrayList();
         }
         
-        public void makeObjectsPerformSelector(SEL aSeleector)
+        public void makeObjectsPerformSelector(SEL aSelector)
         {
             foreach (NSObject o in _array)
-                o.performSelector(aSeleector);
+                o.performSelector(aSelector);
         }
         
         public void makeObjectsPerformSelector(SEL aSelector, NSObject withObject)

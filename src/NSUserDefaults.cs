@@ -49,13 +49,13 @@ namespace NextStep
 
         void Load()
         {
-            string dbPath = GetFilePath();
+            string filePath = GetFilePath();
             StreamReader sr = null;
             try
             {
-                if (File.Exists(dbPath))
+                if (File.Exists(filePath))
                 {
-                    sr = new StreamReader(dbPath);
+                    sr = new StreamReader(filePath);
                     string readStr = sr.ReadToEnd();
 
                     _data = ((NSString)readStr).propertyList();
@@ -95,11 +95,11 @@ namespace NextStep
         }
 
         public void removePersistentDomainForName(NSString domainName) {
-            string dbPath = GetFilePath();
+            string filePath = GetFilePath();
             AutoSaveDefaults = false;
             try
             {
-                File.Delete (dbPath);
+                File.Delete (filePath);
             }
             catch (Exception err)
             {

@@ -587,12 +587,12 @@ namespace NextStep {
         }
 
         public NSArray keysSortedByValueUsingSelector(SEL comparator) {
-            IComparer comparerer = new NSMutableDictionary.DictionaryComparer(comparator);
+            IComparer comparer = new NSMutableDictionary.DictionaryComparer(comparator);
             ArrayList listOfDictionaryThings = new ArrayList();
             foreach (DictionaryEntry o in _list) {
                 listOfDictionaryThings.Add(o);
             }
-            listOfDictionaryThings.Sort (comparerer);
+            listOfDictionaryThings.Sort (comparer);
             ArrayList newKeys = new ArrayList ();
             foreach (DictionaryEntry de in listOfDictionaryThings) {
                 newKeys.Add((NSString)de.Key.ToString());
