@@ -15,8 +15,7 @@ namespace NextStep
 
 		public static NSArray array()
 		{
-			NSArray p = new NSArray();
-			return p;
+			return new NSArray();
 		}
 
         public virtual NSArray initWithObjects(params NSObject[] array)
@@ -131,10 +130,10 @@ namespace NextStep
             _array = new ArrayList();
         }
         
-        public void makeObjectsPerformSelector(SEL aSeleector)
+        public void makeObjectsPerformSelector(SEL aSelector)
         {
             foreach (NSObject o in _array)
-                o.performSelector(aSeleector);
+                o.performSelector(aSelector);
         }
         
         public void makeObjectsPerformSelector(SEL aSelector, NSObject withObject)
@@ -182,14 +181,11 @@ namespace NextStep
                     result.Append(((NSArray)obj).GetDescriptionRecursive(newIndent));
                 else if (obj is NSData && ((NSData)obj).dataIsBinaryData)
                 {
-                    string formatString = "[" + ((NSData)obj).FormatForSerialization() + "]";
-                    result.Append(formatString);
+                    result.Append("[" + ((NSData)obj).FormatForSerialization() + "]");
                 }
                 else if (obj != null)
                 {
-                    NSString s = obj.description();
-                    string ss = NextStep.NSDictionary.FormatStringForOutput( s);
-                    result.Append(ss);
+                    result.Append(NextStep.NSDictionary.FormatStringForOutput(obj.description()));
                 }
                 result.Append(",\r\n");
             }
@@ -288,7 +284,7 @@ namespace NextStep
         
         public static NSArray arrayWithObjects(NSObject[] objects, uint count)
         {
-            NSArray array = new NSArray();;
+            NSArray array = new NSArray();
             for (uint i = 0; i < count; i++) array.addObject(objects[i]);
             return array;
         }

@@ -17,8 +17,7 @@ namespace NextStep
 
         public static NSDictionary dictionaryWithObject(NSObject anObject, NSString forKey)
         {
-            NSDictionary result = new NSDictionary().initWithObjectsAndKeys(new NSObject[3] { anObject, forKey, null });
-            return result;
+            return new NSDictionary().initWithObjectsAndKeys(new NSObject[3] { anObject, forKey, null });
         }
 
         public NSDictionary initWithObjectsAndKeys(params NSObject[] array)
@@ -26,7 +25,7 @@ namespace NextStep
             _list = new Hashtable();
             for (int i = 0; i < array.Length; i += 2)
             {
-                NSObject objToAdd = (NSObject)array[i];
+                NSObject objToAdd = array[i];
                 if (objToAdd != null)
                     this._list.Add(array[i + 1], objToAdd);
             }
@@ -36,8 +35,7 @@ namespace NextStep
 
         public static NSDictionary dictionaryWithObjectsAndKeys(params NSObject[] array)
         {
-            NSDictionary result = new NSDictionary().initWithObjectsAndKeys(array);
-            return result;
+            return new NSDictionary().initWithObjectsAndKeys(array);
         }
 
         /// <summary>
@@ -47,14 +45,13 @@ namespace NextStep
         public object initWithDictionary_(NSDictionary otherDictionary)
         {
             _list = new Hashtable(otherDictionary._list);
-            return (object)this;
+            return this;
         }
 
 
         public static NSDictionary dictionaryWithDictionary_(NSDictionary original)
         {
-            NSDictionary result = (NSDictionary)new NSDictionary().initWithDictionary_(original);
-            return result;
+            return (NSDictionary)new NSDictionary().initWithDictionary_(original);
         }
 
         public virtual object copyWithZone(NSZone zone)
@@ -94,8 +91,7 @@ namespace NextStep
                 NSString st = key.description();
 
                 desc.Append(newIndent);
-                string keyString = FormatStringForOutput(st);
-                desc.Append(keyString);
+                desc.Append(FormatStringForOutput(st));
 
                 desc.Append(" = ");
 
@@ -107,13 +103,11 @@ namespace NextStep
                 else
                     if ((value is NSData) && (((NSData)value).dataIsBinaryData))
                 {
-                    string binaryData = "[" + ((NSData)value).FormatForSerialization() + "]";
-                    desc.Append(binaryData);
+                    desc.Append("[" + ((NSData)value).FormatForSerialization() + "]");
                 }
                 else
                 {
-                    string valueString = FormatStringForOutput(value.description());
-                    desc.Append(valueString);
+                    desc.Append(FormatStringForOutput(value.description()));
                 }
                 desc.Append(";\r\n");
             }
@@ -228,7 +222,7 @@ namespace NextStep
             ArrayList objects = new ArrayList();
             foreach (DictionaryEntry entry in this._list)
                 objects.Add(entry.Value);
-            return (NSArray)new NSArray(objects);
+            return new NSArray(objects);
         }
 
         public NSArray allKeys()
@@ -236,7 +230,7 @@ namespace NextStep
             ArrayList keys = new ArrayList();
             foreach (DictionaryEntry entry in this._list)
                 keys.Add(entry.Key);
-            return (NSArray)new NSArray(keys);
+            return new NSArray(keys);
         }
 
         public NSArray allKeysForObject(NSObject anObject)
@@ -244,7 +238,7 @@ namespace NextStep
             ArrayList keys = new ArrayList();
             foreach (DictionaryEntry entry in this._list)
                 if (anObject.isEqual((NSObject)entry.Value)) keys.Add(entry.Key);
-            return (NSArray)new NSArray(keys);
+            return new NSArray(keys);
         }
 
         public int count()
