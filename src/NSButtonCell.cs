@@ -48,7 +48,7 @@ namespace NextStep
 		}
 		
 		static Control ConvertToolbarButtonToButton(ToolBarButton toolbarButton) {
-			return (Control) new NextStep.Controls.MWToolBarButton(toolbarButton);
+			return new NextStep.Controls.MWToolBarButton(toolbarButton);
 		}
 		
 		/// <summary>

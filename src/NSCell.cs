@@ -112,7 +112,7 @@ namespace NextStep
         /// <param name="selLength">range where activity is</param>
 		public virtual void selectWithFrame(NSRect inView, NSView controlView, NSText textObj, NSObject anObjectDelegate, int selStart, int selLength)
         {
-            ((System.Windows.Forms.Control)textObj.winControl).Text = this.stringValue();
+            textObj.winControl.Text = this.stringValue();
             _controlView = controlView;
             _textObj = textObj;
             _winControl = textObj.winControl;
@@ -327,7 +327,7 @@ namespace NextStep
 		public virtual NSView controlView()
 		{
 			if ((parentMatrix != null) && (parentMatrix.parentView != null))
-				return (NSView)parentMatrix.parentView;
+				return parentMatrix.parentView;
             else if (_controlView != null) 
                 return _controlView;
             else if(NSApplication.NSApp.currentView is NSButton)

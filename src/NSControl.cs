@@ -74,7 +74,7 @@ namespace NextStep
 		/// <remarks>Original Signature: -(void)setFormatter()Parameter type not specified!: id</remarks> 
 		public void setFormatter(NSObject newFormatter)
 		{
-			if ((NSObject)_cell)	_cell.setFormatter(newFormatter);
+			if (_cell)	_cell.setFormatter(newFormatter);
 		}
 
 		/// <remarks>Original Signature: -(void)setStringValue()Parameter type not specified!: value </remarks>

@@ -38,7 +38,7 @@ namespace NextStep {
 		public NSMenuItem selectedItem () {
 			if (comboBox.SelectedItem != null) {
 				MenuItem winMenu = new MenuItem(comboBox.SelectedItem.ToString());
-				NSMenuItem nsMenu = new NSMenuItem(winMenu, new SEL((Delegate)_targetEventActionMethod));
+				NSMenuItem nsMenu = new NSMenuItem(winMenu, new SEL(_targetEventActionMethod));
 				return nsMenu;
 			}
 			return null;
@@ -46,7 +46,7 @@ namespace NextStep {
 		public NSMenuItem itemAtIndex (int index) {
 			if (comboBox.Items.Count > index){
 				MenuItem winMenu = new MenuItem(comboBox.Items[index].ToString());
-				NSMenuItem nsMenu = new NSMenuItem(winMenu, new SEL((Delegate)_targetEventActionMethod));
+				NSMenuItem nsMenu = new NSMenuItem(winMenu, new SEL(_targetEventActionMethod));
 				return nsMenu;
 			}
 			return null;

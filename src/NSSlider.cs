@@ -122,7 +122,7 @@ namespace NextStep
 		/// TrackBar.Value, which rejects them. No target and action is called from here.
 		/// </summary>
 		public override void setIntValue (int value) {
-			int i = (int)value*Coca_Windows_ValueMultiplier;
+			int i = value*Coca_Windows_ValueMultiplier;
 			if (i <= winTrackBar.Maximum && i >= winTrackBar.Minimum)
 				winTrackBar.Value = value * Coca_Windows_ValueMultiplier;
 			else if (i < winTrackBar.Minimum)

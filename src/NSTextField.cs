@@ -177,8 +177,8 @@ using NextStep.Definitions;
 			{
 				bool valueOk;
 				NSNumberFormatter numberFormatter = (NSNumberFormatter)_cell.formatter();
-				double minValue = (double)numberFormatter.minimum;
-				double maxValue = (double)numberFormatter.maximum;
+				double minValue = numberFormatter.minimum;
+				double maxValue = numberFormatter.maximum;
 				
 				double userValue = doubleValue(out valueOk);
 				if (! valueOk) {

@@ -303,8 +303,8 @@ namespace NextStep
             rectWithseUnscaledCoords = NSGraphicsContext.FlipY_Rect(rectWithseUnscaledCoords, parentSize);
             if (_super_view != null)
             {
-                rectWithseUnscaledCoords.X -= (float)_super_view.bounds().origin.x;
-                rectWithseUnscaledCoords.Y += (float)_super_view.bounds().origin.y;
+                rectWithseUnscaledCoords.X -= _super_view.bounds().origin.x;
+                rectWithseUnscaledCoords.Y += _super_view.bounds().origin.y;
             }
             winControl.Location = new Point((int)rectWithseUnscaledCoords.X, (int)rectWithseUnscaledCoords.Y);
             if (withNotification && _postsFrameChangedNotifications)
@@ -421,8 +421,8 @@ namespace NextStep
         public void setBounds(NSRect rect)
         {
             setBoundsOrigin(rect.origin, false);
-            _boundsRatio.size.width = (float)rect.size.width / frame().size.width;
-            _boundsRatio.size.height = (float)rect.size.height / frame().size.height;
+            _boundsRatio.size.width = rect.size.width / frame().size.width;
+            _boundsRatio.size.height = rect.size.height / frame().size.height;
             if (_postsBoundsChangedNotifications)
                 NSNotificationCenter.defaultCenter().postNotificationName(Constants_NS.NSViewBoundsDidChangeNotification, this);
         }
@@ -612,7 +612,7 @@ namespace NextStep
             relativeLocationFrom = CalculateControlPositionRelativeToWindow(fromView);
             result.X = relativeLocationFrom.X - relativeLocationTo.X;
             result.Y = relativeLocationFrom.Y - relativeLocationTo.Y;
-            result.X += (float)aPoint.x;
+            result.X += aPoint.x;
             result.Y += NSGraphicsContext.FlipY(aPoint.y, fromRect.size);
             result.Y = NSGraphicsContext.FlipY(result.Y, windowRect.size);
 
@@ -629,8 +629,8 @@ namespace NextStep
             System.Drawing.RectangleF result = new System.Drawing.RectangleF();
             NSPoint convPoint = new NSPoint(aRect.origin.x, aRect.origin.y);
             convPoint = convertPoint(fromView, convPoint, toView);
-            result.X = (float)convPoint.x;
-            result.Y = (float)convPoint.y;
+            result.X = convPoint.x;
+            result.Y = convPoint.y;
             result.Width = aRect.size.width;
             result.Height = aRect.size.height;
             return result.ConvertWinRectToNSRect();
