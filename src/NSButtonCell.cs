@@ -81,8 +81,7 @@ namespace NextStep
 		public virtual void buttonCell_KeyDown(Object sender, KeyEventArgs e) {
 			NSView view = new NSView(); 
 			NSEvent ev = new NSEvent(NSEventType.NSKeyDown, e, view);
-			SEL sel = new SEL("keyDown:");;
-			NSApplication.NSApp.ProcessWindowsEvent(view, new SEL("HandleKeyDown::"), sel, ev);
+			NSApplication.NSApp.ProcessWindowsEvent(view, new SEL("HandleKeyDown::"), new SEL("keyDown:"), ev);
 		}
 		
 		public override void drawWithFrame(NSRect cellFrame, NSView controlView) {

@@ -117,8 +117,7 @@ namespace NextStep
 		{
 			// Starts with an empty panel-backed view as the document, so later calls find a
 			// document view.
-			Panel winControl = new Panel();
-			NSView view = new NSView(winControl, window());
+			NSView view = new NSView(new Panel(), window());
 
 			_panel = panel;
 			setDocumentView(view);

@@ -20,8 +20,7 @@ namespace NextStep
 		private void Initialize()
 		{
 			NextStep.NSCell aCell;
-			object[] paramaters = new object[0];
-			aCell = (NextStep.NSCell)Activator.CreateInstance(cellClass_, paramaters);
+			aCell = (NextStep.NSCell)Activator.CreateInstance(cellClass_, new object[0]);
 			aCell.winControl = winControl;
 			setCell(aCell);
 		}

@@ -38,16 +38,14 @@ namespace NextStep {
 		public NSMenuItem selectedItem () {
 			if (comboBox.SelectedItem != null) {
 				MenuItem winMenu = new MenuItem(comboBox.SelectedItem.ToString());
-				NSMenuItem nsMenu = new NSMenuItem(winMenu, new SEL(_targetEventActionMethod));
-				return nsMenu;
+				return new NSMenuItem(winMenu, new SEL(_targetEventActionMethod));
 			}
 			return null;
 		}
 		public NSMenuItem itemAtIndex (int index) {
 			if (comboBox.Items.Count > index){
 				MenuItem winMenu = new MenuItem(comboBox.Items[index].ToString());
-				NSMenuItem nsMenu = new NSMenuItem(winMenu, new SEL(_targetEventActionMethod));
-				return nsMenu;
+				return new NSMenuItem(winMenu, new SEL(_targetEventActionMethod));
 			}
 			return null;
 		}
@@ -69,8 +67,7 @@ namespace NextStep {
 		private void winControl_SelectedIndexChanged (object sender, EventArgs e)
 		{
 			if (_evadeEvents) return;
-			NSEvent _nsEvent = new NSEvent(NSEventType.NSMouseExited, e, (NSResponder)null);
-			NSApplication.NSApp.ProcessWindowsEvent(_nsEvent, this, new SEL("HandleIndexChanged"));
+			NSApplication.NSApp.ProcessWindowsEvent(new NSEvent(NSEventType.NSMouseExited, e, (NSResponder)null), this, new SEL("HandleIndexChanged"));
 
 		}
 		public void HandleIndexChanged () {

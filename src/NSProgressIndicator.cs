@@ -20,8 +20,7 @@ namespace NextStep
 
         protected static PictureBox CreatePictureBox()
         {
-            PictureBox result = new PictureBox();
-            return result;
+            return new PictureBox();
         }
 
         public PictureBox progressIndicator

@@ -135,9 +135,7 @@ namespace NextStep
 		{
 			// Divides by Maximum - LargeChange + 1, the highest value a user can scroll to. With
 			// Maximum 100, LargeChange 20 and position 41, the result is 41 / 81.
-			float ret = (float) _intCurrentScrollPos / (float) (winControl.Maximum - winControl.LargeChange + 1);
-
-			return ret;
+			return (float) _intCurrentScrollPos / (float) (winControl.Maximum - winControl.LargeChange + 1);
 		}
 
 		public virtual void drawArrow(NSScrollerArrow whichButton, bool flag)

@@ -103,14 +103,12 @@ namespace NextStep
 					currentValue = value;
 				else {
  					if (autorepeats == true) {
-						SqlInt32 remainder = SqlInt32.Mod(value, 256);						
-						int intRemainder = remainder.Value;
+						int intRemainder = SqlInt32.Mod(value, 256).Value;
 
 						if (intRemainder >= 0) 
 							currentValue = intRemainder;						
 						else {
-							int absValue = Math.Abs(intRemainder);
-							currentValue = 256 - absValue;
+							currentValue = 256 - Math.Abs(intRemainder);
 						}
 						processEvent();
  					}

@@ -20,8 +20,7 @@ namespace NextStep
         }
 
         protected static TabControl CreateTabControl() {
-            TabControl tab = new TabControl();
-            return tab;
+            return new TabControl();
         }
 
         private NSArray cocaTabsArr = new NSArray();
@@ -42,9 +41,7 @@ namespace NextStep
 
 
         public void addObservers() {
-            NSNotificationCenter mainNotificationCenter = NSNotificationCenter.defaultCenter();
-
-            mainNotificationCenter.addObserver(this, new NotificationEvent(this.documentWindowChanged), Constants_NS.NSWindowDidBecomeMainNotification, null);
+            NSNotificationCenter.defaultCenter().addObserver(this, new NotificationEvent(this.documentWindowChanged), Constants_NS.NSWindowDidBecomeMainNotification, null);
         }
 
         public void documentWindowChanged(NSNotification notification)
@@ -165,8 +162,6 @@ namespace NextStep
 
 
         public NSTabViewItem GetNSTabViewItem(TabPage tabPage) {
-            NSTabViewItem retValue = null;
-
             NSTabViewItem tabItem = null;
             
             NSTabViewItem EqualItem = null;
@@ -189,9 +184,7 @@ namespace NextStep
                 }
             }
 
-            retValue = EqualItem;			
-
-            return retValue;
+            return EqualItem;
         }
 
 

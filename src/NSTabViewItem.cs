@@ -44,8 +44,7 @@ namespace NextStep
 
 		public static explicit operator NSTabViewItem(System.Windows.Forms.TabPage aTabPage)
 		{
-			NSTabViewItem tabItem = (NSTabViewItem)new NSTabViewItem(aTabPage).init();
-			return tabItem;
+			return (NSTabViewItem)new NSTabViewItem(aTabPage).init();
 		}
 	}
 }

@@ -28,9 +28,7 @@ namespace NextStep
         {
             NSApplication.NSApp.currentView = this;
 
-            SEL textDidEndEditing = new SEL("FinishEditingText");
-            
-            NSApplication.NSApp.ProcessWindowsEvent (this, textDidEndEditing );
+            NSApplication.NSApp.ProcessWindowsEvent (this, new SEL("FinishEditingText"));
         }
 
         public void FinishEditingText() {
@@ -59,9 +57,7 @@ namespace NextStep
 
 			if (e.KeyValue == 13)
 			{
-				SEL comboBoxSelectionChanged = new SEL("FinishEditingText");
-				
-				NSApplication.NSApp.ProcessWindowsEvent (this, comboBoxSelectionChanged);
+				NSApplication.NSApp.ProcessWindowsEvent (this, new SEL("FinishEditingText"));
 			}
 		}
 

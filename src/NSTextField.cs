@@ -132,7 +132,6 @@ using NextStep.Definitions;
          	double value=0.00;
 			try
 			{
-				string s = _TextView.winControl.Text.ToString();
 				value = System.Convert.ToDouble (_TextView.winControl.Text.ToString());
 			}
 			catch (System.FormatException)
@@ -146,7 +145,6 @@ using NextStep.Definitions;
          	double value=0.00;
 			try
 			{
-				string s = _TextView.winControl.Text.ToString();
 				value = System.Convert.ToDouble (_TextView.winControl.Text.ToString());
 				valueOk = true;
 			}
@@ -212,7 +210,6 @@ using NextStep.Definitions;
 		private void FormatText () {
 			int numDecimalPoints;
 			string decimalFormat;
-			string s = textBox.Text;
 			decimalFormat = (string)((NSNumberFormatter)_cell.formatter()).positiveFormat;
 			
 			//	find the decimal point index

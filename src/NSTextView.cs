@@ -53,9 +53,7 @@ namespace NextStep
 
 		protected static TextBox CreateTextBox()
 		{
-			TextBox tb = new TextBox();
-
-			return tb;
+			return new TextBox();
 		}
 
         public new TextBox winControl

@@ -231,7 +231,6 @@ namespace NextStep
 
 		public virtual void TriggerClickEvent(System.EventArgs e)
 		{
-			NSEvent nsEvent = new NSEvent(NextStep.Definitions.NSEventType.NSMouseExited, e, null);
 			NSApplication.NSApp.ProcessWindowsEvent(this, new SEL("HandleClick"));
 		}
 
