@@ -295,18 +295,18 @@ namespace NextStep
                 parentSize.Width = winControl.Parent.ClientSize.Width;
                 parentSize.Height = winControl.Parent.ClientSize.Height;
             }
-            RectangleF rectWithseUnscaledCoords = new RectangleF();
-            rectWithseUnscaledCoords.X = point.x;
-            rectWithseUnscaledCoords.Y = point.y;
-            rectWithseUnscaledCoords.Height = this.bounds().size.height;
-            rectWithseUnscaledCoords.Width = this.bounds().size.width;
-            rectWithseUnscaledCoords = NSGraphicsContext.FlipY_Rect(rectWithseUnscaledCoords, parentSize);
+            RectangleF rectWithUnscaledCoords = new RectangleF();
+            rectWithUnscaledCoords.X = point.x;
+            rectWithUnscaledCoords.Y = point.y;
+            rectWithUnscaledCoords.Height = this.bounds().size.height;
+            rectWithUnscaledCoords.Width = this.bounds().size.width;
+            rectWithUnscaledCoords = NSGraphicsContext.FlipY_Rect(rectWithUnscaledCoords, parentSize);
             if (_super_view != null)
             {
-                rectWithseUnscaledCoords.X -= _super_view.bounds().origin.x;
-                rectWithseUnscaledCoords.Y += _super_view.bounds().origin.y;
+                rectWithUnscaledCoords.X -= _super_view.bounds().origin.x;
+                rectWithUnscaledCoords.Y += _super_view.bounds().origin.y;
             }
-            winControl.Location = new Point((int)rectWithseUnscaledCoords.X, (int)rectWithseUnscaledCoords.Y);
+            winControl.Location = new Point((int)rectWithUnscaledCoords.X, (int)rectWithUnscaledCoords.Y);
             if (withNotification && _postsFrameChangedNotifications)
                 NSNotificationCenter.defaultCenter().postNotificationName(Constants_NS.NSViewFrameDidChangeNotification, this);
         }
@@ -315,16 +315,16 @@ namespace NextStep
         {
             NSSize oldSize = frame().size;
             _frame.size = frameSize;
-            SetAllChldWinControlsProperPositions();
+            SetAllChildWinControlsProperPositions();
             NSRect oldRect = winControl.Bounds;
             NSRect newRect = oldRect;
             newRect.size = frameSize;
-            NSRect adjusted_winGraphicsContext = NSGraphicsContext.Y_ChangeRectSizeAndShiftSoBottomLeftIsStatic(oldRect, newRect);
+            NSRect adjustedBounds = NSGraphicsContext.Y_ChangeRectSizeAndShiftSoBottomLeftIsStatic(oldRect, newRect);
             if (_sub_views.count() > 0)
                 resizeSubviewsWithOldSize(oldSize);
 
             if (!_skipSettingControlResize)
-                winControl.Bounds = adjusted_winGraphicsContext;
+                winControl.Bounds = adjustedBounds;
             if (withNotification && _postsFrameChangedNotifications)
                 NSNotificationCenter.defaultCenter().postNotificationName(Constants_NS.NSViewFrameDidChangeNotification, this);
         }
@@ -433,7 +433,7 @@ namespace NextStep
             NSPoint location = _boundsRatio.origin;
             child.winControl.Location = new Point((int)(-location.x) + (int)child.frame().origin.x, (int)NSGraphicsContext.FlipY_RectOrigin(-location.y + child.frame().origin.y, child.frame().size.height, frame().size));
         }
-        private void SetAllChldWinControlsProperPositions()
+        private void SetAllChildWinControlsProperPositions()
         {
             if (_sub_views != null)
             {
@@ -449,7 +449,7 @@ namespace NextStep
         {
             _boundsRatio.origin.x = point.x;
             _boundsRatio.origin.y = point.y;
-            SetAllChldWinControlsProperPositions();
+            SetAllChildWinControlsProperPositions();
             if (withNotification && _postsBoundsChangedNotifications)
                 NSNotificationCenter.defaultCenter().postNotificationName(Constants_NS.NSViewBoundsDidChangeNotification, this);
         }
