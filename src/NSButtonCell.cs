@@ -107,8 +107,8 @@ namespace NextStep
 				return 0;
 			}
 			else if (winControl is LockButton) {
-				LockButton _button = (LockButton) winControl;
-				if (_button.lockStatus)
+				LockButton button = (LockButton) winControl;
+				if (button.lockStatus)
 					return 1;
 				return 0;
 			}
@@ -128,11 +128,11 @@ namespace NextStep
 					((CheckBox) winControl).CheckState = CheckState.Indeterminate;
 			}
 			else if (winControl is LockButton) {
-				LockButton _button = (LockButton) winControl;
+				LockButton button = (LockButton) winControl;
 				if (value == eButtonStates.NSOffState)
-					_button.lockStatus = false;
+					button.lockStatus = false;
 				else
-					_button.lockStatus = true;
+					button.lockStatus = true;
 			}
 		}
 	}

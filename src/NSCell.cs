@@ -270,17 +270,17 @@ namespace NextStep
 
 		public virtual NSSize cellSize()
 		{
-			NSSize zero = Constants_NS.NSZeroSize;;
+			NSSize size = Constants_NS.NSZeroSize;
 			if (winControl != null)
-				zero = winControl.Size;
+				size = winControl.Size;
 			else
 				if (_value_ is NSString)
 				{
 					NSDictionary d = new NSDictionary();
                     NSDictionary attributes = d.initWithObjectsAndKeys(_font, Constants_NS.NSFontAttributeName, null);
-					zero = ((NSString)_value_).sizeWithAttributes(attributes);
+					size = ((NSString)_value_).sizeWithAttributes(attributes);
 				}
-			return zero;
+			return size;
 		}
 
 		public virtual int tag()

@@ -66,22 +66,22 @@ namespace NextStep
 			int windowsMin =  winTrackBar.Minimum;
 			int windowsTickMarkFreq =  winTrackBar.TickFrequency;
 
-			int temp = windowsMin;
-			int temp1;
-			int temp2;
+			int tick = windowsMin;
+			int closestTick;
+			int previousTick;
 			returnValue = (double)windowsMin/Coca_Windows_ValueMultiplier;
-			while (temp <= windowsMax + windowsTickMarkFreq) {
-				if (userSelectedValue < temp) {
-					temp1 = temp;
-					temp2 = temp - windowsTickMarkFreq;
-					if (System.Math.Abs (temp - userSelectedValue) < System.Math.Abs (temp - windowsTickMarkFreq - userSelectedValue))
-					    temp1 = temp1;
+			while (tick <= windowsMax + windowsTickMarkFreq) {
+				if (userSelectedValue < tick) {
+					closestTick = tick;
+					previousTick = tick - windowsTickMarkFreq;
+					if (System.Math.Abs (tick - userSelectedValue) < System.Math.Abs (tick - windowsTickMarkFreq - userSelectedValue))
+					    closestTick = closestTick;
 					else
-					    temp1 = temp2;  // keeps first tick mark instead of second
-					returnValue = (double)temp1 /Coca_Windows_ValueMultiplier;
+					    closestTick = previousTick;  // keeps first tick mark instead of second
+					returnValue = (double)closestTick /Coca_Windows_ValueMultiplier;
 					break;
 				}
-				temp = temp + windowsTickMarkFreq;
+				tick = tick + windowsTickMarkFreq;
 
 			}
 			return returnValue;
