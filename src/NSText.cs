@@ -55,7 +55,7 @@ namespace NextStep
 		{
 			NSApplication.NSApp.currentView = this;
 
-			if (e.KeyValue == 13)
+			if (e.KeyValue == (int)Keys.Enter)
 			{
 				NSApplication.NSApp.ProcessWindowsEvent (this, new SEL("FinishEditingText"));
 			}
