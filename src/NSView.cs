@@ -28,7 +28,7 @@ namespace NextStep
         public NSData dataWithPDFInsideRect(NSRect rect) { return null; }
         public bool dragFile(NSString filename, NSRect rect, bool aFlag, NSEvent event_)
         {
-            NSPasteboard.pasteboardWithName(Constants_NS.NSDragPboard).declareTypes(new NSArray((NSObject)Constants_NS.NSFilenamesPboardType), this);
+            NSPasteboard.pasteboardWithName(Constants_NS.NSDragPboard).declareTypes(new NSArray(Constants_NS.NSFilenamesPboardType), this);
             NSPasteboard.pasteboardWithName(Constants_NS.NSDragPboard).setData(new NSData((string)filename), Constants_NS.NSFilenamesPboardType);
             winControl.DoDragDrop((string)filename, DragDropEffects.Copy);
             // The drag loop takes the button's release, so the message filter never sees it.
