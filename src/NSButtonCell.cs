@@ -48,7 +48,7 @@ namespace NextStep
 		}
 		
 		static Control ConvertToolbarButtonToButton(ToolBarButton toolbarButton) {
-			return (Control) new NextStep.Controls.MWToolBarButton(toolbarButton);
+			return new NextStep.Controls.MWToolBarButton(toolbarButton);
 		}
 		
 		/// <summary>
@@ -81,8 +81,7 @@ namespace NextStep
 		public virtual void buttonCell_KeyDown(Object sender, KeyEventArgs e) {
 			NSView view = new NSView(); 
 			NSEvent ev = new NSEvent(NSEventType.NSKeyDown, e, view);
-			SEL sel = new SEL("keyDown:");;
-			NSApplication.NSApp.ProcessWindowsEvent(view, new SEL("HandleKeyDown::"), sel, ev);
+			NSApplication.NSApp.ProcessWindowsEvent(view, new SEL("HandleKeyDown::"), new SEL("keyDown:"), ev);
 		}
 		
 		public override void drawWithFrame(NSRect cellFrame, NSView controlView) {
@@ -108,8 +107,8 @@ namespace NextStep
 				return 0;
 			}
 			else if (winControl is LockButton) {
-				LockButton _button = (LockButton) winControl;
-				if (_button.lockStatus)
+				LockButton button = (LockButton) winControl;
+				if (button.lockStatus)
 					return 1;
 				return 0;
 			}
@@ -129,11 +128,11 @@ namespace NextStep
 					((CheckBox) winControl).CheckState = CheckState.Indeterminate;
 			}
 			else if (winControl is LockButton) {
-				LockButton _button = (LockButton) winControl;
+				LockButton button = (LockButton) winControl;
 				if (value == eButtonStates.NSOffState)
-					_button.lockStatus = false;
+					button.lockStatus = false;
 				else
-					_button.lockStatus = true;
+					button.lockStatus = true;
 			}
 		}
 	}

@@ -20,8 +20,7 @@ namespace NextStep
 		private void Initialize()
 		{
 			NextStep.NSCell aCell;
-			object[] paramaters = new object[0];
-			aCell = (NextStep.NSCell)Activator.CreateInstance(cellClass_, paramaters);
+			aCell = (NextStep.NSCell)Activator.CreateInstance(cellClass_, new object[0]);
 			aCell.winControl = winControl;
 			setCell(aCell);
 		}
@@ -74,7 +73,7 @@ namespace NextStep
 		/// <remarks>Original Signature: -(void)setFormatter()Parameter type not specified!: id</remarks> 
 		public void setFormatter(NSObject newFormatter)
 		{
-			if ((NSObject)_cell)	_cell.setFormatter(newFormatter);
+			if (_cell)	_cell.setFormatter(newFormatter);
 		}
 
 		/// <remarks>Original Signature: -(void)setStringValue()Parameter type not specified!: value </remarks>

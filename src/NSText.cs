@@ -28,9 +28,7 @@ namespace NextStep
         {
             NSApplication.NSApp.currentView = this;
 
-            SEL textDidEndEditing = new SEL("FinishEditingText");
-            
-            NSApplication.NSApp.ProcessWindowsEvent (this, textDidEndEditing );
+            NSApplication.NSApp.ProcessWindowsEvent (this, new SEL("FinishEditingText"));
         }
 
         public void FinishEditingText() {
@@ -57,11 +55,9 @@ namespace NextStep
 		{
 			NSApplication.NSApp.currentView = this;
 
-			if (e.KeyValue == 13)
+			if (e.KeyValue == (int)Keys.Enter)
 			{
-				SEL comboBoxSelectionChanged = new SEL("FinishEditingText");
-				
-				NSApplication.NSApp.ProcessWindowsEvent (this, comboBoxSelectionChanged);
+				NSApplication.NSApp.ProcessWindowsEvent (this, new SEL("FinishEditingText"));
 			}
 		}
 

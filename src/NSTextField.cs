@@ -132,7 +132,6 @@ using NextStep.Definitions;
          	double value=0.00;
 			try
 			{
-				string s = _TextView.winControl.Text.ToString();
 				value = System.Convert.ToDouble (_TextView.winControl.Text.ToString());
 			}
 			catch (System.FormatException)
@@ -146,7 +145,6 @@ using NextStep.Definitions;
          	double value=0.00;
 			try
 			{
-				string s = _TextView.winControl.Text.ToString();
 				value = System.Convert.ToDouble (_TextView.winControl.Text.ToString());
 				valueOk = true;
 			}
@@ -177,8 +175,8 @@ using NextStep.Definitions;
 			{
 				bool valueOk;
 				NSNumberFormatter numberFormatter = (NSNumberFormatter)_cell.formatter();
-				double minValue = (double)numberFormatter.minimum;
-				double maxValue = (double)numberFormatter.maximum;
+				double minValue = numberFormatter.minimum;
+				double maxValue = numberFormatter.maximum;
 				
 				double userValue = doubleValue(out valueOk);
 				if (! valueOk) {
@@ -212,7 +210,6 @@ using NextStep.Definitions;
 		private void FormatText () {
 			int numDecimalPoints;
 			string decimalFormat;
-			string s = textBox.Text;
 			decimalFormat = (string)((NSNumberFormatter)_cell.formatter()).positiveFormat;
 			
 			//	find the decimal point index
