@@ -114,18 +114,18 @@ namespace NextStep
 			// An up-cycle entry multiplies the spacing when stepping to coarser marks. A
 			// down-cycle entry divides it, through its reciprocal, when stepping to finer marks.
 			// _stepForIndex walks both cycles round-robin.
-			NSArray fifth = NSArray.arrayWithObject(NSNumber.numberWithFloat(0.5f));
-			NSArray fifthYard = NSArray.arrayWithObjects(NSNumber.numberWithFloat(0.5f),
+			NSArray half = NSArray.arrayWithObject(NSNumber.numberWithFloat(0.5f));
+			NSArray halfFifth = NSArray.arrayWithObjects(NSNumber.numberWithFloat(0.5f),
 							 NSNumber.numberWithFloat(0.2f), null);
-			NSArray tenth = NSArray.arrayWithObject(NSNumber.numberWithFloat(2.0f));
-			NSArray half = NSArray.arrayWithObject(NSNumber.numberWithFloat(10.0f));
+			NSArray two = NSArray.arrayWithObject(NSNumber.numberWithFloat(2.0f));
+			NSArray ten = NSArray.arrayWithObject(NSNumber.numberWithFloat(10.0f));
 
 			// The factor is the number of points in one unit, matching Points at 1.0.
 			// _verifyCachedValues scales it into ruler pixels.
-			registerUnitWithName(NSObject.ns("Inches"), NSObject.ns("in"), 72.0f, tenth, fifth);
-			registerUnitWithName(NSObject.ns("Centimeters"), NSObject.ns("cm"), 28.35f, tenth, fifthYard);
-			registerUnitWithName(NSObject.ns("Points"), NSObject.ns("pt:"), 1.0f, half, fifth);
-			registerUnitWithName(NSObject.ns("Picas"), NSObject.ns("pc"), 12.0f, tenth, fifth);
+			registerUnitWithName(NSObject.ns("Inches"), NSObject.ns("in"), 72.0f, two, half);
+			registerUnitWithName(NSObject.ns("Centimeters"), NSObject.ns("cm"), 28.35f, two, halfFifth);
+			registerUnitWithName(NSObject.ns("Points"), NSObject.ns("pt:"), 1.0f, ten, half);
+			registerUnitWithName(NSObject.ns("Picas"), NSObject.ns("pc"), 12.0f, two, half);
 
 			return null;
 		}
@@ -521,11 +521,11 @@ namespace NextStep
 			if (!_cacheIsValid)
 			{
 				NSSize unitSize;
-				float units = _unit.conversionFactor();
+				float conversionFactor = _unit.conversionFactor();
 				int step;
 
 				unitSize = this.convertSize_fromView(
-								 Methods_NS.NSMakeSize(units, units),
+								 Methods_NS.NSMakeSize(conversionFactor, conversionFactor),
 								 _scrollView.documentView());
 
 				if (_orientation == NSRulerOrientation.NSHorizontalRuler)
@@ -568,8 +568,7 @@ namespace NextStep
 					int x = (int)Math.Ceiling(Math.Log10(1.0f / (_labelDistance / _unitToRuler)));
 
 					// Hack to get %0.xf without using C printf format syntax.
-					NSString formatFormat = NSString.stringWithFormat("{{0:f{0}}}", x);
-					_labelFormat = formatFormat;
+					_labelFormat = NSString.stringWithFormat("{{0:f{0}}}", x);
 				}
 
 				_cacheIsValid = true;
@@ -580,7 +579,7 @@ namespace NextStep
 		/// Appends a line of the given length from the current point straight across the ruler,
 		/// along y for a horizontal ruler and along x for a vertical one.
 		/// </summary>
-		private void DRAW_HASH_MARK(NSBezierPath path, int size)
+		private void drawHashMark(NSBezierPath path, int size)
 		{
 			if (_orientation == NSRulerOrientation.NSHorizontalRuler)
 				path.relativeLineToPoint(Methods_NS.NSMakePoint(0.0, size));
@@ -693,19 +692,19 @@ namespace NextStep
 				// mark and a big mark gets the label length. The lengths are 11, 6, 4 and 2.
 				if ((i % _marksToLabel) == 0)
 				{
-					DRAW_HASH_MARK(path, (12 - 1));      // label
+					drawHashMark(path, (12 - 1));      // label
 				}
 				else if ((i % _marksToBigMark) == 0) 	  // big marker
 				{
-					DRAW_HASH_MARK(path, 7 - 1);
+					drawHashMark(path, 7 - 1);
 				}
 				else if ((i % _marksToMidMark) == 0)	  // middle size marker
 				{
-					DRAW_HASH_MARK(path, 5 - 1);
+					drawHashMark(path, 5 - 1);
 				}
 				else
 				{
-					DRAW_HASH_MARK(path, 3 - 1);       // little marker
+					drawHashMark(path, 3 - 1);       // little marker
 				}
 			}
 			path.stroke();
@@ -731,9 +730,7 @@ namespace NextStep
 				x = clientOrigin + i * _marksToLabel * _markDistance;
 				// The label text is the distance from the origin in units. For Inches, label 2
 				// sits 144 px out and reads 144 / 72 = 2.0.
-				float x2 = (x - clientOrigin) / _unitToRuler;
-
-				label = NSString.stringWithFormat((string)_labelFormat, x2);
+				label = NSString.stringWithFormat((string)_labelFormat, (x - clientOrigin) / _unitToRuler);
 
 				size = label.sizeWithAttributes(labelAttributes);
 
