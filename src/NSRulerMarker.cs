@@ -159,8 +159,8 @@ namespace NextStep
         {
             NSView clientView = this._rulerView.clientView();
             int eventMask = 68;
-            bool mouseInRect = false;
-            bool enteredRect = false;
+            bool offMarkersRect = false;
+            bool wentOffMarkersRect = false;
             bool allowed = false;
             bool result = false;
             // The client view can veto an add through rulerView:shouldAddMarker:, or a move
@@ -277,15 +277,15 @@ namespace NextStep
                         mousePoint.x += offset.x;
                         mousePoint.y += offset.y;
                         mousePoint = this._rulerView.convertPoint_fromView(mousePoint, null);
-                        // mouseInRect is set while the mouse is off the markers rect: a marker
+                        // offMarkersRect is set while the mouse is off the markers rect: a marker
                         // dragged there is being taken off the ruler, and a new one is not yet on
                         // it.
-                        mouseInRect = !Methods_NS.NSMouseInRect(mousePoint, markersRect, flipped);
+                        offMarkersRect = !Methods_NS.NSMouseInRect(mousePoint, markersRect, flipped);
                         // The permission is decided once, when the mouse first leaves the markers
                         // rect. Adding is always allowed. An existing marker may be removed only if
                         // it is removable and the client view does not refuse through
                         // rulerView:shouldRemoveMarker:.
-                        if (mouseInRect && !enteredRect)
+                        if (offMarkersRect && !wentOffMarkersRect)
                         {
                             if (adding)
                             {
@@ -299,7 +299,7 @@ namespace NextStep
                                     this
                                 })));
                             }
-                            enteredRect = true;
+                            wentOffMarkersRect = true;
                         }
                         // The new location is the mouse position in client view coordinates: x for
                         // a horizontal ruler, y for a vertical one.
@@ -316,7 +316,7 @@ namespace NextStep
                         // The client view may adjust the location, through
                         // rulerView:willAddMarker:atLocation: when adding inside the markers rect,
                         // or through rulerView:willMoveMarker:toLocation: when moving.
-                        if (adding && !mouseInRect)
+                        if (adding && !offMarkersRect)
                         {
                             if (clientView.respondsToSelector(new SEL("rulerView:willAddMarker:atLocation:")))
                             {
@@ -330,7 +330,7 @@ namespace NextStep
                         }
                         else
                         {
-                            if (this._isMovable && (!mouseInRect || !allowed) && clientView.respondsToSelector(new SEL("rulerView:willMoveMarker:toLocation:")))
+                            if (this._isMovable && (!offMarkersRect || !allowed) && clientView.respondsToSelector(new SEL("rulerView:willMoveMarker:toLocation:")))
                             {
                                 location = (float)clientView.call(new SEL("rulerView:willMoveMarker:toLocation:"), new object[]
                                 {
@@ -345,7 +345,7 @@ namespace NextStep
                         imagePoint = imageRect.origin;
                         // Off the markers rect, when allowed, the image also moves across the
                         // ruler's thickness by the mouse's distance from the baseline.
-                        if (mouseInRect && allowed)
+                        if (offMarkersRect && allowed)
                         {
                             if (this._rulerView.orientation() != NSRulerOrientation.NSHorizontalRuler)
                             {
@@ -377,7 +377,7 @@ namespace NextStep
                         // client view through the matching did selector.
                         if (adding)
                         {
-                            if (!mouseInRect)
+                            if (!offMarkersRect)
                             {
                                 window.discardCachedImage();
                                 this._rulerView.addMarker(this);
@@ -399,7 +399,7 @@ namespace NextStep
                         }
                         else
                         {
-                            if (mouseInRect && this._isRemovable && allowed)
+                            if (offMarkersRect && this._isRemovable && allowed)
                             {
                                 window.restoreCachedImage();
                                 this._rulerView.removeMarker(this);
