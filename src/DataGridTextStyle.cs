@@ -318,7 +318,7 @@ namespace NextStep
 
 		            	_parent._backBufferContext = g;
 				
-                	   	  	NSRect cellRect = NSGraphicsContext.FlipY_Rect ((RectangleF)rClip, _parent.winControl.Bounds.Size);
+                	   	  	NSRect cellRect = NSGraphicsContext.FlipY_Rect (rClip, _parent.winControl.Bounds.Size);
 				
 				cell._currentContextForDrawing = g;
  	                	cell.drawWithFrame (cellRect, _parent);
@@ -348,17 +348,17 @@ namespace NextStep
 			}
 
 			if (wrapper.row != null) {
-				object tableColumn; 
+				object objectValue; 
 				if (_isForOutlineView)
-					tableColumn = ((NextStep.Definitions.INSOutlineViewDataSource)((NSOutlineView)_parent).dataSource()).outlineView_objectValueForTableColumn_byItem ((NSOutlineView)_parent, (NSTableColumn)_parent.tableColumns().objectAtIndex (_colIndex), ((OutlineViewItem)wrapper).item);
+					objectValue = ((NextStep.Definitions.INSOutlineViewDataSource)((NSOutlineView)_parent).dataSource()).outlineView_objectValueForTableColumn_byItem ((NSOutlineView)_parent, (NSTableColumn)_parent.tableColumns().objectAtIndex (_colIndex), ((OutlineViewItem)wrapper).item);
 				else 
-					tableColumn =((NextStep.Definitions.INSTableDataSource)_parent.dataSource()).tableView_objectValueforTableColumn_row(_parent, (NSTableColumn)_parent.tableColumns().objectAtIndex (_colIndex), row);
+					objectValue =((NextStep.Definitions.INSTableDataSource)_parent.dataSource()).tableView_objectValueforTableColumn_row(_parent, (NSTableColumn)_parent.tableColumns().objectAtIndex (_colIndex), row);
 
 
 				text = (string)Constants_NS.EmptyString;
 			
-				if (tableColumn != System.DBNull.Value && tableColumn != null) {
-					text = tableColumn.ToString ();
+				if (objectValue != System.DBNull.Value && objectValue != null) {
+					text = objectValue.ToString ();
 				}
 			}
 			return text;
@@ -386,8 +386,8 @@ namespace NextStep
 
 			        // In the first column, outline rows are indented 15 pixels per level: level 2
 			        // moves the text 30 pixels right and narrows it by 30.
-			        int indentLevel = ((OutlineViewItem)wrapper).indentLevel * 15;
-					r = new Rectangle (rClip.X + indentLevel, rClip.Y, rClip.Width - indentLevel, rClip.Height);
+			        int indent = ((OutlineViewItem)wrapper).indentLevel * 15;
+					r = new Rectangle (rClip.X + indent, rClip.Y, rClip.Width - indent, rClip.Height);
 			} else  	{
 					if (row >= _parent.visibleRows.Count) return;
 					wrapper  = (TableViewItem) _parent.visibleRows[row];
@@ -410,7 +410,7 @@ namespace NextStep
 			
 			// The type-name test is exact, so subclasses of NSTextFieldCell or NSCell draw
 			// themselves on top of the text already drawn; only those two classes show text alone.
-			if (! ((NSTableColumn)col).dataCell().GetType().Name.Equals ("NSTextFieldCell") && ! ((NSTableColumn)col).dataCell().GetType().Name.Equals ("NSCell"))
+			if (! col.dataCell().GetType().Name.Equals ("NSTextFieldCell") && ! col.dataCell().GetType().Name.Equals ("NSCell"))
 			    DrawOtherCell (g, r, row, col, wrapper, text);
 			g.Clip = oldRegion;
 		}
