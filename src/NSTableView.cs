@@ -77,16 +77,16 @@ namespace NextStep
                 //get top
                 float pageTopOffset = currentPrintPageNumber * pageHeight;
 
-                float totalHeight = 0;
+                float totalWidth = 0;
 
 
                 float startX;
                 //figure out how wide the columns are in total
                 foreach (DataGridTextStyle eachColumn in this.winControl.TableStyles[0].GridColumnStyles)
                 {
-                    totalHeight += (float)eachColumn.Width;
+                    totalWidth += eachColumn.Width;
                 }
-                startX = (pageWidth - totalHeight) / 2;
+                startX = (pageWidth - totalWidth) / 2;
                 if (startX < 0) startX = 0;
 
                 height = winControl.PreferredRowHeight;
@@ -450,8 +450,7 @@ namespace NextStep
                         }
 
                         gridColumn.MappingName = id;
-                        String desc = col.columnDescription;
-                        gridColumn.HeaderText = desc;
+                        gridColumn.HeaderText = col.columnDescription;
                         gridColumn.Width = (int)col.width();
                         gridColumn.ReadOnly = true;
                         gridColumn.Alignment = col.alignment();
