@@ -433,14 +433,14 @@ namespace NextStep {
 				
 				if (!this._evadeEvents) {
 					if (this._delegate!=null) {
-						NSNotification notification = new NSNotification(Constants_NS.NSOutlineViewSelectionDidChangeNotification, (NSOutlineView)this, null);
+						NSNotification notification = new NSNotification(Constants_NS.NSOutlineViewSelectionDidChangeNotification, this, null);
 						SEL selectionDidChangeHook = new SEL("outlineViewSelectionDidChange:");
 						if (_delegate.respondsToSelector(selectionDidChangeHook)) {
 							_delegate.call(selectionDidChangeHook, new object[] {notification});
 						}
 					}
                 	
-					NSNotificationCenter.defaultCenter().postNotificationName(Constants_NS.NSOutlineViewSelectionDidChangeNotification, (NSObject)this);
+					NSNotificationCenter.defaultCenter().postNotificationName(Constants_NS.NSOutlineViewSelectionDidChangeNotification, this);
 				}
 			}
 		}
