@@ -96,7 +96,7 @@ namespace NextStep
         /// <param name="offscreen"></param>
         private void createRenderingContext(ref IntPtr hDC, ref IntPtr hRC, bool offscreen)
         {
-            GLExtras.GLMonitor.Gl.glGetError();
+            Tao.OpenGl.Gl.glGetError();
 
             hRC = IntPtr.Zero;
             Gdi.PIXELFORMATDESCRIPTOR pfd = new Gdi.PIXELFORMATDESCRIPTOR();
@@ -194,10 +194,10 @@ namespace NextStep
             else
             {
                 Tao.OpenGl.GlExtensionLoader.LoadAllExtensions();
-                GLExtras.GLMonitor.Gl.glShadeModel(Tao.OpenGl.Gl.GL_FLAT);
+                Tao.OpenGl.Gl.glShadeModel(Tao.OpenGl.Gl.GL_FLAT);
 
-                GLExtras.GLMonitor.Gl.glHint(Tao.OpenGl.Gl.GL_PERSPECTIVE_CORRECTION_HINT, Tao.OpenGl.Gl.GL_FASTEST);
-                GLExtras.GLMonitor.Gl.glDisable(Tao.OpenGl.Gl.GL_DITHER);
+                Tao.OpenGl.Gl.glHint(Tao.OpenGl.Gl.GL_PERSPECTIVE_CORRECTION_HINT, Tao.OpenGl.Gl.GL_FASTEST);
+                Tao.OpenGl.Gl.glDisable(Tao.OpenGl.Gl.GL_DITHER);
             }
         }
         public NextStep.Definitions.NSRect getRect()
@@ -246,7 +246,7 @@ namespace NextStep
 
         public void flushBuffer()
         {
-            GLExtras.GLMonitor.Gl.glFlush();
+            Tao.OpenGl.Gl.glFlush();
             if (_doubleBuffered)
                 Gdi.SwapBuffers(_hDC);
 
