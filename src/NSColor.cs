@@ -327,11 +327,11 @@ namespace NextStep
 #endregion
 		public static void GetHLSFromWinColour(System.Drawing.Color winColor, out float macH, out float macS, out float macL)
 		{
-			float H, V, S;
-			rgb2hsv(winColor, out H, out V, out S);
-			macH = H;
-			macL = S; 
-			macS = V;
+			float hue, saturation, value;
+			rgb2hsv(winColor, out hue, out saturation, out value);
+			macH = hue;
+			macL = value; 
+			macS = saturation;
 		}
 		
 		#region Summary
@@ -342,15 +342,13 @@ namespace NextStep
 #endregion
 		public static System.Drawing.Color GetWinColourFromHLS(float macH, float macS, float macL)
 		{
-			float winH = macH, winL = macS, winS = macL;
-			System.Drawing.Color theConvertedColour = hsv2rgb(winH, winL, winS);
-			return theConvertedColour;
+			float winH = macH, winS = macS, winV = macL;
+			return hsv2rgb(winH, winS, winV);
 		}
 		
 		public static NSColor colorWithCalibratedRed(float red, float green, float blue, float alpha) 
 		{
-			NSColor theColour = new NSColor(System.Drawing.Color.FromArgb(WinColourValue(alpha), WinColourValue(red), WinColourValue(green), WinColourValue(blue)));
-			return theColour;
+			return new NSColor(System.Drawing.Color.FromArgb(WinColourValue(alpha), WinColourValue(red), WinColourValue(green), WinColourValue(blue)));
 		}
 		
 		public static NSColor colorWithCalibratedHue_(float hue, float saturation, float brightness, float alpha) 
@@ -367,53 +365,52 @@ namespace NextStep
 			else if(brightness > 1.0) brightness = 1.0f;
 
 			int i = (int) (hue*6);	
-			double rd = brightness;
-			double l = saturation;
+			double v = brightness;
+			double s = saturation;
 			double f = hue*6 - i;
-			double p = rd*(1.0-l);
-			double q = rd*(1.0-(l*f));
-			double t = p-q+rd;
-			double rb,rl,rr;
+			double p = v*(1.0-s);
+			double q = v*(1.0-(s*f));
+			double t = p-q+v;
+			double rb,rg,rr;
 
 			switch(i)
 			{
 				case 1:
 					rr = q;
-					rl = rd;
+					rg = v;
 					rb = p;
 					break;
 				case 2:
 					rr = p;
-					rl = rd;
+					rg = v;
 					rb = t;
 					break;
 				case 3:
 					rr = p;
-					rl = q;
-					rb = rd;
+					rg = q;
+					rb = v;
 					break;
 				case 4:
 					rr = t;
-					rl = p;
-					rb = rd;
+					rg = p;
+					rb = v;
 					break;
 				case 5:
-					rr = rd;
-					rl = p;
+					rr = v;
+					rg = p;
 					rb = q;
 					break;
 				default:
-					rr = rd;
-					rl = t;
+					rr = v;
+					rg = t;
 					rb = p;
 					break;
 			}
 			r = (float) rr;
-			g = (float) rl;
+			g = (float) rg;
 			b = (float) rb;
 			
-			NSColor theColor =  new NSColor(System.Drawing.Color.FromArgb(WinColourValue(alpha), WinColourValue(r), WinColourValue(g), WinColourValue(b)));
-			return theColor;
+			return new NSColor(System.Drawing.Color.FromArgb(WinColourValue(alpha), WinColourValue(r), WinColourValue(g), WinColourValue(b)));
 		}
 		
 		public static NSColor colorWithCalibratedHue(float hue, float saturation, float brightness, float alpha)
@@ -447,8 +444,8 @@ namespace NextStep
 			g = ((float) winColor.G)/255.0f;
 			b = ((float) winColor.B)/255.0f;
 
-			minrgb = (float) Math.Min(r,Math.Min(g,b));
-			maxrgb = (float) Math.Max(r,Math.Max(g,b));
+			minrgb = Math.Min(r,Math.Min(g,b));
+			maxrgb = Math.Max(r,Math.Max(g,b));
 			delta = maxrgb - minrgb;
 
 			V = maxrgb;
@@ -498,8 +495,7 @@ namespace NextStep
 
 				p = V*(1-S);
 				q = V*(1-S*(H-i));
-				float t1 = H - i;
-				t = V*(1-S*(1-(t1)));
+				t = V*(1-S*(1-(H - i)));
 
 				float R, G, B;
 
