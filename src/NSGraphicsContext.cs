@@ -36,14 +36,14 @@ public class NSGraphicsContext : NSObject
 	public void drawGroove(NSRect boundsRect, NSRect clipRect)
 	{
 		Pen destPen = new System.Drawing.Pen(Color.Gray, 1);
-		Brush greyTransparent = new System.Drawing.SolidBrush(Color.Gray);
+		Brush greyBrush = new System.Drawing.SolidBrush(Color.Gray);
 		RectangleF winDrawBounds = (RectangleF)FlipY_Rect((RectangleF)boundsRect, drawAreaSize);
 		RectangleF winClip = (RectangleF)FlipY_Rect((RectangleF)clipRect, drawAreaSize);
 		Rectangle windef = new Rectangle((int)winDrawBounds.X, (int)winDrawBounds.Y, (int)winDrawBounds.Width, (int)winDrawBounds.Height);
 
 		currentWinContext.ResetClip();
 		currentWinContext.SetClip(winClip);
-		currentWinContext.FillRectangle(greyTransparent, winDrawBounds);
+		currentWinContext.FillRectangle(greyBrush, winDrawBounds);
 
 		destPen = new System.Drawing.Pen(Color.LightGray, 3);
 		currentWinContext.DrawRectangle(destPen, windef);
@@ -99,7 +99,7 @@ public class NSGraphicsContext : NSObject
     {
         get
         {
-            return currentWinBitmap != null ? ((Image)currentWinBitmap).Size : new SizeF(0, 0);
+            return currentWinBitmap != null ? currentWinBitmap.Size : new SizeF(0, 0);
         }
     }
     
@@ -286,8 +286,7 @@ public void Initialize()
 
     public static NSRect FlipY_Rect(RectangleF rect, SizeF containerViewFrameSize)
     {
-        RectangleF returnVal = new RectangleF(rect.X, containerViewFrameSize.Height - rect.Y - rect.Height, rect.Width, rect.Height);
-        return (NSRect)returnVal;
+        return new RectangleF(rect.X, containerViewFrameSize.Height - rect.Y - rect.Height, rect.Width, rect.Height);
     }
 
     /// <summary>
@@ -305,8 +304,7 @@ public void Initialize()
     /// </summary>
     public static float FlipY_RectOrigin(float rectOriginY, float heightOfRectToFlip, SizeF containerViewFrameSize)
     {
-        float returnVal = (containerViewFrameSize.Height - rectOriginY) - heightOfRectToFlip;
-        return returnVal;
+        return (containerViewFrameSize.Height - rectOriginY) - heightOfRectToFlip;
     }
 
     /// <summary>
