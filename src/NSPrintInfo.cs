@@ -252,9 +252,9 @@ namespace NextStep
 			return val != null;
 		}
 
-		private int foo(int points)
+		private int HundredthsToPoints(int hundredths)
 		{
-			 return (int)Math.Round(points * 0.72);
+			 return (int)Math.Round(hundredths * 0.72);
 		}
 
 		public NSPrintInfo initWithDictionary(NSDictionary aDictionary)

@@ -67,8 +67,7 @@ namespace NextStep
 			NextStep.Definitions.NSSize paperSize = _printInfo.paperSize();
 			NextStep.Definitions.NSRect printRect = Methods_NS.NSMakeRect(0, 0, paperSize.width - (_printInfo.leftMargin() + _printInfo.rightMargin()), paperSize.height - (_printInfo.bottomMargin() + _printInfo.topMargin()));
 			
-			PrintResults pResults = new PrintResults();
-			pResults = _view.PrintRect(printRect, _printInfo, e, e.Graphics, _currentPrintPageNumber);
+			PrintResults pResults = _view.PrintRect(printRect, _printInfo, e, e.Graphics, _currentPrintPageNumber);
 
 			e.HasMorePages = pResults.hasMorePages;
 			// After the last page the counter returns to 0, so a later print from the preview
@@ -79,8 +78,7 @@ namespace NextStep
 		}
 		public static NSPrintOperation PDFOperationWithView(NSView view, NextStep.Definitions.NSRect rect, NSMutableData data, NSPrintInfo printInfo)
 		{
-			NSPrintOperation result = new NSPrintOperation();
-			return result;
+			return new NSPrintOperation();
 		}
 		public void setShowPanels(bool showPanels)
 		{
@@ -88,8 +86,7 @@ namespace NextStep
 		}
 		public bool runOperation()
 		{
-			bool result = false;
-			return result;
+			return false;
 		}
 		public static NSPrintOperation printOperationWithView(NSView view, NSPrintInfo printInfo)
 		{
