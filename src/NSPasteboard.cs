@@ -77,12 +77,12 @@ namespace NextStep {
 			return false;
 		}
 		public static NSPasteboard pasteboardWithName (NSString name) {
-			NSPasteboard _nsPasteboard = (NSPasteboard)_pasteBoards[(string)name];
-			if (_nsPasteboard == null) {
-				_nsPasteboard = (NSPasteboard)new NSPasteboard().init();
-				_pasteBoards.Add((string)name, _nsPasteboard);
+			NSPasteboard pasteboard = (NSPasteboard)_pasteBoards[(string)name];
+			if (pasteboard == null) {
+				pasteboard = (NSPasteboard)new NSPasteboard().init();
+				_pasteBoards.Add((string)name, pasteboard);
 			}
-			return _nsPasteboard;
+			return pasteboard;
 		}
 		public static NSPasteboard generalPasteboard () { return NSPasteboard.pasteboardWithName(Constants_NS.NSGeneralPboard); }
 		public int changeCount () { return _changeCount; }
@@ -106,11 +106,7 @@ namespace NextStep {
 			}
 
 			IDataObject iData = Clipboard.GetDataObject();
-			object bitmapData = iData.GetData(DataFormats.Bitmap);
-			System.Drawing.Bitmap img = (System.Drawing.Bitmap)bitmapData;
-			
-			
-			return img;
+			return (System.Drawing.Bitmap)iData.GetData(DataFormats.Bitmap);
 		}
 
 
