@@ -94,8 +94,7 @@ namespace NextStep
 
 		public void moveToPoint(float x, float y)
 		{
-			NSPoint p = new NSPoint(x, y);
-			moveToPoint(p);
+			moveToPoint(new NSPoint(x, y));
 		}
 
 		public void lineToPoint(NSPoint aPoint)
@@ -105,8 +104,7 @@ namespace NextStep
 		}
 		public void lineToPoint(float x, float y)
 		{
-			NSPoint p = new NSPoint(x, y);
-			lineToPoint(p);
+			lineToPoint(new NSPoint(x, y));
 		}
 
 		public void closePath()

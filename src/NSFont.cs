@@ -10,9 +10,8 @@ namespace NextStep {
 		#endregion
 		#region Static Class Methods
 		public static NSFont fontWithName(NSString name, float size) {
-            if((NSString)name == "Copperplate") name = "Arial";
-			Font f = new Font(name, NSFont.windowsFontSizeAdjust(size));
-			return f;
+            if(name == "Copperplate") name = "Arial";
+			return new Font(name, NSFont.windowsFontSizeAdjust(size));
 		}
 		#endregion
 		#region Class Methods
@@ -47,8 +46,7 @@ namespace NextStep {
 		#endregion
 
         public static NSFont boldSystemFontOfSize(float size) {
-            Font f = new Font("Arial", windowsFontSizeAdjust(size), FontStyle.Bold);
-            return new NSFont(f);
+            return new NSFont(new Font("Arial", windowsFontSizeAdjust(size), FontStyle.Bold));
         }
 
 		#region Calculation

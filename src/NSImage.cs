@@ -46,9 +46,7 @@ public NSImage initWithSize(NSSize size)
 			
 			winBitmap.Save(memStream, System.Drawing.Imaging.ImageFormat.Bmp);
 			
-			string encodedData = NSArchiver.EncodeToString(memStream.ToArray());
-			
-			return encodedData;
+			return NSArchiver.EncodeToString(memStream.ToArray());
 		}
 
 		return "";
@@ -111,9 +109,7 @@ public NSImage initWithSize(NSSize size)
 			
 			NSBitmapImageRep imageRep = new NSBitmapImageRep(bitmap);
 			
-			NSImage image = new NSImage(imageRep);
-			
-			return image;
+			return new NSImage(imageRep);
 		}
 		catch(Exception)
 		{
@@ -206,8 +202,7 @@ public NSImage initWithSize(NSSize size)
             br.Close();
             File.Delete(tempFile);
 
-            NSData data = new NSData(bytes);
-            return data;
+            return new NSData(bytes);
         }
         return null;
     }
