@@ -155,9 +155,7 @@ namespace NextStep
             pfd.dwVisibleMask = 0;
             pfd.dwDamageMask = 0;
 
-            int iPixelFormat = 0;
-
-            iPixelFormat = Gdi.ChoosePixelFormat(hDC, ref pfd);
+            int iPixelFormat = Gdi.ChoosePixelFormat(hDC, ref pfd);
 
             if (iPixelFormat == 0)
             {
@@ -165,9 +163,7 @@ namespace NextStep
                 return;
             }
 
-            bool bResult = false;
-
-            bResult = Gdi.SetPixelFormat(hDC, iPixelFormat, ref pfd);
+            bool bResult = Gdi.SetPixelFormat(hDC, iPixelFormat, ref pfd);
 
             if (!bResult)
             {
@@ -184,8 +180,7 @@ namespace NextStep
                 return;
             }
 
-            bool bWOK = false;
-            bWOK = Wgl.wglMakeCurrent(hDC, hRC);
+            bool bWOK = Wgl.wglMakeCurrent(hDC, hRC);
             if (!bWOK)
             {
                 Wgl.wglDeleteContext(hRC);

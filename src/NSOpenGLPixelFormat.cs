@@ -20,8 +20,8 @@ namespace NextStep
 			object attribute = _attributes[forAttribute];
 			if (attribute is bool)
 			{
-				bool showing = Boolean.Parse(attribute.ToString());
-				vals =  showing ? 1:0;
+				bool enabled = Boolean.Parse(attribute.ToString());
+				vals =  enabled ? 1:0;
 			}
 			else if (attribute == null)
 				vals = 0;
